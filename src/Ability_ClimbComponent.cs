@@ -4,8 +4,6 @@ using GarageGames.Torque.T2D;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.PlatformerFramework;
 using GarageGames.Torque.MathUtil;
-using GarageGames.Torque.RenderManager;
-using GarageGames.Torque.Serialization;
 
 namespace PlatformerStarter
 {

@@ -7,8 +7,6 @@ using Microsoft.Xna.Framework;
 
 
 using GarageGames.Torque.MathUtil;
-using GarageGames.Torque.Util;
-using GarageGames.Torque.XNA;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace PlatformerStarter

@@ -2,13 +2,10 @@ using GarageGames.Torque.Materials;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.MathUtil;
-using GarageGames.Torque.XNA;
 using GarageGames.Torque.GameUtil;
-using GarageGames.Torque.SceneGraph;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.Core.Xml;
 using GarageGames.Torque.PlatformerFramework;
-using GarageGames.Torque.Platformer;
 using System.Collections.Generic;
 
 namespace PlatformerStarter

@@ -5,13 +5,8 @@ using GarageGames.Torque.Core;
 using GarageGames.Torque.MathUtil;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.T2D;
-using GarageGames.Torque.Util;
 using Microsoft.Xna.Framework;
-using GarageGames.Torque.Platformer;
-using GarageGames.Torque.XNA;
-using GarageGames.Torque.Core.MEC;
 using Microsoft.Xna.Framework.Input;
-using GarageGames.Torque.SceneGraph;
 
 namespace PlatformerStarter
 {

@@ -7,7 +7,6 @@ namespace PlatformerStarter
     using GarageGames.Torque.PlatformerFramework;
     using GarageGames.Torque.Sim;
     using GarageGames.Torque.T2D;
-    using GarageGames.Torque.XNA;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using System.Xml.Serialization;

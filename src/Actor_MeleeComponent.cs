@@ -4,7 +4,6 @@ using GarageGames.Torque.GameUtil;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.PlatformerFramework;
-using GarageGames.Torque.Platformer;
 using Microsoft.Xna.Framework;
 
 namespace PlatformerStarter

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.PlatformerFramework;
 using GarageGames.Torque.T2D;
-using GarageGames.Torque.GUI.HUD;
 
 namespace PlatformerStarter
 {

@@ -2,12 +2,9 @@ using Microsoft.Xna.Framework;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.MathUtil;
-using GarageGames.Torque.XNA;
 using GarageGames.Torque.GameUtil;
-using GarageGames.Torque.SceneGraph;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.PlatformerFramework;
-using GarageGames.Torque.Platformer;
 using GarageGames.Torque.Core.Xml;
 using System;
 
@@ -16,9 +13,7 @@ namespace PlatformerStarter
     using System.Collections.Generic;
     using Microsoft.Xna.Framework.Graphics;
     using GarageGames.Torque.Materials;
-    using GarageGames.Torque.Util;
     using GarageGames.Torque.GUI;
-    using GarageGames.Torque.Serialization;
     using GarageGames.Torque.PlatformerFramework;
 
     /// <summary>

@@ -8,17 +8,11 @@ using GarageGames.Torque.Core;
 using GarageGames.Torque.MathUtil;
 using GarageGames.Torque.GameUtil;
 using GarageGames.Torque.PlatformerFramework;
-using GarageGames.Torque.Platformer2D;
 using GarageGames.Torque.T2D;
 
-using GarageGames.Torque.TSGUI;
 
-using GarageGames.Torque.SceneGraph;
-using GarageGames.Torque.XNA;
 using GarageGames.Torque.Sim;
 
-using GarageGames.Torque.Serialization;
-using GarageGames.Torque.Platform;
 using Microsoft.Xna.Framework;
 #endregion
 
@@ -460,6 +454,7 @@ namespace PlatformerStarter
         protected int _climbStepFrame = -1;
 
         protected int _resetOrientation = 0;
+        protected bool _isWeightless = false;
 
         [XmlIgnore]
         public bool Inertia

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.Xna.Framework.Graphics;
+using GarageGames.Torque.Core;
+using Microsoft.Xna.Framework;
 
 namespace PlatformerStarter
 {

@@ -8,14 +8,10 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using GarageGames.Torque.Core;
-using GarageGames.Torque.Util;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.MathUtil;
 using GarageGames.Torque.T2D;
-using GarageGames.Torque.Sfx;
-using GarageGames.Torque.SceneGraph;
 using GarageGames.Torque.GUI;
-using GameMessages;
 
     /// <summary>
     /// Developer overlay ticked through ProcessList. It draws FPS and memory text and switches

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.GameUtil;
-using GarageGames.Torque.Serialization;
 
 namespace PlatformerStarter
 {

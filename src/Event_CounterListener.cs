@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using GarageGames.Torque.Core;
-using GarageGames.Torque.GUI.HUD;
-using GarageGames.Torque.Platformer;
 using GarageGames.Torque.T2D;
 using Microsoft.Xna.Framework;
 using System.Xml.Serialization;

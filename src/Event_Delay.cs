@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 
 using GarageGames.Torque.Core;
 using GarageGames.Torque.Sim;
-using GarageGames.Torque.XNA;
 using GarageGames.Torque.MathUtil;
 
 namespace PlatformerStarter

@@ -45,7 +45,7 @@ namespace PlatformerStarter
 			if (Enabled == false)
 				return;
 
-			var elapsedAppTime = (float) gameTime.ElapsedRealTime.TotalMilliseconds;
+			var elapsedAppTime = (float) gameTime.ElapsedGameTime.TotalMilliseconds;
 
 			_elapsedRealTime += elapsedAppTime;
 			// Once more than one window of real time has built up, the frame rate is computed from

@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GarageGames.Torque.Platform;
 using GarageGames.Torque.Materials;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.MathUtil;
-using GarageGames.Torque.Framework;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.Sim;
-using GarageGames.Torque.Serialization;
 
 namespace PlatformerStarter
 {

@@ -2,14 +2,11 @@ using System;
 using System.Linq;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.Core.Xml;
-using GarageGames.Torque.Platformer;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.PlatformerFramework;
 using GarageGames.Torque.GUI;
 using GarageGames.Torque.GameUtil;
-using GarageGames.Torque.Sound;
-using GarageGames.Torque.AI;
 
 namespace PlatformerStarter
 {

@@ -457,6 +457,8 @@ namespace PlatformerStarter
             _engineComponent.RegisterAssembly(typeof(PlatformerData).Assembly);
         }
 
+        public T2DSceneObject GetPlayerActor() { return GetPlayerActor(false); }
+
         public T2DSceneObject GetPlayerActor(bool savedPlayer) { return GetPlayerActor(0, savedPlayer); }
 
         /// <summary>

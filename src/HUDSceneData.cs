@@ -1,8 +1,5 @@
 using System;
 using GarageGames.Torque.Core;
-using GarageGames.Torque.Util;
-using GarageGames.Torque.SceneGraph;
-using GarageGames.Torque.Serialization;
 using System.Collections.Generic;
 using GarageGames.Torque.Core.Xml;
 using GarageGames.Torque.GUI;

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.GUI;
 using GarageGames.Torque.MathUtil;
-using GarageGames.Torque.Platform;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.T2D;
 using Microsoft.Xna.Framework;

@@ -4,9 +4,6 @@ using GarageGames.Torque.T2D;
 using Microsoft.Xna.Framework;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.Sim;
-using GarageGames.Torque.SceneGraph;
-using GarageGames.Torque.Util;
-using GarageGames.Torque.Platform;
 using System.Xml.Serialization;
 
 

@@ -5,11 +5,8 @@ using System.Xml.Serialization;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.GUI;
 using GarageGames.Torque.MathUtil;
-using GarageGames.Torque.Net;
-using GarageGames.Torque.Platform;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.T2D;
-using GarageGames.Torque.XNA;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

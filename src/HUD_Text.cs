@@ -7,12 +7,10 @@ using Microsoft.Xna.Framework.Graphics;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.Sim;
-using GarageGames.Torque.XNA;
 using GarageGames.Torque.GUI;
 using GarageGames.Torque.Materials;
 using GarageGames.Torque.MathUtil;
 using GarageGames.Torque.PlatformerFramework;
-using GarageGames.Torque.Platform;
 
 using System.Xml.Serialization;
 

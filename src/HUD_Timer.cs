@@ -3,7 +3,6 @@ using GarageGames.Torque.GUI;
 using GarageGames.Torque.MathUtil;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.T2D;
-using GarageGames.Torque.XNA;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using GarageGames.Torque.Core;
-using GarageGames.Torque.Core.ActionGraph;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.T2D;
-using GarageGames.Torque.Util;
 
 namespace PlatformerStarter
 {

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.T2D;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Audio;
 using GarageGames.Torque.GameUtil;
-using GarageGames.Torque.Util;
-using GarageGames.Torque.Debug;
 using GarageGames.Torque.Sim;
 
 namespace PlatformerStarter

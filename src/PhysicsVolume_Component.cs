@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.MathUtil;
 using GarageGames.Torque.Core;
-using GarageGames.Torque.Serialization;
 using Microsoft.Xna.Framework;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.PlatformerFramework;

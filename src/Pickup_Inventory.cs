@@ -1,10 +1,7 @@
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.Core;
-using GarageGames.Torque.XNA;
-using GarageGames.Torque.SceneGraph;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.GameUtil;
-using GarageGames.Torque.Platformer;
 using GarageGames.Torque.PlatformerFramework;
 using GarageGames.Torque.Core.Xml;
 using GarageGames.Torque.MathUtil;

@@ -19,7 +19,7 @@ namespace PlatformerStarter
 			owner.SetObjectType(PlatformerData.PlayerObjectType, true);
 
 			// attach the player controller
-			PlayerController controller = new PlayerController();
+			Actor_PlayerController controller = new Actor_PlayerController();
 			// The controller is reached only through PossessMover; no other reference to it is
 			// kept here.
 			controller.PossessMover(this);

@@ -5,16 +5,12 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using GarageGames.Torque.Util;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.MathUtil;
-using GarageGames.Torque.SceneGraph;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.GameUtil;
 using GarageGames.Torque.Materials;
-using GarageGames.Torque.Platformer;
-using GarageGames.Torque.Controls;
 using GarageGames.Torque.PlatformerFramework;
 
 namespace PlatformerStarter

@@ -2,7 +2,6 @@ using GarageGames.Torque.Core;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.MathUtil; // Vector2F
 using GarageGames.Torque.T2D;
-using GarageGames.Torque.XNA;
 using Microsoft.Xna.Framework; // Vector2
 using Microsoft.Xna.Framework.Graphics;
 using GarageGames.Torque.PlatformerFramework;

@@ -1,8 +1,6 @@
 using GarageGames.Torque.Core;
-using GarageGames.Torque.Serialization;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.Sim;
-using GarageGames.Torque.Util;
 using System.Collections.Generic;
 using System;
 

@@ -1,7 +1,6 @@
 using System;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.MathUtil;
-using GarageGames.Torque.SceneGraph;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.T2D;
 using GarageGames.Torque.Core.Xml;

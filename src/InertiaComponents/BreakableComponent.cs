@@ -7,8 +7,6 @@ using GarageGames.Torque.Core.Xml;
 using GarageGames.Torque.Materials;
 using GarageGames.Torque.MathUtil;
 using GarageGames.Torque.PlatformerFramework;
-using GarageGames.Torque.SceneGraph;
-using GarageGames.Torque.Serialization;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.T2D;
 using Microsoft.Xna.Framework;

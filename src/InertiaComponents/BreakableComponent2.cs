@@ -8,8 +8,6 @@ using GarageGames.Torque.GameUtil;
 using GarageGames.Torque.Materials;
 using GarageGames.Torque.MathUtil;
 using GarageGames.Torque.PlatformerFramework;
-using GarageGames.Torque.SceneGraph;
-using GarageGames.Torque.Serialization;
 using GarageGames.Torque.T2D;
 using Microsoft.Xna.Framework;
 
