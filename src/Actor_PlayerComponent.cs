@@ -223,6 +223,7 @@ namespace PlatformerStarter
         protected override bool _OnRegister(TorqueObject owner)
         {
             base._OnRegister(owner);
+            Game.Instance.SetPlayerActor(owner as T2DSceneObject);
 
             _allowRespawn = true;
             base.Actor.Collision.CollidesWith += PlatformerData.PlayerTriggerObjectType;

@@ -30,7 +30,7 @@ namespace PlatformerStarter
             _loaded = true;
             if (filename == null || filename == ""){
                     throw new Exception("Invalid level file name: " + filename);}
-            if (_createLevelFolder)
+            if (CreateLevelFolder)
             {
                 _levelFolder = new TorqueFolder();
                 // The hash code keeps the folder name distinct from other loaders' folders.
