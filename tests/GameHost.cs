@@ -60,7 +60,7 @@ namespace PlatformerStarter.Tests
             {
                 for (int i = 0; i < count; i++)
                 {
-                    Game.RunOneFrame();
+                    Game.Tick();
                 }
             });
         }

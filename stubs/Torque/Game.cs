@@ -108,8 +108,8 @@ namespace GarageGames.Torque.Core.Xml
     /// Reads Torque X scene XML: &lt;TorqueSceneData&gt; holding &lt;SceneData&gt;,
     /// &lt;Materials&gt; and &lt;Objects&gt;. An element name is a type's short name; a child
     /// element sets the property (or field) of that name; nameRef="X" stands for the object named
-    /// X; &lt;Components&gt; adds components. Objects are registered in file order, except
-    /// templates.
+    /// X; &lt;Components&gt; adds components. It registers nothing: the scene loader registers
+    /// the objects.
     /// </summary>
     public class TorqueXmlDeserializer
     {
@@ -153,18 +153,10 @@ namespace GarageGames.Torque.Core.Xml
             sceneData.Materials = materials;
             sceneData.SceneData = sceneObjects;
             sceneData.Objects = objects;
-            foreach (object obj in sceneObjects)
-            {
-                _Register(obj);
-            }
-            foreach (object obj in objects)
-            {
-                _Register(obj);
-            }
             return true;
         }
 
-        private static void _Register(object obj)
+        internal static void _Register(object obj)
         {
             TorqueObject tobj = obj as TorqueObject;
             if (tobj != null && !tobj.IsTemplate)
@@ -353,8 +345,8 @@ namespace GarageGames.Torque.Core.Xml
 namespace GarageGames.Torque.GameUtil
 {
     /// <summary>
-    /// Loads scene files and unloads the last one, telling the game through OnSceneLoaded and
-    /// OnSceneUnloaded.
+    /// Loads scene files (registering their objects in file order, except templates) and unloads
+    /// the last one, telling the game through OnSceneLoaded and OnSceneUnloaded.
     /// </summary>
     public class SceneLoader
     {
@@ -372,6 +364,14 @@ namespace GarageGames.Torque.GameUtil
             if (!data.Deserializer.Process(sceneFile, data))
             {
                 return null;
+            }
+            foreach (object obj in data.SceneData)
+            {
+                TorqueXmlDeserializer._Register(obj);
+            }
+            foreach (object obj in data.Objects)
+            {
+                TorqueXmlDeserializer._Register(obj);
             }
             _loaded.Add(new KeyValuePair<string, TorqueSceneData>(sceneFile, data));
             if (OnSceneLoaded != null)

@@ -1,0 +1,275 @@
+using System;
+using System.IO;
+using System.Reflection;
+using GarageGames.Torque.Core;
+using GarageGames.Torque.GUI;
+using GarageGames.Torque.T2D;
+using Microsoft.Xna.Framework;
+using PlatformerStarter.InertiaComponents;
+using Xunit;
+
+namespace PlatformerStarter.Tests
+{
+    /// <summary>JOBS 10, 11, 31 and 32: music, level time displays, the HUD loader and the HUD components.</summary>
+    public class HudTests
+    {
+        /// <summary>
+        /// Loads a test HUD scene the way BeginRun does (the file copied into inertiaData\levels
+        /// for the load), then the test level with its player, which mounts the HUD to the camera.
+        /// Returns the mounted clone (named "hud").
+        /// </summary>
+        internal static T2DSceneObject LoadHudAndLevel(string hud)
+        {
+            string dir = Path.Combine(AppContext.BaseDirectory, "inertiaData", "levels");
+            bool made = !Directory.Exists(dir);
+            string file = Path.Combine(dir, hud + ".txscene");
+            Directory.CreateDirectory(dir);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "levels", hud + ".txscene"), file, true);
+            try
+            {
+                GameHost.Run(() =>
+                {
+                    Game.Instance._hudLoader.LoadHUDScene(hud + ".txscene");
+                    Game.Instance._hudLoader.HUDIsActive(false);
+                });
+            }
+            finally
+            {
+                File.Delete(file);
+                if (made)
+                {
+                    Directory.Delete(dir);
+                }
+            }
+            GameHost.LoadLevel("hd_level");
+            return GameHost.Run(() => TorqueObjectDatabase.Instance.FindObject<T2DSceneObject>("hud"));
+        }
+
+        internal static void Cleanup()
+        {
+            GameHost.UnloadAll();
+            GameHost.Run(() =>
+            {
+                Game.Instance._hudLoader.HUDObject.Clear();
+                Game.Instance._hudIsAlive = false;
+            });
+        }
+
+        /// <summary>A protected field of the game's object (the GUI texts the stand-in does not draw).</summary>
+        internal static object Field(object obj, string name)
+        {
+            return obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
+        }
+
+        internal static string Text(object component, string field)
+        {
+            return ((GUIText)Field(component, field)).Text;
+        }
+
+        /// <summary>The log lines written since the given length of the log file.</summary>
+        internal static string LogSince(long length)
+        {
+            using (FileStream log = new FileStream(Path.Combine(AppContext.BaseDirectory, "inertia.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                log.Seek(length, SeekOrigin.Begin);
+                return new StreamReader(log).ReadToEnd();
+            }
+        }
+
+        internal static long LogLength()
+        {
+            return new FileInfo(Path.Combine(AppContext.BaseDirectory, "inertia.log")).Length;
+        }
+
+        [Fact]
+        public void MusicListenerChangesTheCue()
+        {
+            GameHost.LoadLevel("hd_music");
+            GameHost.Run(() => Game.Instance.EventManager.PostEvent("hd_music"));
+            GameHost.Frames(2);
+            string cue = GameHost.Run(() => (string)Field(Game.Instance, "_currentMusicCueName"));
+            GameHost.Run(() => Game.Instance.StopMusic());
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal("Theme", cue);
+        }
+
+        /// <summary>StopMusic clears the cue, so playing the same cue again takes it.</summary>
+        [Fact]
+        public void StopMusicLetsTheSameCuePlayAgain()
+        {
+            string[] cues = GameHost.Run(() =>
+            {
+                Game.Instance.ChangeMusic("Theme");
+                Game.Instance.StopMusic();
+                string stopped = (string)Field(Game.Instance, "_currentMusicCueName");
+                Game.Instance.PlayMusic("Theme");
+                string played = (string)Field(Game.Instance, "_currentMusicCueName");
+                Game.Instance.StopMusic();
+                return new string[] { stopped, played };
+            });
+            Xunit.Assert.Equal(new string[] { " ", "Theme" }, cues);
+        }
+
+        private static void ResetTimes()
+        {
+            GameHost.UnloadAll();
+            GameHost.Run(() =>
+            {
+                Game.TotalLevelTime = 0;
+                Game.TimeLeft = 0;
+                Game.SpeedMode = false;
+            });
+        }
+
+        [Fact]
+        public void LevelTimeAndTimeLeftAreShown()
+        {
+            GameHost.LoadLevel("hd_level");
+            GameHost.LoadLevel("hd_clocks");
+            GameHost.Run(() =>
+            {
+                Game.TotalLevelTime = 75.4f;
+                Game.TimeLeft = 90.5f;
+                Game.SpeedMode = true;
+            });
+            GameHost.Frames(12);
+            string[] shown = GameHost.Run(() => new string[]
+            {
+                Text(TorqueObjectDatabase.Instance.FindObject("levelTime").Components.FindComponent<TimerDisplayComponent>(), "_GUIHUDNumbersText"),
+                Text(TorqueObjectDatabase.Instance.FindObject("timeLeft").Components.FindComponent<TimeRemainComponent>(), "_GUIHUDNumbersText"),
+            });
+            ResetTimes();
+            Xunit.Assert.Equal(new string[] { "01:15", "01:30" }, shown);
+        }
+
+        /// <summary>Out of speed mode the time left is not refreshed; the level time still is.</summary>
+        [Fact]
+        public void TimeLeftWaitsForSpeedMode()
+        {
+            GameHost.LoadLevel("hd_level");
+            GameHost.LoadLevel("hd_clocks");
+            GameHost.Run(() =>
+            {
+                Game.TotalLevelTime = 30.2f;
+                Game.TimeLeft = 90.5f;
+                Game.SpeedMode = false;
+            });
+            GameHost.Frames(12);
+            string[] shown = GameHost.Run(() => new string[]
+            {
+                Text(TorqueObjectDatabase.Instance.FindObject("levelTime").Components.FindComponent<TimerDisplayComponent>(), "_GUIHUDNumbersText"),
+                Text(TorqueObjectDatabase.Instance.FindObject("timeLeft").Components.FindComponent<TimeRemainComponent>(), "_GUIHUDNumbersText"),
+            });
+            ResetTimes();
+            Xunit.Assert.Equal(new string[] { "00:30", "" }, shown);
+        }
+
+        /// <summary>
+        /// The HUD is cloned onto a mounter on the camera when a level with a player loads: it
+        /// starts hidden and keeps its place in view while the camera follows the falling player.
+        /// </summary>
+        [Fact]
+        public void HudMountsToTheCameraHidden()
+        {
+            T2DSceneObject hud = LoadHudAndLevel("hd_image");
+            Func<Vector2[]> place = () => GameHost.Run(() => new Vector2[]
+            {
+                hud.Position - TorqueObjectDatabase.Instance.FindObject<T2DSceneCamera>("Camera").Position,
+                TorqueObjectDatabase.Instance.FindObject<T2DSceneCamera>("Camera").Position
+            });
+            Vector2[] before = place();
+            float visibility = GameHost.Run(() => hud.VisibilityLevel);
+            bool mounted = GameHost.Run(() => hud.MountedTo != null && hud.MountedTo.MountedTo == TorqueObjectDatabase.Instance.FindObject("Camera"));
+            GameHost.Frames(30);
+            Vector2[] after = place();
+            Cleanup();
+            Xunit.Assert.Equal(0f, visibility);
+            Xunit.Assert.True(mounted);
+            Xunit.Assert.True(after[1].Y > before[1].Y + 1);
+            // 40 to the right of the camera, scaled into the 80% safe frame by HUD_Image.
+            Xunit.Assert.Equal(32f, before[0].X, 3);
+            Xunit.Assert.Equal(before[0].Y, after[0].Y, 3);
+        }
+
+        [Fact]
+        public void HudImageShowsTheHudWhileThereIsAPlayer()
+        {
+            T2DSceneObject hud = LoadHudAndLevel("hd_image");
+            GameHost.Frames(2);
+            float visibility = GameHost.Run(() => hud.VisibilityLevel);
+            Cleanup();
+            Xunit.Assert.Equal(1f, visibility);
+        }
+
+        [Fact]
+        public void HudBarFollowsPlayerHealth()
+        {
+            T2DAnimatedSprite bar = (T2DAnimatedSprite)LoadHudAndLevel("hd_bar");
+            GameHost.Frames(10);
+            int full = GameHost.Run(() => bar.CurrentFrame);
+            GameHost.Run(() => TorqueObjectDatabase.Instance.FindObject("player").Components.FindComponent<Actor_PlayerComponent>().SetHealth(70));
+            GameHost.Frames(10);
+            int hurt = GameHost.Run(() => bar.CurrentFrame);
+            Cleanup();
+            Xunit.Assert.Equal(0, full);
+            Xunit.Assert.Equal(3, hurt);
+        }
+
+        [Fact]
+        public void HudNumbersShowPlayerLives()
+        {
+            T2DSceneObject hud = LoadHudAndLevel("hd_numbers");
+            GameHost.Run(() => TorqueObjectDatabase.Instance.FindObject("player").Components.FindComponent<Actor_PlayerComponent>().Lives = 7);
+            GameHost.Frames(10);
+            string shown = GameHost.Run(() => Text(hud.Components.FindComponent<HUD_Numbers>(), "_GUIHUDNumbersText"));
+            Cleanup();
+            Xunit.Assert.Equal("7", shown);
+        }
+
+        [Fact]
+        public void HudTextIsPutOnTheCanvas()
+        {
+            T2DSceneObject hud = LoadHudAndLevel("hd_text");
+            GameHost.Frames(10);
+            HUD_Text text = GameHost.Run(() => hud.Components.FindComponent<HUD_Text>());
+            bool onCanvas = GameHost.Run(() => text.GUI.Folder == GUICanvas.Instance);
+            string shown = GameHost.Run(() => Text(text, "_GUIHUDTextText"));
+            Cleanup();
+            Xunit.Assert.True(onCanvas);
+            Xunit.Assert.Equal("Data Blocks", shown);
+        }
+
+        /// <summary>An event starts the timer: it posts its start event and counts up past a minute.</summary>
+        [Fact]
+        public void HudTimerStartsOnItsEventAndCounts()
+        {
+            T2DSceneObject hud = LoadHudAndLevel("hd_timer");
+            long log = LogLength();
+            GameHost.Run(() => Game.Instance.EventManager.PostEvent("hd_go"));
+            GameHost.Frames(80);
+            HUD_Timer timer = GameHost.Run(() => hud.Components.FindComponent<HUD_Timer>());
+            string shown = GameHost.Run(() => Text(timer, "_GUIHUDTimerText"));
+            Cleanup();
+            Xunit.Assert.Equal("01:00", shown);
+            Xunit.Assert.Contains("Event 'hd_clockStarted ' posted.", LogSince(log));
+        }
+
+        /// <summary>Counting up stops at EndTime; counting down stops at zero. Both post the end event.</summary>
+        [Theory]
+        [InlineData("hd_timer_up", 1f)]
+        [InlineData("hd_timer_down", 0f)]
+        public void HudTimerEndsAndPostsItsEvent(string hud, float end)
+        {
+            T2DSceneObject clock = LoadHudAndLevel(hud);
+            long log = LogLength();
+            GameHost.Frames(80);
+            HUD_Timer timer = GameHost.Run(() => clock.Components.FindComponent<HUD_Timer>());
+            HUD_Timer._enumTimerState state = GameHost.Run(() => timer.TimerState);
+            float time = GameHost.Run(() => timer.CurrentTime);
+            Cleanup();
+            Xunit.Assert.Equal(HUD_Timer._enumTimerState.Ended, state);
+            Xunit.Assert.Equal(end, time);
+            Xunit.Assert.Contains("Event 'hd_timeUp ' posted.", LogSince(log));
+        }
+    }
+}
