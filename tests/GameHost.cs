@@ -60,7 +60,7 @@ namespace PlatformerStarter.Tests
             {
                 for (int i = 0; i < count; i++)
                 {
-                    Game.RunOneFrame();
+                    Game.Tick();
                 }
             });
         }
@@ -81,7 +81,7 @@ namespace PlatformerStarter.Tests
             Run(() => Game.SceneLoader.Load(@"levels\" + name + ".txscene"));
         }
 
-        /// <summary>Unloads what the tests loaded, and clears the player, the input and the events.</summary>
+        /// <summary>Unloads what the tests loaded, and clears the player, the input, the events and the scene manager.</summary>
         public static void UnloadAll()
         {
             Run(() =>
@@ -96,6 +96,8 @@ namespace PlatformerStarter.Tests
                 }
                 Game.SavedPlayers.Clear();
                 Game.EventManager.ClearAllListeners();
+                // The unloads left the scene manager between scenes: start it afresh, as at start.
+                Game.GUIScreenMgr = new GUIScreenMgr();
                 _keys.Clear();
             });
         }

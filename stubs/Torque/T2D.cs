@@ -93,7 +93,8 @@ namespace GarageGames.Torque.T2D
             {
                 resolve(ours, theirs, ref info, material, false);
             }
-            if (ours.Collision.SolveOverlap && ours.Physics != null && ours.IsRegistered)
+            // A cleared resolve means no response: the object is not pushed out (actors pass through triggers).
+            if (resolve != null && ours.Collision.SolveOverlap && ours.Physics != null && ours.IsRegistered)
             {
                 ours.Position += info.Penetration;
             }

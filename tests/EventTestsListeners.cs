@@ -1,0 +1,190 @@
+using System;
+using System.IO;
+using System.Reflection;
+using GarageGames.Torque.Core;
+using GarageGames.Torque.PlatformerFramework;
+using GarageGames.Torque.T2D;
+using Xunit;
+
+namespace PlatformerStarter.Tests
+{
+    /// <summary>JOBS 16: each listener of tests/levels/ev_listeners.txscene does its job on its event.</summary>
+    public class EventTestsListeners
+    {
+        private static T Find<T>(string name) where T : class
+        {
+            return TorqueObjectDatabase.Instance.FindObject<T>(name);
+        }
+
+        /// <summary>Loads the level, posts the event, runs the frames and returns what probe reads then.</summary>
+        private static T Fire<T>(string evt, int frames, Func<T> probe)
+        {
+            GameHost.LoadLevel("ev_listeners");
+            GameHost.Frames(1);
+            EventTests.Post(evt);
+            GameHost.Frames(frames);
+            T result = GameHost.Run(probe);
+            GameHost.UnloadAll();
+            return result;
+        }
+
+        [Fact]
+        public void Counter()
+        {
+            GameHost.LoadLevel("ev_listeners");
+            int[] counted = EventTests.Listen("ev_counted");
+            EventTests.Post("ev_count");
+            GameHost.Frames(3);
+            int afterOne = counted[0];
+            EventTests.Post("ev_count");
+            GameHost.Frames(3);
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(0, afterOne);
+            Xunit.Assert.Equal(1, counted[0]);
+        }
+
+        [Fact]
+        public void Delay()
+        {
+            GameHost.LoadLevel("ev_listeners");
+            int[] delayed = EventTests.Listen("ev_delayed");
+            EventTests.Post("ev_delay");
+            GameHost.Frames(5);
+            int early = delayed[0];
+            GameHost.Frames(60);
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(0, early);
+            Xunit.Assert.Equal(1, delayed[0]);
+        }
+
+        [Fact]
+        public void Rumble()
+        {
+            GameHost.LoadLevel("ev_listeners");
+            Event_RumbleListener.RumbleUnit unit = GameHost.Run(() => Find<TorqueObject>("rumble").Components.FindComponent<Event_RumbleListener>().RumbleUnits[0]);
+            EventTests.Post("ev_rumble");
+            GameHost.Frames(2);
+            bool rumbling = GameHost.Run(() => unit.IsRumbling());
+            GameHost.Frames(60);
+            bool stopped = GameHost.Run(() => !unit.IsRumbling());
+            GameHost.UnloadAll();
+            Xunit.Assert.True(rumbling);
+            Xunit.Assert.True(stopped);
+        }
+
+        [Fact]
+        public void InventoryModifier()
+        {
+            float coins = Fire("ev_inventory", 2, () => Find<T2DSceneObject>("player").Components.FindComponent<Inventory_Manager>().Inventory[0].CurrentValue);
+            Xunit.Assert.Equal(1, coins);
+        }
+
+        [Fact]
+        public void ParticleEffect()
+        {
+            Xunit.Assert.True(Fire("ev_fx", 2, () => Find<T2DParticleEffect>("fx").EffectPlaying));
+        }
+
+        [Fact]
+        public void KillPlayer()
+        {
+            // Death takes a life (the actor may already have respawned).
+            Xunit.Assert.Equal(2, Fire("ev_killplayer", 2, () => Find<T2DSceneObject>("player").Components.FindComponent<ActorComponent>().Lives));
+        }
+
+        [Fact]
+        public void ConsoleCommand()
+        {
+            string log = Path.Combine(AppContext.BaseDirectory, "inertia.log");
+            int before = File.ReadAllText(log).Split("> ev-console-check").Length;
+            Fire("ev_console", 2, () => 0);
+            Xunit.Assert.Equal(before + 1, File.ReadAllText(log).Split("> ev-console-check").Length);
+        }
+
+        [Fact]
+        public void SwapPauseScreen()
+        {
+            string swapped = Fire("ev_pause", 2, () => Game.Instance.PauseScreenMaterial.Name);
+            GameHost.Run(() => Game.Instance.PauseScreenMaterial = null);
+            Xunit.Assert.Equal("matPause", swapped);
+        }
+
+        [Fact]
+        public void ToggleVisibility()
+        {
+            Xunit.Assert.False(Fire("ev_visible", 2, () => Find<T2DSceneObject>("visible").Visible));
+        }
+
+        [Fact]
+        public void Sound()
+        {
+            // The stand-in sound manager plays nothing: this shows the listener takes its event.
+            Fire("ev_sound", 2, () => 0);
+        }
+
+        [Fact]
+        public void LoopingSound()
+        {
+            Fire("ev_loop", 2, () => 0);
+        }
+
+        [Fact]
+        public void Music()
+        {
+            FieldInfo cue = typeof(Game).GetField("_currentMusicCueName", BindingFlags.NonPublic | BindingFlags.Instance);
+            string playing = Fire("ev_music", 2, () => (string)cue.GetValue(Game.Instance));
+            GameHost.Run(() => Game.Instance.StopMusic());
+            Xunit.Assert.Equal("ev_song", playing);
+        }
+
+        [Fact]
+        public void KillObject()
+        {
+            Xunit.Assert.Null(Fire("ev_kill", 2, () => Find<T2DSceneObject>("victim")));
+        }
+
+        [Fact]
+        public void SpawnObject()
+        {
+            T2DSceneObject spawned = Fire("ev_spawn", 3, () =>
+            {
+                foreach (TorqueObject obj in TorqueObjectDatabase.Instance.CurrentFolder)
+                {
+                    if (obj.TestObjectType(PlatformerData.SpawnedObjectType))
+                    {
+                        return obj as T2DSceneObject;
+                    }
+                }
+                return null;
+            });
+            Xunit.Assert.NotNull(spawned);
+            Xunit.Assert.Equal(5, spawned.Physics.VelocityX);
+        }
+
+        [Fact]
+        public void SwapMaterial()
+        {
+            Xunit.Assert.Equal("matB", Fire("ev_material", 2, () => Find<T2DSceneObject>("material").Material.Name));
+        }
+
+        [Fact]
+        public void SwapAnimation()
+        {
+            Xunit.Assert.Equal("animB", Fire("ev_swapanim", 3, () => Find<T2DAnimatedSprite>("swapAnim").AnimationData.Name));
+        }
+
+        [Fact]
+        public void ControlAnimation()
+        {
+            GameHost.LoadLevel("ev_listeners");
+            GameHost.Frames(2);
+            bool pausedOnLoad = GameHost.Run(() => Find<T2DAnimatedSprite>("controlAnim").IsAnimationPlaying);
+            EventTests.Post("ev_play");
+            GameHost.Frames(3);
+            bool playing = GameHost.Run(() => Find<T2DAnimatedSprite>("controlAnim").IsAnimationPlaying);
+            GameHost.UnloadAll();
+            Xunit.Assert.False(pausedOnLoad);
+            Xunit.Assert.True(playing);
+        }
+    }
+}
