@@ -802,11 +802,11 @@ namespace PlatformerStarter
             }
 
             // Set when the menu is left through "Back". The GUI input maps come back only once A
-            // is up, so a held A does not carry over into the GUI.
+            // (and Enter and Space) is up, so a held A does not carry over into the GUI.
             if (DisableMenuInput == true)
             {
                 GamePadState playerOne = GamePad.GetState(GameStarter.CurrentPlayerIndex);
-                if (playerOne.Buttons.A == ButtonState.Released)
+                if (playerOne.Buttons.A == ButtonState.Released && Keyboard.GetState().IsKeyUp(Keys.Enter) && Keyboard.GetState().IsKeyUp(Keys.Space))
                 {
                     DisableMenuInput = false;
                     InputManager.Instance.PushInputMap(GUIScreenMgr.Instance.GuiScreenMgrInputMap);       // make the WASD and Arrow Keys work
@@ -907,6 +907,8 @@ namespace PlatformerStarter
                 // Counts in whole milliseconds, and only while not paused, so Time excludes paused
                 // frames.
                 totalTime += gameTime.ElapsedGameTime.Milliseconds;
+                TotalLevelTime += gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
+                TimeLeft = TotalLevelTime;
             }
             else
             {
@@ -1462,6 +1464,7 @@ namespace PlatformerStarter
                 {
                     GUIScreenMgr.Instance.NextScene = levelData[selectedMenuIndex].LevelName;
                     GUIScreenMgr.Instance.EndFade();
+                    SpeedMode = SpeedMenu;
                     NormalMenu = false;
                     SpeedMenu = false;
                     ReverseMenu = false;

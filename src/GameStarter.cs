@@ -13,7 +13,7 @@ namespace PlatformerStarter
 
         public static PlayerIndex CurrentPlayerIndex;
 
-        public static bool isStartScreen;
+        public static bool isStartScreen = true;
 
         /// <summary>
         /// The main entry point for the application.

@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using GarageGames.Torque.Core;
+using GarageGames.Torque.Sim;
 using Microsoft.Xna.Framework.Input;
 using PlatformerStarter;
 
@@ -60,7 +61,7 @@ namespace PlatformerStarter.Tests
             {
                 for (int i = 0; i < count; i++)
                 {
-                    Game.RunOneFrame();
+                    Game.Tick();
                 }
             });
         }
@@ -81,7 +82,7 @@ namespace PlatformerStarter.Tests
             Run(() => Game.SceneLoader.Load(@"levels\" + name + ".txscene"));
         }
 
-        /// <summary>Unloads what the tests loaded, and clears the player, the input and the events.</summary>
+        /// <summary>Unloads what the tests loaded, and clears the player, the input and the events; the scene manager starts afresh.</summary>
         public static void UnloadAll()
         {
             Run(() =>
@@ -96,6 +97,9 @@ namespace PlatformerStarter.Tests
                 }
                 Game.SavedPlayers.Clear();
                 Game.EventManager.ClearAllListeners();
+                InputManager.Instance.PopInputMap(GUIScreenMgr.Instance.GuiScreenMgrInputMap);
+                InputManager.Instance.PopInputMap(GUIScreenMgr.Instance.GuiScreenBtnInputMap);
+                Game.GUIScreenMgr = new GUIScreenMgr();
                 _keys.Clear();
             });
         }

@@ -198,7 +198,10 @@ namespace GarageGames.Torque.Core.Xml
                 }
                 return named;
             }
-            Type type = FindType(e.Name.LocalName) ?? expected;
+            // Nested types may share a short name (two components' stringList): one that does not
+            // fit the expected type gives way to it.
+            Type type = FindType(e.Name.LocalName);
+            type = type == null || (expected != null && !expected.IsAssignableFrom(type)) ? expected : type;
             if (type == null)
             {
                 throw new InvalidDataException("Unknown type " + e.Name.LocalName);

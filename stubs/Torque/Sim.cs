@@ -160,8 +160,12 @@ namespace GarageGames.Torque.Sim
             _bindings.Clear();
         }
 
-        internal void Process(InputManager input)
+        /// <summary>
+        /// Acts on the keys and buttons no map above it took (taken), then adds its own to taken.
+        /// </summary>
+        internal void Process(InputManager input, HashSet<ulong> taken)
         {
+            HashSet<ulong> mine = new HashSet<ulong>();
             Move move = _moveManager != null ? _moveManager.Move : null;
             if (move != null)
             {
@@ -186,6 +190,12 @@ namespace GarageGames.Torque.Sim
             }
             foreach (Binding b in _bindings.ToArray())
             {
+                ulong key = ((ulong)(uint)b.Device << 32) | b.ObjectId;
+                mine.Add(key);
+                if (taken.Contains(key))
+                {
+                    continue;
+                }
                 float value = input.GetValue(b.Device, b.ObjectId);
                 bool down = value != 0;
                 if (b.MoveIndex >= 0 && move != null)
@@ -211,12 +221,13 @@ namespace GarageGames.Torque.Sim
                 }
                 b.Down = down;
             }
+            taken.UnionWith(mine);
         }
     }
 
     /// <summary>
     /// Devices "keyboard" ("keyboard0") and "gamepad0".."gamepad3", read from MonoGame each frame;
-    /// only the input maps on the stack act.
+    /// only the input maps on the stack act, and a key goes to the topmost map that binds it.
     /// </summary>
     public class InputManager
     {
@@ -259,9 +270,12 @@ namespace GarageGames.Torque.Sim
             {
                 _pads[i] = GamePad.GetState((PlayerIndex)i);
             }
-            foreach (InputMap map in _stack.ToArray())
+            // A key or button goes to the topmost map that binds it; the maps below do not see it.
+            InputMap[] stack = _stack.ToArray();
+            HashSet<ulong> taken = new HashSet<ulong>();
+            for (int i = stack.Length - 1; i >= 0; i--)
             {
-                map.Process(this);
+                stack[i].Process(this, taken);
             }
         }
 
