@@ -329,6 +329,7 @@ namespace PlatformerStarter
         private void OnSceneLoaded(string sceneFile, TorqueSceneData scene)
         {
             _bBetweenScenes = false;
+            // Each level's time counts from its load.
             Game.TotalLevelTime = 0;
             // The HUD is mounted only if there is a player, the HUD objects exist and the HUD is
             // not already alive.

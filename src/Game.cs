@@ -801,8 +801,8 @@ namespace PlatformerStarter
                 }
             }
 
-            // Set when the menu is left through "Back". The GUI input maps come back only once A
-            // (and Enter and Space) is up, so a held A does not carry over into the GUI.
+            // Set when the menu is left through "Back". The GUI input maps come back only once A,
+            // Enter and Space are up, so a held A does not carry over into the GUI.
             if (DisableMenuInput == true)
             {
                 GamePadState playerOne = GamePad.GetState(GameStarter.CurrentPlayerIndex);
@@ -905,7 +905,8 @@ namespace PlatformerStarter
                 this.DevConsole.Update(true);
                 this.GUIScreenMgr.Update();
                 // Counts in whole milliseconds, and only while not paused, so Time excludes paused
-                // frames.
+                // frames. The level time counts the same in seconds; with no maximum level time,
+                // TimeLeft holds it.
                 totalTime += gameTime.ElapsedGameTime.Milliseconds;
                 TotalLevelTime += gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
                 TimeLeft = TotalLevelTime;
@@ -1473,8 +1474,8 @@ namespace PlatformerStarter
                 else
                 {
                     // Leaving through "Back" pops the GUI input maps and sets DisableMenuInput.
-                    // Update pushes the maps again only after A is released, so the press that
-                    // chose Back does not also trigger a GUI button.
+                    // Update pushes the maps again only after A, Enter and Space are released, so
+                    // the press that chose Back does not also trigger a GUI button.
                     NormalMenu = false;
                     SpeedMenu = false;
                     ReverseMenu = false;

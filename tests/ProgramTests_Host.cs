@@ -94,6 +94,10 @@ namespace PlatformerStarter.Tests
                 File.Delete(file);
             }
             _installed.Clear();
+            if (Directory.Exists(_levels) && Directory.GetFileSystemEntries(_levels).Length == 0)
+            {
+                Directory.Delete(_levels);
+            }
             if (_saveDir != null)
             {
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", _xdg);

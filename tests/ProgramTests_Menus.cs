@@ -102,7 +102,7 @@ namespace PlatformerStarter.Tests
 
         /// <summary>
         /// With levels 1 and 3 open: moves skip locked levels both ways, wrap past Back and below
-        /// the first entry, and Back (null) closes the menu for good.
+        /// the first entry, and Back (null) closes the menu, after which the buttons work again.
         /// </summary>
         [Theory]
         [InlineData("Down", "Level3")]
@@ -124,6 +124,11 @@ namespace PlatformerStarter.Tests
                 GameHost.Frames(5);
                 Xunit.Assert.Equal(chosen, GUIScreenMgr.Instance.NextScene);
                 Xunit.Assert.False(GameHost.Game.NormalMenu);
+                if (chosen == null)
+                {
+                    Pg.Tap(Keys.Enter);
+                    Xunit.Assert.True(GameHost.Game.NormalMenu);
+                }
             }
             finally
             {
