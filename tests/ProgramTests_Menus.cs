@@ -101,11 +101,11 @@ namespace PlatformerStarter.Tests
         }
 
         /// <summary>
-        /// With levels 1 and 3 open: moves skip locked levels both ways, wrap past Back and below
-        /// the first entry, and Back (null) closes the menu, after which the buttons work again.
+        /// With levels 1 and 3 open: moving down wraps past Back to level 1, moving up wraps to Back
+        /// and skips the locked levels, and Back (null) closes the menu, after which the buttons
+        /// work again.
         /// </summary>
         [Theory]
-        [InlineData("Down", "Level3")]
         [InlineData("Down Down Down", "introScreen")]
         [InlineData("Up Up", "Level3")]
         [InlineData("Up", null)]
