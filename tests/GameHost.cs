@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using GarageGames.Torque.Core;
+using GarageGames.Torque.Sim;
 using Microsoft.Xna.Framework.Input;
 using PlatformerStarter;
 
@@ -81,7 +82,7 @@ namespace PlatformerStarter.Tests
             Run(() => Game.SceneLoader.Load(@"levels\" + name + ".txscene"));
         }
 
-        /// <summary>Unloads what the tests loaded, and clears the player, the input, the events and the scene manager.</summary>
+        /// <summary>Unloads what the tests loaded, and clears the player, the input and the events; the scene manager starts afresh.</summary>
         public static void UnloadAll()
         {
             Run(() =>
@@ -97,6 +98,8 @@ namespace PlatformerStarter.Tests
                 Game.SavedPlayers.Clear();
                 Game.EventManager.ClearAllListeners();
                 // The unloads left the scene manager between scenes: start it afresh, as at start.
+                InputManager.Instance.PopInputMap(GUIScreenMgr.Instance.GuiScreenMgrInputMap);
+                InputManager.Instance.PopInputMap(GUIScreenMgr.Instance.GuiScreenBtnInputMap);
                 Game.GUIScreenMgr = new GUIScreenMgr();
                 _keys.Clear();
             });
