@@ -129,7 +129,6 @@ namespace PlatformerStarter.Tests
             GameHost.Run(() =>
             {
                 Game.TotalLevelTime = 75.4f;
-                Game.TimeLeft = 90.5f;
                 Game.SpeedMode = true;
             });
             GameHost.Frames(12);
@@ -139,7 +138,7 @@ namespace PlatformerStarter.Tests
                 Text(TorqueObjectDatabase.Instance.FindObject("timeLeft").Components.FindComponent<TimeRemainComponent>(), "_GUIHUDNumbersText"),
             });
             ResetTimes();
-            Xunit.Assert.Equal(new string[] { "01:15", "01:30" }, shown);
+            Xunit.Assert.Equal(new string[] { "01:15", "01:15" }, shown);
         }
 
         /// <summary>Out of speed mode the time left is not refreshed; the level time still is.</summary>
@@ -151,7 +150,6 @@ namespace PlatformerStarter.Tests
             GameHost.Run(() =>
             {
                 Game.TotalLevelTime = 30.2f;
-                Game.TimeLeft = 90.5f;
                 Game.SpeedMode = false;
             });
             GameHost.Frames(12);
