@@ -2640,6 +2640,17 @@ namespace PlatformerStarter
         {
             base._postUpdate(elapsed);
 
+            // Landing ends the fall the fall states recorded: falling further than
+            // FallDamageDistance costs FallDamage.
+            if (_onGround && _fallPosition != Vector2.Zero)
+            {
+                if (Math.Abs(_actor.Position.Y - _fallPosition.Y) > _fallDamageDistance)
+                {
+                    TakeDamage(_fallDamage, null);
+                }
+                _fallPosition = Vector2.Zero;
+            }
+
             // A looping cue is re-attenuated each frame by the current distance to the player.
             if (_cueSound != null)
             {

@@ -473,6 +473,7 @@ namespace GarageGames.Torque.PlatformerFramework
         protected bool _moveUp;
         protected bool _moveDown;
         protected bool _jumpDown;
+        protected float _jumpDownTime;
         protected bool _useAnimationManagerSoundEvents;
         protected bool _useAnimationStepSoundList;
         protected bool _scaleRunAnimBySpeed;
@@ -584,7 +585,7 @@ namespace GarageGames.Torque.PlatformerFramework
             FSM.Instance.SetState(_animationManager, "jump");
         }
 
-        /// <summary>Drops through the platform below.</summary>
+        /// <summary>Drops through the platform below: platforms are passed through for JumpDownTimeout and until the actor is clear of them.</summary>
         public virtual void JumpDown()
         {
             if (!_alive || !_onGround || !_allowJumpDown)
@@ -592,6 +593,7 @@ namespace GarageGames.Torque.PlatformerFramework
                 return;
             }
             _jumpDown = true;
+            _jumpDownTime = _time;
             _onGround = false;
             _actor.Position += new Vector2(0, _groundCheckYThreshold * 8 + 0.5f);
             _setPhysicsState("inAir");
@@ -737,7 +739,7 @@ namespace GarageGames.Torque.PlatformerFramework
             if (theirObject.TestObjectType(PlatformerData.PlatformObjectType))
             {
                 SolidPlatformComponent platform = theirObject.Components.FindComponent<SolidPlatformComponent>();
-                if (platform != null && !platform.PlatformEnabled)
+                if (platform != null && !platform.PlatformEnabled || _jumpDown)
                 {
                     resolve = null;
                 }
@@ -827,6 +829,14 @@ namespace GarageGames.Torque.PlatformerFramework
             {
                 return;
             }
+            if (_jumpDown)
+            {
+                if (_time - _jumpDownTime < _jumpDownTimeout || _InPlatform())
+                {
+                    return;
+                }
+                _jumpDown = false;
+            }
             foreach (T2DSceneObject obj in T2DSceneGraph.Instance._objects.ToArray())
             {
                 if (obj == _actor || !obj.TestObjectType(PlatformerData.PlatformObjectType) || !obj.CollisionsEnabled)
@@ -835,10 +845,6 @@ namespace GarageGames.Torque.PlatformerFramework
                 }
                 SolidPlatformComponent platform = obj.Components.FindComponent<SolidPlatformComponent>();
                 if (platform != null && !platform.PlatformEnabled)
-                {
-                    continue;
-                }
-                if (_jumpDown)
                 {
                     continue;
                 }
@@ -869,6 +875,20 @@ namespace GarageGames.Torque.PlatformerFramework
                     ((ActorController)_controller).ActorLanded(this);
                 }
             }
+        }
+
+        private bool _InPlatform()
+        {
+            foreach (T2DSceneObject obj in T2DSceneGraph.Instance._objects.ToArray())
+            {
+                T2DCollisionInfo info;
+                if (obj != _actor && obj.TestObjectType(PlatformerData.PlatformObjectType) && obj.CollisionsEnabled
+                    && Collision2D.Overlap(_actor.Position, _actor.Size, obj.Position, obj.Size, out info))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>Fills _groundCollisionList with the contacts of obj just below the actor.</summary>

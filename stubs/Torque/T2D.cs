@@ -93,7 +93,9 @@ namespace GarageGames.Torque.T2D
             {
                 resolve(ours, theirs, ref info, material, false);
             }
-            if (ours.Collision.SolveOverlap && ours.Physics != null && ours.IsRegistered)
+            // a resolve that OnCollision took away leaves the overlap as it is (the object passes through)
+            bool passThrough = resolve == null && ours.Collision.ResolveCollision != null;
+            if (ours.Collision.SolveOverlap && !passThrough && ours.Physics != null && ours.IsRegistered)
             {
                 ours.Position += info.Penetration;
             }
@@ -109,10 +111,16 @@ namespace GarageGames.Torque.T2D
         /// </summary>
         public static bool Overlap(Vector2 ourPos, Vector2 ourSize, Vector2 theirPos, Vector2 theirSize, out T2DCollisionInfo info)
         {
+            return _Overlap(ourPos, ourSize, theirPos, theirSize, false, out info);
+        }
+
+        /// <summary>The box test; with touching, boxes that only touch count as meeting too.</summary>
+        private static bool _Overlap(Vector2 ourPos, Vector2 ourSize, Vector2 theirPos, Vector2 theirSize, bool touching, out T2DCollisionInfo info)
+        {
             info = new T2DCollisionInfo();
             float overlapX = (ourSize.X + theirSize.X) / 2 - Math.Abs(ourPos.X - theirPos.X);
             float overlapY = (ourSize.Y + theirSize.Y) / 2 - Math.Abs(ourPos.Y - theirPos.Y);
-            if (overlapX <= 0 || overlapY <= 0)
+            if (touching ? overlapX < 0 || overlapY < 0 : overlapX <= 0 || overlapY <= 0)
             {
                 return false;
             }
@@ -132,7 +140,8 @@ namespace GarageGames.Torque.T2D
 
         /// <summary>
         /// The box test over a move: the boxes around poly A at posA and poly B at posB; A moves
-        /// by (velA - velB) x time. On a hit, location, normal (from B to A) and penetration are set.
+        /// by (velA - velB) x time, and boxes that touch at the end of the move meet. On a hit,
+        /// location, normal (from B to A) and penetration are set.
         /// </summary>
         public static bool IntersectMovingPolyPoly(float time, Vector2[] polyA, Vector2[] polyB, Vector2 posA, Vector2 posB,
             float rotationA, float rotationB, Vector2 velA, Vector2 velB, ref Vector2 location, ref Vector2 normal,
@@ -150,7 +159,7 @@ namespace GarageGames.Torque.T2D
             for (int i = 0; i <= steps; i++)
             {
                 T2DCollisionInfo hit;
-                if (Overlap(centreA + move * i / steps, sizeA, centreB, sizeB, out hit))
+                if (_Overlap(centreA + move * i / steps, sizeA, centreB, sizeB, i == steps, out hit))
                 {
                     normal = hit.Normal;
                     penetrationVector = hit.Penetration;
@@ -295,8 +304,13 @@ namespace GarageGames.Torque.T2D
             _images.Remove(image);
         }
 
+        /// <summary>Without an image of its own, the owner collides as its box (a default poly image).</summary>
         protected override bool _OnRegister(TorqueObject owner)
         {
+            if (_images.Count == 0)
+            {
+                _images.Add(new T2DPolyImage());
+            }
             foreach (T2DCollisionImage image in _images)
             {
                 image.SceneObject = owner as T2DSceneObject;
@@ -502,9 +516,10 @@ namespace GarageGames.Torque.T2D
             return index >= 0 && index < _mounted.Count ? _mounted[index] : null;
         }
 
-        public T2DSceneObject GetMountedObject(string name)
+        /// <summary>The object mounted at that link point, or null.</summary>
+        public T2DSceneObject GetMountedObject(string linkPoint)
         {
-            return _mounted.Find(o => o.Name == name);
+            return _mounted.Find(o => o._mountLinkPoint == linkPoint);
         }
 
         internal virtual void _FollowMount()
