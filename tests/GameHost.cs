@@ -95,6 +95,7 @@ namespace PlatformerStarter.Tests
                     TorqueObjectDatabase.Instance.Unregister(obj);
                 }
                 Game.SavedPlayers.Clear();
+                Game.LoadForLevelTransition(); // no player now: only marks the carry-over as done
                 Game.EventManager.ClearAllListeners();
                 _keys.Clear();
             });

@@ -43,11 +43,14 @@ namespace PlatformerStarter.Tests
             GameHost.LoadLevel("pl_player");
             GameHost.Frames(2);
             GameHost.Press(Keys.Right);
-            for (int i = 0; i < 150 && GameHost.Run(() => Player().Alive); i++)
+            float hop = GameHost.Run(() =>
             {
-                GameHost.Frames(1);
-            }
-            float hop = GameHost.Run(() => Obj("player").Physics.VelocityY);
+                for (int i = 0; i < 150 && Player().Alive; i++)
+                {
+                    GameHost.Game.RunOneFrame();
+                }
+                return Obj("player").Physics.VelocityY;
+            });
             GameHost.Press();
             GameHost.Frames(60);
             var after = GameHost.Run(() => new

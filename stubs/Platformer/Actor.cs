@@ -739,7 +739,7 @@ namespace GarageGames.Torque.PlatformerFramework
             if (theirObject.TestObjectType(PlatformerData.PlatformObjectType))
             {
                 SolidPlatformComponent platform = theirObject.Components.FindComponent<SolidPlatformComponent>();
-                if (platform != null && !platform.PlatformEnabled || _jumpDown)
+                if ((platform != null && !platform.PlatformEnabled) || _jumpDown)
                 {
                     resolve = null;
                 }
@@ -831,7 +831,7 @@ namespace GarageGames.Torque.PlatformerFramework
             }
             if (_jumpDown)
             {
-                if (_time - _jumpDownTime < _jumpDownTimeout || _InPlatform())
+                if (_time - _jumpDownTime < _jumpDownTimeout || _inPlatform())
                 {
                     return;
                 }
@@ -877,7 +877,8 @@ namespace GarageGames.Torque.PlatformerFramework
             }
         }
 
-        private bool _InPlatform()
+        /// <summary>True while the actor's box overlaps a platform.</summary>
+        private bool _inPlatform()
         {
             foreach (T2DSceneObject obj in T2DSceneGraph.Instance._objects.ToArray())
             {

@@ -93,7 +93,7 @@ namespace GarageGames.Torque.T2D
             {
                 resolve(ours, theirs, ref info, material, false);
             }
-            // a resolve that OnCollision took away leaves the overlap as it is (the object passes through)
+            // A resolve that OnCollision took away leaves the overlap as it is: the object passes through.
             bool passThrough = resolve == null && ours.Collision.ResolveCollision != null;
             if (ours.Collision.SolveOverlap && !passThrough && ours.Physics != null && ours.IsRegistered)
             {

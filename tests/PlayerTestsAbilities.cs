@@ -1,0 +1,198 @@
+using System.Linq;
+using GarageGames.Torque.Core;
+using GarageGames.Torque.PlatformerFramework;
+using GarageGames.Torque.T2D;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace PlatformerStarter.Tests
+{
+    /// <summary>JOBS 23: each ability of the player, started by its key (or by the player's death).</summary>
+    public class PlayerTestsAbilities
+    {
+        private static T2DSceneObject Obj(string name)
+        {
+            return PlayerTests.Obj(name);
+        }
+
+        private static Actor_PlayerComponent Player()
+        {
+            return PlayerTests.Player();
+        }
+
+        private static int Count(System.Func<TorqueObject, bool> which)
+        {
+            return GameHost.Run(() => TorqueObjectDatabase.Instance.CurrentFolder.Count(o => which(o) && o.TestObjectType(PlatformerData.SpawnedObjectType)));
+        }
+
+        /// <summary>Starts a level, lets the player settle and holds the keys for some frames.</summary>
+        private static void Play(string level, int frames, params Keys[] keys)
+        {
+            GameHost.LoadLevel(level);
+            GameHost.Frames(10);
+            GameHost.Press(keys);
+            GameHost.Frames(frames);
+        }
+
+        [Fact]
+        public void BoostPushesThePlayerForward()
+        {
+            Play("pl_player", 10, Keys.LeftShift);
+            float x = GameHost.Run(() => Obj("player").Position.X);
+            GameHost.UnloadAll();
+            Xunit.Assert.True(x > 5, "x " + x);
+        }
+
+        [Fact]
+        public void ClimbGoesUpTheLadder()
+        {
+            Play("pl_fall", 120);
+            float y = GameHost.Run(() => Obj("player").Position.Y);
+            GameHost.Press(Keys.Up);
+            GameHost.Frames(30);
+            float climbed = GameHost.Run(() => Obj("player").Position.Y);
+            GameHost.UnloadAll();
+            Xunit.Assert.True(climbed < y - 2, y + " -> " + climbed);
+        }
+
+        /// <summary>Crouching shrinks the collision poly from the top by CollisionModifierPercent; standing up restores it.</summary>
+        [Fact]
+        public void CrouchShrinksTheCollisionAndStandingRestoresIt()
+        {
+            Play("pl_player", 3, Keys.LeftControl);
+            float crouched = GameHost.Run(() => ((T2DPolyImage)Obj("player").Collision.Images[0]).CollisionPoly.Min(p => p.Y));
+            GameHost.Press();
+            GameHost.Frames(3);
+            float standing = GameHost.Run(() => ((T2DPolyImage)Obj("player").Collision.Images[0]).CollisionPoly.Min(p => p.Y));
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(0, crouched);
+            Xunit.Assert.Equal(-3, standing);
+        }
+
+        [Fact]
+        public void FallingFurtherThanTheDistanceCostsFallDamage()
+        {
+            Play("pl_fall", 120);
+            float health = GameHost.Run(() => Player().Health);
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(70, health);
+        }
+
+        [Fact]
+        public void GrabMountsTheTouchedCrate()
+        {
+            Play("pl_player", 2, Keys.E);
+            bool held = GameHost.Run(() => Obj("crate").MountedTo == Obj("player"));
+            GameHost.UnloadAll();
+            Xunit.Assert.True(held);
+        }
+
+        [Fact]
+        public void JumpLiftsThePlayer()
+        {
+            Play("pl_player", 5, Keys.Space);
+            float y = GameHost.Run(() => Obj("player").Position.Y);
+            GameHost.UnloadAll();
+            Xunit.Assert.True(y < 4, "y " + y);
+        }
+
+        /// <summary>The gravity key turns inertia mode (weightless) on, and again off.</summary>
+        [Fact]
+        public void GravityKeyTogglesInertiaMode()
+        {
+            Play("pl_player", 2, Keys.G);
+            var on = GameHost.Run(() => new { Player().Inertia, Player().Gravity });
+            GameHost.Press();
+            GameHost.Frames(2);
+            GameHost.Press(Keys.G);
+            GameHost.Frames(2);
+            var off = GameHost.Run(() => new { Player().Inertia, Player().Gravity });
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(new { Inertia = true, Gravity = 0f }, on);
+            Xunit.Assert.Equal(new { Inertia = false, Gravity = 1f }, off);
+        }
+
+        [Fact]
+        public void MeleeHurtsTheEnemyInReach()
+        {
+            Play("pl_player", 3, Keys.K);
+            float health = GameHost.Run(() => Obj("enemy").Components.FindComponent<Actor_WorldComponent>().Health);
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(75, health);
+        }
+
+        [Fact]
+        public void DeathPlaysTheParticleEffect()
+        {
+            GameHost.LoadLevel("pl_player");
+            GameHost.Frames(5);
+            GameHost.Run(() => Game.Instance.EventManager.PostEvent("#pl_kill"));
+            GameHost.Frames(2);
+            bool effect = GameHost.Run(() => TorqueObjectDatabase.Instance.CurrentFolder.OfType<T2DParticleEffect>().Any(e => e.MountedTo == Obj("player")));
+            GameHost.UnloadAll();
+            Xunit.Assert.True(effect);
+        }
+
+        [Fact]
+        public void DeathWithNoLivesLeftChangesToTheDeathScene()
+        {
+            GameHost.LoadLevel("pl_death");
+            GameHost.Frames(5);
+            GameHost.Run(() => Game.Instance.EventManager.PostEvent("#pl_kill"));
+            for (int i = 0; i < 60 && GameHost.Run(() => GUIScreenMgr.Instance.CurrentLevel) != "pl_gameover"; i++)
+            {
+                GameHost.Frames(1);
+            }
+            string scene = GameHost.Run(() => GUIScreenMgr.Instance.CurrentLevel);
+            for (int i = 0; i < 60 && GameHost.Run(() => GUIScreenMgr.Instance.IsFading()); i++)
+            {
+                GameHost.Frames(1);
+            }
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal("pl_gameover", scene);
+        }
+
+        /// <summary>A shot spawns a projectile and uses the ammo; with no ammo left nothing is shot.</summary>
+        [Fact]
+        public void ShootSpendsAmmo()
+        {
+            Play("pl_player", 2, Keys.J);
+            int first = Count(o => o.Components.FindComponent<Actor_ProjectileComponent>() != null);
+            float ammo = GameHost.Run(() => Obj("player").Components.FindComponent<Inventory_Manager>().Inventory[0].CurrentValue);
+            GameHost.Press();
+            GameHost.Frames(3);
+            GameHost.Press(Keys.J);
+            GameHost.Frames(2);
+            int second = Count(o => o.Components.FindComponent<Actor_ProjectileComponent>() != null);
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(new[] { 1, 0, 1 }, new[] { first, (int)ammo, second });
+        }
+
+        [Fact]
+        public void DeathSpawnsTheDeathObject()
+        {
+            GameHost.LoadLevel("pl_player");
+            GameHost.Frames(5);
+            GameHost.Run(() => Game.Instance.EventManager.PostEvent("#pl_kill"));
+            GameHost.Frames(2);
+            int spawned = Count(o => o.GetType() == typeof(T2DStaticSprite));
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(1, spawned);
+        }
+
+        [Fact]
+        public void SwapKeyReplacesThePlayerWithTheSwapActor()
+        {
+            Play("pl_player", 1);
+            T2DSceneObject before = GameHost.Run(() => Obj("player"));
+            GameHost.Press(Keys.Tab);
+            GameHost.Frames(3);
+            var after = GameHost.Run(() => new { Player = Game.Instance.GetPlayerActor(), Named = Obj("player"), before.IsRegistered });
+            GameHost.UnloadAll();
+            Xunit.Assert.NotSame(before, after.Player);
+            Xunit.Assert.Same(after.Named, after.Player);
+            Xunit.Assert.Equal(new Microsoft.Xna.Framework.Vector2(2, 4), after.Player.Size);
+            Xunit.Assert.False(after.IsRegistered);
+        }
+    }
+}
