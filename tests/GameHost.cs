@@ -96,6 +96,7 @@ namespace PlatformerStarter.Tests
                     TorqueObjectDatabase.Instance.Unregister(obj);
                 }
                 Game.SavedPlayers.Clear();
+                Game.LoadForLevelTransition(); // no player now: only marks the carry-over as done
                 Game.EventManager.ClearAllListeners();
                 // The unloads left the scene manager between scenes: start it afresh, as at start.
                 InputManager.Instance.PopInputMap(GUIScreenMgr.Instance.GuiScreenMgrInputMap);

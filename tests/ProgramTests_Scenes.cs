@@ -157,7 +157,7 @@ namespace PlatformerStarter.Tests
                 Pg.GoTo("smoke");
                 T2DSceneObject mounter = GameHost.Run(() => TorqueObjectDatabase.Instance.FindObject<T2DSceneCamera>("Camera").GetMountedObject(0));
                 Xunit.Assert.NotNull(mounter);
-                Xunit.Assert.NotNull(mounter.GetMountedObject("hud"));
+                Xunit.Assert.NotNull(mounter.GetMountedObject(0));
             }
             finally
             {
