@@ -65,8 +65,6 @@ namespace GarageGames.Torque.Core
 
         public bool Valid { get { return _bits != 0; } }
 
-        public ulong Bits { get { return _bits; } }
-
         public bool Test(TorqueObjectType type)
         {
             return (_bits & type._bits) != 0;
@@ -337,8 +335,6 @@ namespace GarageGames.Torque.Core
             _rootFolder.Name = "RootFolder";
             _currentFolder = _rootFolder;
         }
-
-        public TorqueFolder RootFolder { get { return _rootFolder; } }
 
         public TorqueFolder CurrentFolder
         {

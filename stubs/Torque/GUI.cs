@@ -21,19 +21,12 @@ namespace GarageGames.Torque.GUI
         public Vector2 Position { get; set; }
         public Vector2 Size { get; set; }
         public bool Visible { get; set; }
-        public GUIControl Parent { get; set; }
     }
 
     /// <summary>A control that shows a line of text.</summary>
     public class GUIText : GUIControl
     {
         public string Text { get; set; }
-    }
-
-    /// <summary>A control that shows a bitmap.</summary>
-    public class GUIBitmap : GUIControl
-    {
-        public string Bitmap { get; set; }
     }
 
     /// <summary>The control that shows the scene.</summary>
@@ -44,18 +37,13 @@ namespace GarageGames.Torque.GUI
     public class GUIStyle
     {
         public bool IsOpaque { get; set; }
-        public Color FillColor { get; set; }
         public bool HasBorder { get; set; }
-        public bool Focusable { get; set; }
     }
 
     /// <summary>Indexes of a style's colors.</summary>
     public static class CustomColor
     {
         public const int ColorBase = 0;
-        public const int ColorHL = 1;
-        public const int ColorNA = 2;
-        public const int ColorSEL = 3;
         public const int MinUser = 4;
     }
 
@@ -73,7 +61,6 @@ namespace GarageGames.Torque.GUI
 
     public class GUIBitmapStyle : GUIStyle
     {
-        public bool SizeToBitmap { get; set; }
     }
 
     /// <summary>The window's GUI root: the content control and the safe-area overlay setting.</summary>
@@ -131,14 +118,9 @@ namespace GarageGames.Torque.GUI
 
 namespace GarageGames.Torque.Materials
 {
-    /// <summary>A material: its name and texture file name.</summary>
+    /// <summary>A material, found by its name.</summary>
     public class RenderMaterial
     {
         public string Name { get; set; }
-        public string TextureFilename { get; set; }
-    }
-
-    public class SimpleMaterial : RenderMaterial
-    {
     }
 }

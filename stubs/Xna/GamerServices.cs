@@ -25,17 +25,13 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
         private GamerPrivileges _privileges = new GamerPrivileges();
 
-        public string Gamertag { get; internal set; }
-
-        public PlayerIndex PlayerIndex { get; internal set; }
-
         public GamerPrivileges Privileges { get { return _privileges; } }
     }
 
     /// <summary>The signed-in profiles, by pad: the local profile on whichever pad asks.</summary>
     public class SignedInGamerCollection
     {
-        private SignedInGamer _local = new SignedInGamer { Gamertag = Environment.UserName, PlayerIndex = PlayerIndex.One };
+        private SignedInGamer _local = new SignedInGamer();
 
         public SignedInGamer this[PlayerIndex index]
         {
