@@ -801,12 +801,12 @@ namespace PlatformerStarter
                 }
             }
 
-            // Set when the menu is left through "Back". The GUI input maps come back only once A,
-            // Enter and Space are up, so a held A does not carry over into the GUI.
+            // Set when the menu is left through "Back". The GUI input maps come back only once A
+            // is up, so a held A does not carry over into the GUI.
             if (DisableMenuInput == true)
             {
                 GamePadState playerOne = GamePad.GetState(GameStarter.CurrentPlayerIndex);
-                if (playerOne.Buttons.A == ButtonState.Released && Keyboard.GetState().IsKeyUp(Keys.Enter) && Keyboard.GetState().IsKeyUp(Keys.Space))
+                if (playerOne.Buttons.A == ButtonState.Released)
                 {
                     DisableMenuInput = false;
                     InputManager.Instance.PushInputMap(GUIScreenMgr.Instance.GuiScreenMgrInputMap);       // make the WASD and Arrow Keys work
@@ -1474,8 +1474,8 @@ namespace PlatformerStarter
                 else
                 {
                     // Leaving through "Back" pops the GUI input maps and sets DisableMenuInput.
-                    // Update pushes the maps again only after A, Enter and Space are released, so
-                    // the press that chose Back does not also trigger a GUI button.
+                    // Update pushes the maps again only after A is released, so the press that
+                    // chose Back does not also trigger a GUI button.
                     NormalMenu = false;
                     SpeedMenu = false;
                     ReverseMenu = false;

@@ -138,6 +138,7 @@ namespace GarageGames.Torque.Sim
             public MoveMapTypes MoveType;
             public int MoveIndex = -1;
             public bool Down;
+            public bool Held;
         }
 
         private List<Binding> _bindings = new List<Binding>();
@@ -158,6 +159,19 @@ namespace GarageGames.Torque.Sim
         public void UnbindAll()
         {
             _bindings.Clear();
+        }
+
+        /// <summary>
+        /// A key or button already down when the map is pushed is left alone until it is released:
+        /// the map acts on presses made while it is on the stack.
+        /// </summary>
+        internal void _Hold(InputManager input)
+        {
+            foreach (Binding b in _bindings)
+            {
+                b.Held = input.GetValue(b.Device, b.ObjectId) != 0;
+                b.Down = false;
+            }
         }
 
         /// <summary>
@@ -198,6 +212,11 @@ namespace GarageGames.Torque.Sim
                 }
                 float value = input.GetValue(b.Device, b.ObjectId);
                 bool down = value != 0;
+                if (b.Held)
+                {
+                    b.Held = down;
+                    continue;
+                }
                 if (b.MoveIndex >= 0 && move != null)
                 {
                     switch (b.MoveType)
@@ -256,6 +275,8 @@ namespace GarageGames.Torque.Sim
         public void PushInputMap(InputMap map)
         {
             _stack.Add(map);
+            _Read();
+            map._Hold(this);
         }
 
         public void PopInputMap(InputMap map)
@@ -265,17 +286,22 @@ namespace GarageGames.Torque.Sim
 
         public void Pump()
         {
-            _keyboard = Keyboard.GetState();
-            for (int i = 0; i < 4; i++)
-            {
-                _pads[i] = GamePad.GetState((PlayerIndex)i);
-            }
+            _Read();
             // A key or button goes to the topmost map that binds it; the maps below do not see it.
             InputMap[] stack = _stack.ToArray();
             HashSet<ulong> taken = new HashSet<ulong>();
             for (int i = stack.Length - 1; i >= 0; i--)
             {
                 stack[i].Process(this, taken);
+            }
+        }
+
+        private void _Read()
+        {
+            _keyboard = Keyboard.GetState();
+            for (int i = 0; i < 4; i++)
+            {
+                _pads[i] = GamePad.GetState((PlayerIndex)i);
             }
         }
 
