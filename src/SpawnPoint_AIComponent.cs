@@ -99,12 +99,12 @@ namespace PlatformerStarter
                 }
 
                 // If the clone already has a world limit, only MoveLimitMin and MoveLimitMax are
-                // overwritten and its other limit settings stay. Otherwise the spawn point's own
-                // limit component is added to it.
+                // overwritten and its other limit settings stay. Otherwise a copy of the spawn
+                // point's limit component is added to it.
                 if (SceneObject.WorldLimit != null)
                 {
                     T2DWorldLimitComponent worldLimitComponent = new  T2DWorldLimitComponent();
-                    worldLimitComponent = SceneObject.WorldLimit;
+                    SceneObject.WorldLimit.CopyTo(worldLimitComponent);
                     if (spawnObject.WorldLimit != null)
                     {
                         spawnObject.Components.FindComponent<T2DWorldLimitComponent>().MoveLimitMax = worldLimitComponent.MoveLimitMax;

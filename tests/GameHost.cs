@@ -53,13 +53,14 @@ namespace PlatformerStarter.Tests
             return result;
         }
 
-        /// <summary>Runs the game for that many frames.</summary>
+        /// <summary>Runs the game for that many frames (one update each: no catching up on time spent between frames).</summary>
         public static void Frames(int count)
         {
             Run(() =>
             {
                 for (int i = 0; i < count; i++)
                 {
+                    Game.ResetElapsedTime();
                     Game.RunOneFrame();
                 }
             });

@@ -160,6 +160,12 @@ namespace GarageGames.Torque.PlatformerFramework
         {
         }
 
+        /// <summary>An actor that hits a wall stops there until its state moves it again.</summary>
+        public override void ActorHitWall(ActorComponent actor, T2DCollisionInfo info, float dot)
+        {
+            actor.HorizontalStop();
+        }
+
         public virtual void ProcessTick(Move move, float dt)
         {
             AIState state = _currentState as AIState;
@@ -305,15 +311,22 @@ namespace GarageGames.Torque.PlatformerFramework
         {
         }
 
-        /// <summary>Deletes what it spawned and starts counting again.</summary>
+        /// <summary>
+        /// Deletes what it spawned; each one a checkpoint may recover (not killed) can be spawned
+        /// again.
+        /// </summary>
         public virtual void Reset()
         {
             foreach (T2DSceneObject obj in _spawnedObjects.ToArray())
             {
+                CheckpointSystemSpawnedObjectComponent spawned = obj.Components.FindComponent<CheckpointSystemSpawnedObjectComponent>();
+                if (spawned == null || spawned.Recover)
+                {
+                    _spawnCount--;
+                }
                 obj.MarkForDelete = true;
             }
             _spawnedObjects.Clear();
-            _spawnCount = 0;
         }
 
         public virtual void ProcessTick(Move move, float elapsed)
@@ -378,7 +391,7 @@ namespace GarageGames.Torque.PlatformerFramework
     {
         protected override SpawnedObjectComponent _getSpawnedComponent()
         {
-            return new CheckpointSystemSpawnedObjectComponent { SpawnPoint = this };
+            return new CheckpointSystemSpawnedObjectComponent { SpawnPoint = this, Recover = true };
         }
     }
 

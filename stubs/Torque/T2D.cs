@@ -51,15 +51,25 @@ namespace GarageGames.Torque.T2D
                     obj._FollowMount();
                 }
             }
+            // All contacts are found before any is handled, so one object pushed out of another
+            // still reaches the other's OnCollision.
+            List<T2DSceneObject[]> pairs = new List<T2DSceneObject[]>();
+            List<T2DCollisionInfo> infos = new List<T2DCollisionInfo>();
             for (int i = 0; i < objects.Length; i++)
             {
                 for (int j = 0; j < objects.Length; j++)
                 {
-                    if (i != j)
+                    T2DCollisionInfo info;
+                    if (i != j && _Overlaps(objects[i], objects[j], out info))
                     {
-                        _Collide(objects[i], objects[j]);
+                        pairs.Add(new T2DSceneObject[] { objects[i], objects[j] });
+                        infos.Add(info);
                     }
                 }
+            }
+            for (int k = 0; k < pairs.Count; k++)
+            {
+                _Collide(pairs[k][0], pairs[k][1], infos[k]);
             }
             foreach (T2DSceneObject obj in objects)
             {
@@ -71,15 +81,17 @@ namespace GarageGames.Torque.T2D
             }
         }
 
-        private static void _Collide(T2DSceneObject ours, T2DSceneObject theirs)
+        private static bool _Overlaps(T2DSceneObject ours, T2DSceneObject theirs, out T2DCollisionInfo info)
         {
-            if (!ours.IsRegistered || !theirs.IsRegistered || !ours.CollisionsEnabled || !theirs.CollisionsEnabled
-                || ours.Collision == null || theirs.Collision == null || !theirs.TestObjectType(ours.Collision.CollidesWith))
-            {
-                return;
-            }
-            T2DCollisionInfo info;
-            if (!Collision2D.Overlap(ours.Position, ours.Size, theirs.Position, theirs.Size, out info))
+            info = new T2DCollisionInfo();
+            return ours.IsRegistered && theirs.IsRegistered && ours.CollisionsEnabled && theirs.CollisionsEnabled
+                && ours.Collision != null && theirs.Collision != null && theirs.TestObjectType(ours.Collision.CollidesWith)
+                && Collision2D.Overlap(ours.Position, ours.Size, theirs.Position, theirs.Size, out info);
+        }
+
+        private static void _Collide(T2DSceneObject ours, T2DSceneObject theirs, T2DCollisionInfo info)
+        {
+            if (!ours.IsRegistered || !theirs.IsRegistered || !ours.CollisionsEnabled || !theirs.CollisionsEnabled)
             {
                 return;
             }
@@ -93,7 +105,9 @@ namespace GarageGames.Torque.T2D
             {
                 resolve(ours, theirs, ref info, material, false);
             }
-            if (ours.Collision.SolveOverlap && ours.Physics != null && ours.IsRegistered)
+            // The push is by the overlap left now, after the contacts handled before this one.
+            if (resolve != null && ours.Collision.SolveOverlap && ours.Physics != null && ours.IsRegistered
+                && Collision2D.Overlap(ours.Position, ours.Size, theirs.Position, theirs.Size, out info))
             {
                 ours.Position += info.Penetration;
             }
@@ -502,9 +516,10 @@ namespace GarageGames.Torque.T2D
             return index >= 0 && index < _mounted.Count ? _mounted[index] : null;
         }
 
-        public T2DSceneObject GetMountedObject(string name)
+        /// <summary>The object mounted at that link point, or null.</summary>
+        public T2DSceneObject GetMountedObject(string linkPoint)
         {
-            return _mounted.Find(o => o.Name == name);
+            return _mounted.Find(o => o._mountLinkPoint == linkPoint);
         }
 
         internal virtual void _FollowMount()

@@ -1,0 +1,71 @@
+using System;
+using GarageGames.Torque.Core;
+using GarageGames.Torque.PlatformerFramework;
+using GarageGames.Torque.T2D;
+using Xunit;
+
+namespace PlatformerStarter.Tests
+{
+    public class EnemyAttackTests
+    {
+        private static T2DSceneObject _find(string name)
+        {
+            return TorqueObjectDatabase.Instance.FindObject<T2DSceneObject>(name);
+        }
+
+        /// <summary>
+        /// JOBS 24, 25: an idle walker facing away from a player in melee range turns to face
+        /// them and swings its melee weapon, which hurts the player.
+        /// </summary>
+        [Fact]
+        public void WalkerFacesThePlayerAndHitsWithItsMeleeWeapon()
+        {
+            GameHost.LoadLevel("en_melee");
+            GameHost.Frames(10);
+            float health = GameHost.Run(() => _find("player").Components.FindComponent<ActorComponent>().Health);
+            bool flipped = GameHost.Run(() => _find("walker").FlipX);
+            bool swinging = GameHost.Run(() => _find("walker").GetMountedObject(0) != null);
+            GameHost.Frames(40);
+            bool swung = GameHost.Run(() => _find("walker").GetMountedObject(0) == null);
+            GameHost.UnloadAll();
+            Xunit.Assert.True(flipped);
+            Xunit.Assert.Equal(70f, health);
+            Xunit.Assert.True(swinging);
+            Xunit.Assert.True(swung);
+        }
+    
+        private static int _projectiles()
+        {
+            int count = 0;
+            foreach (TorqueObject obj in TorqueObjectDatabase.Instance.CurrentFolder)
+            {
+                foreach (TorqueComponent c in obj.Components)
+                {
+                    count += c.GetType().Name == "Actor_ProjectileComponent" ? 1 : 0;
+                }
+            }
+            return count;
+        }
+
+        /// <summary>JOBS 25: a walker in shoot range fires a projectile, which hurts the player and is gone.</summary>
+        [Fact]
+        public void ProjectileHitsThePlayerAndIsDeleted()
+        {
+            GameHost.LoadLevel("en_shoot");
+            int inFlight = 0;
+            float health = 100;
+            for (int i = 0; i < 150 && health == 100; i++)
+            {
+                GameHost.Frames(1);
+                inFlight = Math.Max(inFlight, GameHost.Run(() => _projectiles()));
+                health = GameHost.Run(() => _find("player").Components.FindComponent<ActorComponent>().Health);
+            }
+            GameHost.Frames(1);
+            int left = GameHost.Run(() => _projectiles());
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(1, inFlight);
+            Xunit.Assert.Equal(75f, health);
+            Xunit.Assert.Equal(0, left);
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using GarageGames.Torque.Core;
+using GarageGames.Torque.PlatformerFramework;
+using GarageGames.Torque.T2D;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace PlatformerStarter.Tests
+{
+    public class EnemyWorldTests
+    {
+        private static T2DSceneObject _find(string name)
+        {
+            return TorqueObjectDatabase.Instance.FindObject<T2DSceneObject>(name);
+        }
+
+        /// <summary>
+        /// JOBS 27: a player standing on a teleport pad is sent to the pad it names after the
+        /// delay, and that pad does not send them back.
+        /// </summary>
+        [Fact]
+        public void TeleportPadSendsThePlayerToItsTargetPad()
+        {
+            GameHost.LoadLevel("en_teleport");
+            GameHost.Frames(60);
+            Vector2 at = GameHost.Run(() => _find("player").Position);
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(50f, at.X, 2);
+            Xunit.Assert.Equal(5f, at.Y, 1);
+        }
+    
+        /// <summary>JOBS 28: a player falling into an updraft volume is held up in the air.</summary>
+        [Fact]
+        public void PhysicsVolumePushesThePlayerUp()
+        {
+            GameHost.LoadLevel("en_volume");
+            GameHost.Frames(90);
+            float y = GameHost.Run(() => _find("player").Position.Y);
+            GameHost.UnloadAll();
+            Xunit.Assert.InRange(y, -30f, -10f);
+        }
+
+        /// <summary>
+        /// JOBS 29: a player in inertia mode falls through a BreakableComponent2 crate, which
+        /// plays its break animation and is deleted, and a BreakableComponent box, which dies,
+        /// and lands on the ground.
+        /// </summary>
+        [Fact]
+        public void InertiaPlayerBreaksThroughCrateAndBox()
+        {
+            GameHost.LoadLevel("en_break");
+            GameHost.Frames(120);
+            float y = GameHost.Run(() => _find("player").Position.Y);
+            bool crate = GameHost.Run(() => _find("crate") != null);
+            bool box = GameHost.Run(() => _find("box").Components.FindComponent<ActorComponent>().Alive);
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(5f, y, 1);
+            Xunit.Assert.False(crate);
+            Xunit.Assert.False(box);
+        }
+    }
+}
