@@ -13,7 +13,7 @@ namespace PlatformerStarter
     public class Actor_AIFly : Actor_AIComponent
     {
         /// <summary>
-        /// Values start at 1, as in Actor_AIWalk; an unset field (0) patrols like Patrol.
+        /// Values start at 1, as in Actor_AIWalk; any value but Random patrols.
         /// </summary>
         public enum _aiStatesList
         {

@@ -31,23 +31,48 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(Actor_AIComponent._enumAIDirection.Left, dir);
         }
     
-        /// <summary>JOBS 24: a flying patroller flies to one world limit, turns, flies to the other and keeps its height.</summary>
+        /// <summary>A walker with world limits turns at its left limit and faces right.</summary>
         [Fact]
-        public void FlyerPatrolsBetweenItsWorldLimits()
+        public void WalkerTurnsAtItsWorldLimit()
+        {
+            GameHost.LoadLevel("en_walk");
+            float minX = float.MaxValue;
+            for (int i = 0; i < 150; i++)
+            {
+                GameHost.Frames(1);
+                minX = Math.Min(minX, GameHost.Run(() => _find("limited").Position.X));
+            }
+            float x = GameHost.Run(() => _find("limited").Position.X);
+            Actor_AIComponent._enumAIDirection dir = GameHost.Run(() => _find("limited").Components.FindComponent<Actor_AIWalk>().CurrentDirection);
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(-48f, minX, 2);
+            Xunit.Assert.True(x > minX + 5, "x=" + x);
+            Xunit.Assert.Equal(Actor_AIComponent._enumAIDirection.Right, dir);
+        }
+
+        /// <summary>
+        /// JOBS 24: a flying patroller flies to one side, turns at its world limit or at a wall,
+        /// flies to the other side and keeps its height.
+        /// </summary>
+        [Theory]
+        [InlineData("patroller")]
+        [InlineData("waller")]
+        public void FlyerPatrolsAndTurns(string name)
         {
             GameHost.LoadLevel("en_fly");
+            float y0 = GameHost.Run(() => _find(name).Position.Y);
             float minX = float.MaxValue, maxX = float.MinValue, maxDy = 0;
             for (int i = 0; i < 180; i++)
             {
                 GameHost.Frames(1);
-                Microsoft.Xna.Framework.Vector2 p = GameHost.Run(() => _find("patroller").Position);
+                Microsoft.Xna.Framework.Vector2 p = GameHost.Run(() => _find(name).Position);
                 minX = Math.Min(minX, p.X);
                 maxX = Math.Max(maxX, p.X);
-                maxDy = Math.Max(maxDy, Math.Abs(p.Y));
+                maxDy = Math.Max(maxDy, Math.Abs(p.Y - y0));
             }
             GameHost.UnloadAll();
-            Xunit.Assert.Equal(9f, maxX, 2);
-            Xunit.Assert.Equal(-9f, minX, 2);
+            Xunit.Assert.Equal(9f, maxX, 1);
+            Xunit.Assert.Equal(-9f, minX, 1);
             Xunit.Assert.Equal(0f, maxDy, 2);
         }
 

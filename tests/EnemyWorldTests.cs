@@ -41,21 +41,34 @@ namespace PlatformerStarter.Tests
         }
 
         /// <summary>
-        /// JOBS 29: a player in inertia mode falls through a BreakableComponent2 crate, which
-        /// plays its break animation and is deleted, and a BreakableComponent box, which dies,
-        /// and lands on the ground.
+        /// JOBS 29: a player in inertia mode breaks a BreakableComponent2 crate, which plays its
+        /// break animation and is deleted, and falls through to the ground.
         /// </summary>
         [Fact]
-        public void InertiaPlayerBreaksThroughCrateAndBox()
+        public void InertiaPlayerBreaksThroughCrate()
         {
-            GameHost.LoadLevel("en_break");
-            GameHost.Frames(120);
+            GameHost.LoadLevel("en_crate");
+            GameHost.Frames(90);
             float y = GameHost.Run(() => _find("player").Position.Y);
             bool crate = GameHost.Run(() => _find("crate") != null);
-            bool box = GameHost.Run(() => _find("box").Components.FindComponent<ActorComponent>().Alive);
             GameHost.UnloadAll();
             Xunit.Assert.Equal(5f, y, 1);
             Xunit.Assert.False(crate);
+        }
+
+        /// <summary>
+        /// JOBS 29: a BreakableComponent box hit by a player in inertia mode dies and lets the
+        /// player fall through to the ground.
+        /// </summary>
+        [Fact]
+        public void InertiaPlayerBreaksThroughBox()
+        {
+            GameHost.LoadLevel("en_box");
+            GameHost.Frames(90);
+            float y = GameHost.Run(() => _find("player").Position.Y);
+            bool box = GameHost.Run(() => _find("box").Components.FindComponent<ActorComponent>().Alive);
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(5f, y, 1);
             Xunit.Assert.False(box);
         }
     }
