@@ -563,8 +563,9 @@ namespace GarageGames.Torque.PlatformerFramework
 
         #region Moves
 
-        public override void MoveLeft() { _moveLeft = true; _moveRight = false; }
-        public override void MoveRight() { _moveRight = true; _moveLeft = false; }
+        /// <summary>Moves left; the sprite faces the way it moves.</summary>
+        public override void MoveLeft() { _moveLeft = true; _moveRight = false; if (_actor != null) _actor.FlipX = true; }
+        public override void MoveRight() { _moveRight = true; _moveLeft = false; if (_actor != null) _actor.FlipX = false; }
         public override void MoveUp() { _moveUp = true; _moveDown = false; }
         public override void MoveDown() { _moveDown = true; _moveUp = false; }
         public override void HorizontalStop() { _moveLeft = false; _moveRight = false; }
