@@ -69,9 +69,7 @@ namespace GarageGames.Torque.PlatformerFramework
     public class ActorController : MoveController
     {
         public virtual void ActorHitWall(ActorComponent actor, T2DCollisionInfo info, float dot) { }
-        public virtual void ActorLanded(ActorComponent actor) { }
         public virtual void ActorDamaged(ActorComponent actor, float damage, T2DSceneObject sourceObject) { }
-        public virtual void ActorDied(ActorComponent actor, float damage, T2DSceneObject sourceObject) { }
         public virtual void ActorSpawned(ActorComponent actor) { }
     }
 
@@ -233,11 +231,6 @@ namespace GarageGames.Torque.PlatformerFramework
                     _stepSounds[animation] = frames;
                 }
                 frames[frame] = sound;
-            }
-
-            public void ClearSoundEvents()
-            {
-                _soundEvents.Clear();
             }
 
             public void Update(float elapsed)
@@ -445,7 +438,6 @@ namespace GarageGames.Torque.PlatformerFramework
         protected float _maxFallSpeed = 80;
         protected float _jumpForce = 30;
         protected float _climbSpeed;
-        protected float _maxClimbSpeed = 10;
         protected float _maxGroundNormalY = -0.707f;
         protected float _groundCheckYThreshold = 0.1f;
         protected float _actorMaxY;
@@ -525,17 +517,13 @@ namespace GarageGames.Torque.PlatformerFramework
         public bool AllowRespawn { get { return _allowRespawn; } set { _allowRespawn = value; } }
         public float DamageTimeout { get { return _damageTimeout; } set { _damageTimeout = value; } }
         public Vector2 RespawnPosition { get { return _respawnPosition; } set { _respawnPosition = value; } }
-        public bool OnGround { get { return _onGround; } }
-        public bool Climbing { get { return _Climbing; } }
 
         public float MaxMoveSpeed { get { return _maxMoveSpeed; } set { _maxMoveSpeed = value; } }
         public float GroundAccel { get { return _groundAccel; } set { _groundAccel = value; } }
         public float AirAccel { get { return _airAccel; } set { _airAccel = value; } }
         public float AirDecel { get { return _airDecel; } set { _airDecel = value; } }
         public float Gravity { get { return _gravity; } set { _gravity = value; } }
-        public float MaxFallSpeed { get { return _maxFallSpeed; } set { _maxFallSpeed = value; } }
         public float JumpForce { get { return _jumpForce; } set { _jumpForce = value; } }
-        public float MaxClimbSpeed { get { return _maxClimbSpeed; } set { _maxClimbSpeed = value; } }
         public float MaxGroundNormalY { get { return _maxGroundNormalY; } set { _maxGroundNormalY = value; } }
         public bool ScaleRunAnimBySpeed { get { return _scaleRunAnimBySpeed; } set { _scaleRunAnimBySpeed = value; } }
 
@@ -693,10 +681,6 @@ namespace GarageGames.Torque.PlatformerFramework
             _moveSpeed = Vector2.Zero;
             _setPhysicsState("dead");
             FSM.Instance.SetState(_animationManager, "die");
-            if (_controller is ActorController)
-            {
-                ((ActorController)_controller).ActorDied(this, damage, sourceObject);
-            }
         }
 
         /// <summary>Comes back at RespawnPosition with full health, while respawn is allowed and lives remain.</summary>
@@ -871,10 +855,6 @@ namespace GarageGames.Torque.PlatformerFramework
             if (_onGround && !wasOnGround)
             {
                 _actor.Physics.VelocityY = 0;
-                if (_controller is ActorController)
-                {
-                    ((ActorController)_controller).ActorLanded(this);
-                }
             }
         }
 
@@ -1028,9 +1008,7 @@ namespace GarageGames.Torque.PlatformerFramework
             a.AirAccel = AirAccel;
             a.AirDecel = AirDecel;
             a.Gravity = Gravity;
-            a.MaxFallSpeed = MaxFallSpeed;
             a.JumpForce = JumpForce;
-            a.MaxClimbSpeed = MaxClimbSpeed;
             a.MaxGroundNormalY = MaxGroundNormalY;
             a.IdleAnim = IdleAnim;
             a.RunAnim = RunAnim;

@@ -98,11 +98,6 @@ namespace GarageGames.Torque.PlatformerFramework
                 SetState(obj, next);
             }
         }
-
-        internal void Forget(IFSMObject obj)
-        {
-            _states.Remove(obj);
-        }
     }
 
     /// <summary>The object types of the platformer.</summary>

@@ -203,16 +203,13 @@ namespace GarageGames.Torque.T2D
         public Vector2 Normal;
         public Vector2 Position;
         public Vector2 Penetration;
-        public float TimeOfImpact;
         public T2DSceneObject SceneObject;
         public T2DCollisionMaterial Material;
     }
 
-    /// <summary>A surface's bounce and friction.</summary>
+    /// <summary>A surface's collision material.</summary>
     public class T2DCollisionMaterial
     {
-        public float Restitution { get; set; }
-        public float Friction { get; set; }
     }
 
     /// <summary>A collision shape of a scene object.</summary>
@@ -449,7 +446,6 @@ namespace GarageGames.Torque.T2D
         public bool InheritMountVisibility { get; set; }
         public bool InheritMountFlip { get; set; }
         public bool TrackMountRotation { get; set; }
-        public float Lifetime { get; set; }
         public float VisibilityLevel { get; set; }
         public bool CreateWithLinkPoints { get; set; }
         public bool UseMountForce { get; set; }
@@ -571,7 +567,6 @@ namespace GarageGames.Torque.T2D
             o.Layer = Layer;
             o.CollisionsEnabled = CollisionsEnabled;
             o.Material = Material;
-            o.Lifetime = Lifetime;
             o.VisibilityLevel = VisibilityLevel;
             o.UseMountForce = UseMountForce;
             o.MountForce = MountForce;
@@ -777,7 +772,6 @@ namespace GarageGames.Torque.T2D
     public class T2DParticleEffect : T2DSceneObject
     {
         public bool EffectPlaying { get; private set; }
-        public string EffectName { get; set; }
         public bool PlayOnLoad { get; set; }
 
         public void PlayEffect(bool restart)
@@ -797,7 +791,6 @@ namespace GarageGames.Torque.T2D
         public override void CopyTo(TorqueObject obj)
         {
             base.CopyTo(obj);
-            ((T2DParticleEffect)obj).EffectName = EffectName;
             ((T2DParticleEffect)obj).PlayOnLoad = PlayOnLoad;
         }
 
@@ -811,10 +804,8 @@ namespace GarageGames.Torque.T2D
         }
     }
 
-    /// <summary>A scrolling sprite; holds its scroll speeds.</summary>
+    /// <summary>A scrolling sprite; nothing scrolls.</summary>
     public class T2DScroller : T2DSceneObject
     {
-        public float ScrollSpeedX { get; set; }
-        public float ScrollSpeedY { get; set; }
     }
 }
