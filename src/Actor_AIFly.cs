@@ -133,8 +133,15 @@ namespace PlatformerStarter
             if (!Alive || InitialAIState == _aiStatesList.Random)
                 return;
 
-            _aiController.CurrentState = (_enumAIDirection.Right == CurrentDirection) ?
-                FSM.Instance.GetState(_aiController, "patrolflyright") : FSM.Instance.GetState(_aiController, "patrolflyleft");
+            _aiController.CurrentState = _patrolState();
+        }
+
+        /// <summary>
+        /// The fly patrol state of the current direction.
+        /// </summary>
+        private FSMState _patrolState()
+        {
+            return FSM.Instance.GetState(_aiController, _enumAIDirection.Right == CurrentDirection ? "patrolflyright" : "patrolflyleft");
         }
 
         #region TorqueObject
@@ -155,8 +162,7 @@ namespace PlatformerStarter
                 break;
 
                 default:
-                    _aiController.CurrentState = (_enumAIDirection.Right == CurrentDirection) ?
-                        FSM.Instance.GetState(_aiController, "patrolflyright") : FSM.Instance.GetState(_aiController, "patrolflyleft");
+                    _aiController.CurrentState = _patrolState();
                 break;
             }
 
