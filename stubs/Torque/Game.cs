@@ -430,7 +430,7 @@ namespace GarageGames.Torque.GameUtil
     }
 
     /// <summary>
-    /// The game on MonoGame: the graphics device manager, the engine component and the scene
+    /// The game on MonoGame: the graphics device manager (1280x720), the engine component and the scene
     /// loader. Each Update pumps input, ticks the process list and the scene, and deletes marked
     /// objects; Draw clears the screen.
     /// </summary>
@@ -445,6 +445,8 @@ namespace GarageGames.Torque.GameUtil
         {
             _instance = this;
             _graphics = new GraphicsDeviceManager(this);
+            _graphics.PreferredBackBufferWidth = 1280;
+            _graphics.PreferredBackBufferHeight = 720;
             Content.RootDirectory = "";
             SetupEngineComponent();
         }
