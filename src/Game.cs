@@ -604,9 +604,12 @@ namespace PlatformerStarter
                 player_ac.Lives = PersistenceManager.GetIntValue("player-lives");
                 Inventory_Manager savedInven = GetPlayerInventory(false);
 
-                foreach (Inventory_Manager.InventorySlot slot in savedInven.Inventory)
+                if (savedInven != null)
                 {
-                    slot.CurrentValue = PersistenceManager.GetFloatValue(slot.ItemName);
+                    foreach (Inventory_Manager.InventorySlot slot in savedInven.Inventory)
+                    {
+                        slot.CurrentValue = PersistenceManager.GetFloatValue(slot.ItemName);
+                    }
                 }
             }
             _sceneLoaded = true;
@@ -1098,6 +1101,7 @@ namespace PlatformerStarter
             Instance._hudLoader.HUDIsActive(false);
 
             this._guiScreenMgr = new GUIScreenMgr();
+            this._guiScreenMgr.CurrentLevel = _startLevel;
 
             this.SceneLoader.Load(@"inertiaData\levels\" + _startLevel);
 
@@ -1312,7 +1316,7 @@ namespace PlatformerStarter
                 }
 
             }
-            if (GUIScreenMgr.Instance._bBetweenScenes)
+            if (GUIScreenMgr.Instance._bBetweenScenes && GUIScreenMgr.Instance.CurrentLevel != null)
             {
                 if (GUIScreenMgr.Instance.CurrentLevel.Contains("level") || GUIScreenMgr.Instance.NextScene.Contains("level") ||
                     GUIScreenMgr.Instance.CurrentLevel.Contains("Level") || GUIScreenMgr.Instance.NextScene.Contains("Level"))

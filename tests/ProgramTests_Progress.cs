@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using GarageGames.Torque.Core;
+using GarageGames.Torque.T2D;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -30,9 +31,9 @@ namespace PlatformerStarter.Tests
         }
 
         /// <summary>Plays pg_level, runs the setup on it, then leaves it for pg_done by its event.</summary>
-        private static float _FinishLevel(Action setup)
+        private static float _FinishLevel(Action setup, string next = "pg_done")
         {
-            Pg.Install("pg_done");
+            Pg.Install(next, "pg_done");
             Pg.KeepLevelData();
             GameHost.LoadLevel("pg_level");
             GameHost.Frames(10);
@@ -69,7 +70,7 @@ namespace PlatformerStarter.Tests
             }
         }
 
-        /// <summary>While paused, Q goes to the "menu" scene and R restarts the level.</summary>
+        /// <summary>While paused in the start level, loaded as the program starts, Q goes to the "menu" scene and R restarts the level.</summary>
         [Theory]
         [InlineData(Keys.Q, "pgNext")]
         [InlineData(Keys.R, "pgPlayer")]
@@ -77,10 +78,10 @@ namespace PlatformerStarter.Tests
         {
             try
             {
-                Pg.Install("pg_level");
+                Pg.Install("pg_level", "PressStart");
                 Pg.Install("pg_next", "menu");
-                GameHost.LoadLevel("pg_next");
-                Pg.GoTo("pg_level");
+                GameHost.Run(() => GameHost.Game.RunOneFrame());
+                GameHost.Frames(10);
                 uint player = GameHost.Run(() => _Player().Owner.ObjectId);
                 Pg.Tap(Keys.Escape);
                 Pg.Tap(key);
@@ -116,6 +117,34 @@ namespace PlatformerStarter.Tests
                     Xunit.Assert.Equal(2, _Player().Lives);
                     Xunit.Assert.Equal(7, _Chips().CurrentValue);
                     Xunit.Assert.Equal(42, _Timer().StartTime);
+                });
+            }
+            finally
+            {
+                Pg.Cleanup();
+            }
+        }
+
+        /// <summary>A next level whose player has no inventory loads whole: its player gets the carried health and lives, the camera and the controls.</summary>
+        [Fact]
+        public void NextPlayerWithoutAnInventoryGetsTheCarriedValues()
+        {
+            try
+            {
+                _FinishLevel(() =>
+                {
+                    _Player().Health = 40;
+                    _Player().Lives = 2;
+                }, "pl_move");
+                GameHost.Press(Keys.Right);
+                GameHost.Frames(20);
+                GameHost.Run(() =>
+                {
+                    T2DSceneObject player = TorqueObjectDatabase.Instance.FindObject<T2DSceneObject>("player");
+                    Xunit.Assert.Equal(40, player.Components.FindComponent<Actor_PlayerComponent>().Health);
+                    Xunit.Assert.Equal(2, player.Components.FindComponent<Actor_PlayerComponent>().Lives);
+                    Xunit.Assert.Same(player, TorqueObjectDatabase.Instance.FindObject<T2DSceneObject>("Camera").MountedTo);
+                    Xunit.Assert.True(player.Position.X > 0);
                 });
             }
             finally

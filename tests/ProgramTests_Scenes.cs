@@ -114,7 +114,7 @@ namespace PlatformerStarter.Tests
             }
         }
 
-        /// <summary>A screen with ExitGame ends the program when its fade is over.</summary>
+        /// <summary>A screen with ExitGame and no next scene ends the program when its fade is over.</summary>
         [Fact]
         public void ExitScreenEndsTheProgram()
         {
