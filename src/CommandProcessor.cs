@@ -43,8 +43,7 @@ namespace PlatformerStarter
 
          if (_mapListeners.ContainsKey(arguments[nextIndex]))
          {
-            // The listener receives the same startArgument, not nextIndex.
-            bool result = _mapListeners[arguments[nextIndex]].OnCommand(arguments, startArgument);
+            bool result = _mapListeners[arguments[nextIndex]].OnCommand(arguments, nextIndex);
             if (!result)
             {
                DevConsole.Error(arguments[nextIndex] + " failed.");

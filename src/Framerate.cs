@@ -45,7 +45,8 @@ namespace PlatformerStarter
 			if (Enabled == false)
 				return;
 
-			var elapsedAppTime = (float) gameTime.ElapsedGameTime.TotalMilliseconds;
+			var elapsedAppTime = (float) _realTime.Elapsed.TotalMilliseconds;
+			_realTime.Restart();
 
 			_elapsedRealTime += elapsedAppTime;
 			// Once more than one window of real time has built up, the frame rate is computed from
@@ -79,6 +80,7 @@ namespace PlatformerStarter
 
 		private double _fps;
 		private float _elapsedRealTime;
+		private System.Diagnostics.Stopwatch _realTime = System.Diagnostics.Stopwatch.StartNew();
 
 
 		public double CurrentFramerate

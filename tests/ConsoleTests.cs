@@ -36,11 +36,16 @@ namespace PlatformerStarter.Tests
             }
         }
 
+        /// <summary>Frames run 30 ms apart on top of the fixed step: the FPS shown is the real rate, under 40.</summary>
         [Fact]
         public void DevOverlayShowsFpsMemoryAndSafeAreas()
         {
             GameHost.LoadLevel("hd_dev");
-            GameHost.Frames(70);
+            for (int i = 0; i < 70; i++)
+            {
+                System.Threading.Thread.Sleep(30);
+                GameHost.Frames(1);
+            }
             DevModeComponent dev = GameHost.Run(() => TorqueObjectDatabase.Instance.FindObject("dev").Components.FindComponent<DevModeComponent>());
             string fps = GameHost.Run(() => HudTests.Text(dev, "_showFPSText"));
             string memory = GameHost.Run(() => HudTests.Text(dev, "_showMemText"));
@@ -49,7 +54,7 @@ namespace PlatformerStarter.Tests
             GameHost.Run(() => dev.IsDevMode = false);
             GameHost.Frames(1);
             GameHost.UnloadAll();
-            Xunit.Assert.StartsWith("FPS: 60 (", fps);
+            Xunit.Assert.Matches(@"^FPS: [1-3]?\d \([1-3]?\d avg\)$", fps);
             Xunit.Assert.Matches(@"^UsedMem: \d+kb \(\d+kb, \d+kb\)$", memory);
             Xunit.Assert.Equal(GUICanvas.SafeAreas.Both, areas);
             Xunit.Assert.True(onCanvas);
@@ -72,30 +77,33 @@ namespace PlatformerStarter.Tests
         }
 
         /// <summary>
-        /// A root processor without a keyword routes a command to its listener, and through a
-        /// nested processor to the sub-command; what it says goes to the log file.
+        /// A root processor without a keyword routes a command to its listener, and through
+        /// nested processors to the sub-command, which is handed the index of its own word; what
+        /// it says goes to the log file.
         /// </summary>
         [Fact]
         public void CommandsAreRoutedAndLogged()
         {
-            Listener god = new Listener(true);
+            Listener health = new Listener(true);
             Listener zap = new Listener(true);
-            CommandProcessor cheat = new CommandProcessor("hdcheat");
-            cheat.AddCommandListener("hdgod", god);
+            CommandProcessor player = new CommandProcessor("hdplayer");
+            player.AddCommandListener("hdhealth", health);
+            CommandProcessor set = new CommandProcessor("hdset");
+            set.AddCommandListener("hdplayer", player);
             CommandProcessor root = new CommandProcessor(null);
             root.AddCommandListener("hdzap", zap);
-            root.AddCommandListener("hdcheat", cheat);
+            root.AddCommandListener("hdset", set);
             long log = HudTests.LogLength();
             bool[] results = GameHost.Run(() => new bool[]
             {
                 root.OnCommand(new string[] { "hdzap", "on" }),
-                root.OnCommand(new string[] { "hdcheat", "hdgod" }),
+                root.OnCommand(new string[] { "hdset", "hdplayer", "hdhealth", "50" }),
                 root.OnCommand(new string[] { "hdnothing" }),
             });
             string logged = HudTests.LogSince(log);
             Xunit.Assert.Equal(new bool[] { true, true, false }, results);
             Xunit.Assert.Equal(new string[] { "hdzap on@0" }, zap.Calls);
-            Xunit.Assert.Equal(new string[] { "hdcheat hdgod@0" }, god.Calls);
+            Xunit.Assert.Equal(new string[] { "hdset hdplayer hdhealth 50@2" }, health.Calls);
             Xunit.Assert.Contains("Error: Invalid argument 'hdnothing'", logged);
         }
 
