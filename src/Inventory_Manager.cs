@@ -312,7 +312,7 @@ namespace PlatformerStarter
                         {
                             // Negative modifiers go to TakeDamage and zero or positive ones go to
                             // HealDamage.
-                            if (mod.Modifier < 0) player.Components.FindComponent<ActorComponent>().TakeDamage(mod.Modifier, null);
+                            if (mod.Modifier < 0) player.Components.FindComponent<ActorComponent>().TakeDamage(-mod.Modifier, null);
                             else player.Components.FindComponent<ActorComponent>().HealDamage(mod.Modifier, null);
                             break;
                         }

@@ -157,13 +157,6 @@ namespace PlatformerStarter
         /// <param name="theirObject"></param>
         public virtual void ResolveCollision(T2DSceneObject ourObject, T2DSceneObject theirObject)
         {
-            // This check comes before the platform landing below, so with PlayerOnly set, platform
-            // contacts return here.
-            if (!theirObject.TestObjectType(PlatformerData.PlayerObjectType) && _playerOnly)
-            {
-                return;
-            }
-
             // On the first platform contact the velocity is zeroed once and the gravity feed in
             // ProcessTick stops.
             if (theirObject.TestObjectType(PlatformerData.PlatformObjectType) && _pickup.Physics != null)
@@ -173,6 +166,11 @@ namespace PlatformerStarter
                     ourObject.Physics.Velocity = Vector2.Zero;
                     _falling = false;
                 }
+            }
+
+            if (!theirObject.TestObjectType(PlatformerData.PlayerObjectType) && _playerOnly)
+            {
+                return;
             }
 
             // Without SelectedOnly, and with PlayerOnly off, any contact that gets this far, a

@@ -80,16 +80,31 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.True(gone);
         }
 
-        /// <summary>JOBS 20: the player touching a player pickup gains its life.</summary>
+        /// <summary>JOBS 19: a pickup with gravity falls onto the ground and rests there, not taken by the ground.</summary>
+        [Fact]
+        public void FallingPickupRestsOnTheGround()
+        {
+            GameHost.LoadLevel("ev_inventory");
+            GameHost.Frames(60);
+            T2DSceneObject coin = GameHost.Run(() => TorqueObjectDatabase.Instance.FindObject<T2DSceneObject>("fallingCoin"));
+            float y = GameHost.Run(() => coin.Position.Y);
+            GameHost.UnloadAll();
+            Xunit.Assert.NotNull(coin);
+            Xunit.Assert.InRange(y, 7f, 9f);
+        }
+
+        /// <summary>JOBS 20: the player touching a player pickup gains its life and takes its damage.</summary>
         [Fact]
         public void PlayerPickupIsCollected()
         {
             GameHost.LoadLevel("ev_inventory");
             GameHost.Frames(3);
             int lives = GameHost.Run(() => Player().Components.FindComponent<Actor_PlayerComponent>().Lives);
+            float health = GameHost.Run(() => Player().Components.FindComponent<Actor_PlayerComponent>().Health);
             bool gone = GameHost.Run(() => TorqueObjectDatabase.Instance.FindObject("heart") == null);
             GameHost.UnloadAll();
             Xunit.Assert.Equal(4, lives);
+            Xunit.Assert.Equal(70, health);
             Xunit.Assert.True(gone);
         }
     }
