@@ -77,10 +77,9 @@ namespace PlatformerStarter
             // first we should make sure that we have a collision
             if (SceneObject.Collision == null)
             {
-                // Only logs an error; without a collision component the next line still
-                // dereferences it and throws.
                 DevConsole.Error("TriggerComponent requires a T2DCollisionComponent. Please add these components to your trigger.\n\n" +
                                  "Trigger position: " + SceneObject.Position.ToString());
+                return false;
             }
 
             //T2D doesn't know where to trigger off of with a collision component that has no images, so we put a simple poly that's

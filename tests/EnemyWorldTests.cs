@@ -29,15 +29,20 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(5f, at.Y, 1);
         }
     
-        /// <summary>JOBS 28: a player falling into an updraft volume is held up in the air.</summary>
+        /// <summary>
+        /// JOBS 28: a player falling into an updraft volume is held up in the air; a volume
+        /// without a collision component logs its error and the level loads.
+        /// </summary>
         [Fact]
         public void PhysicsVolumePushesThePlayerUp()
         {
+            long log = HudTests.LogLength();
             GameHost.LoadLevel("en_volume");
             GameHost.Frames(90);
             float y = GameHost.Run(() => _find("player").Position.Y);
             GameHost.UnloadAll();
             Xunit.Assert.InRange(y, -30f, -10f);
+            Xunit.Assert.Contains("Error: TriggerComponent requires a T2DCollisionComponent.", HudTests.LogSince(log));
         }
 
         /// <summary>
