@@ -3603,6 +3603,7 @@ namespace PlatformerStarter
                     // to fall so ground detection settles the state.
                     if (animationManager._actorComponent.SpawnAnim == null || animationManager._actorComponent._animatedSprite.IsAnimationPlaying == false)
                     {
+                        animationManager._actorComponent._respawnAnimFinished();
                         return "fall";
                     }
 

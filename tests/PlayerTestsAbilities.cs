@@ -133,6 +133,25 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.True(effect);
         }
 
+        /// <summary>After a respawn the player shows its spawn effect and posts its spawned event (JOBS 21).</summary>
+        [Fact]
+        public void RespawnPlaysTheSpawnEffectAndPostsTheEvent()
+        {
+            GameHost.LoadLevel("pl_respawn");
+            GameHost.Frames(5);
+            int[] heard = EventTests.Listen("#pl_spawned");
+            GameHost.Run(() => Game.Instance.EventManager.PostEvent("#pl_kill"));
+            GameHost.Frames(10);
+            var after = GameHost.Run(() => new
+            {
+                Player().Alive,
+                Effect = TorqueObjectDatabase.Instance.CurrentFolder.OfType<T2DParticleEffect>().Any(e => e.MountedTo == Obj("player"))
+            });
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(new { Alive = true, Effect = true }, after);
+            Xunit.Assert.Equal(1, heard[0]);
+        }
+
         [Fact]
         public void DeathWithNoLivesLeftChangesToTheDeathScene()
         {

@@ -697,10 +697,6 @@ namespace GarageGames.Torque.PlatformerFramework
             _actor.Physics.Velocity = Vector2.Zero;
             _actor.Visible = true;
             _setPhysicsState("inAir");
-            if (_controller is ActorController)
-            {
-                ((ActorController)_controller).ActorSpawned(this);
-            }
         }
 
         #endregion
