@@ -1107,6 +1107,7 @@ namespace PlatformerStarter
                 _grabbedObject.Dismount();
                 _grabbedObject = null;
                 _playSound(this._dropSound);
+                _actor.Collision.CollidesWith += _grabTypes;
             }
         }
 

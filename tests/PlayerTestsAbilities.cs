@@ -78,13 +78,23 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(70, health);
         }
 
+        /// <summary>The grab key mounts the touched crate, drops it, and can grab it again.</summary>
         [Fact]
-        public void GrabMountsTheTouchedCrate()
+        public void GrabMountsTheTouchedCrateAgainAfterADrop()
         {
-            Play("pl_player", 2, Keys.E);
-            bool held = GameHost.Run(() => Obj("crate").MountedTo == Obj("player"));
+            bool[] held = new bool[3];
+            GameHost.LoadLevel("pl_player");
+            GameHost.Frames(10);
+            for (int i = 0; i < 3; i++)
+            {
+                GameHost.Press(Keys.E);
+                GameHost.Frames(2);
+                held[i] = GameHost.Run(() => Obj("crate").MountedTo == Obj("player"));
+                GameHost.Press();
+                GameHost.Frames(2);
+            }
             GameHost.UnloadAll();
-            Xunit.Assert.True(held);
+            Xunit.Assert.Equal(new[] { true, false, true }, held);
         }
 
         [Fact]
