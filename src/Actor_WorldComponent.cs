@@ -1107,6 +1107,7 @@ namespace PlatformerStarter
                 _grabbedObject.Dismount();
                 _grabbedObject = null;
                 _playSound(this._dropSound);
+                _actor.Collision.CollidesWith += _grabTypes;
             }
         }
 
@@ -3603,6 +3604,7 @@ namespace PlatformerStarter
                     // to fall so ground detection settles the state.
                     if (animationManager._actorComponent.SpawnAnim == null || animationManager._actorComponent._animatedSprite.IsAnimationPlaying == false)
                     {
+                        animationManager._actorComponent._respawnAnimFinished();
                         return "fall";
                     }
 

@@ -78,13 +78,23 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(70, health);
         }
 
+        /// <summary>The grab key mounts the touched crate, drops it, and can grab it again.</summary>
         [Fact]
-        public void GrabMountsTheTouchedCrate()
+        public void GrabMountsTheTouchedCrateAgainAfterADrop()
         {
-            Play("pl_player", 2, Keys.E);
-            bool held = GameHost.Run(() => Obj("crate").MountedTo == Obj("player"));
+            bool[] held = new bool[3];
+            GameHost.LoadLevel("pl_player");
+            GameHost.Frames(10);
+            for (int i = 0; i < 3; i++)
+            {
+                GameHost.Press(Keys.E);
+                GameHost.Frames(2);
+                held[i] = GameHost.Run(() => Obj("crate").MountedTo == Obj("player"));
+                GameHost.Press();
+                GameHost.Frames(2);
+            }
             GameHost.UnloadAll();
-            Xunit.Assert.True(held);
+            Xunit.Assert.Equal(new[] { true, false, true }, held);
         }
 
         [Fact]
@@ -131,6 +141,25 @@ namespace PlatformerStarter.Tests
             bool effect = GameHost.Run(() => TorqueObjectDatabase.Instance.CurrentFolder.OfType<T2DParticleEffect>().Any(e => e.MountedTo == Obj("player")));
             GameHost.UnloadAll();
             Xunit.Assert.True(effect);
+        }
+
+        /// <summary>After a respawn the player shows its spawn effect and posts its spawned event (JOBS 21).</summary>
+        [Fact]
+        public void RespawnPlaysTheSpawnEffectAndPostsTheEvent()
+        {
+            GameHost.LoadLevel("pl_respawn");
+            GameHost.Frames(5);
+            int[] heard = EventTests.Listen("#pl_spawned");
+            GameHost.Run(() => Game.Instance.EventManager.PostEvent("#pl_kill"));
+            GameHost.Frames(10);
+            var after = GameHost.Run(() => new
+            {
+                Player().Alive,
+                Effect = TorqueObjectDatabase.Instance.CurrentFolder.OfType<T2DParticleEffect>().Any(e => e.MountedTo == Obj("player"))
+            });
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(new { Alive = true, Effect = true }, after);
+            Xunit.Assert.Equal(1, heard[0]);
         }
 
         [Fact]
