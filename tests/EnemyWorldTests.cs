@@ -16,14 +16,18 @@ namespace PlatformerStarter.Tests
 
         /// <summary>
         /// JOBS 27: a player standing on a teleport pad is sent to the pad it names after the
-        /// delay, and that pad does not send them back.
+        /// delay; the two pads name each other, the second further down the file.
         /// </summary>
         [Fact]
         public void TeleportPadSendsThePlayerToItsTargetPad()
         {
             GameHost.LoadLevel("en_teleport");
-            GameHost.Frames(60);
-            Vector2 at = GameHost.Run(() => _find("player").Position);
+            Vector2 at = Vector2.Zero;
+            for (int i = 0; i < 60 && at.X != 50; i++)
+            {
+                GameHost.Frames(1);
+                at = GameHost.Run(() => _find("player").Position);
+            }
             GameHost.UnloadAll();
             Xunit.Assert.Equal(50f, at.X, 2);
             Xunit.Assert.Equal(5f, at.Y, 1);

@@ -7,6 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
@@ -108,12 +109,13 @@ namespace GarageGames.Torque.Core.Xml
     /// Reads Torque X scene XML: &lt;TorqueSceneData&gt; holding &lt;SceneData&gt;,
     /// &lt;Materials&gt; and &lt;Objects&gt;. An element name is a type's short name; a child
     /// element sets the property (or field) of that name; nameRef="X" stands for the object named
-    /// X; &lt;Components&gt; adds components. It registers nothing: the scene loader registers
-    /// the objects.
+    /// X, wherever in the file it is; &lt;Components&gt; adds components. It registers nothing:
+    /// the scene loader registers the objects.
     /// </summary>
     public class TorqueXmlDeserializer
     {
         private Dictionary<string, object> _named = new Dictionary<string, object>();
+        private Dictionary<XElement, object> _made = new Dictionary<XElement, object>();
 
         public Dictionary<string, Type> DefaultTypeMap { get; set; }
 
@@ -177,7 +179,7 @@ namespace GarageGames.Torque.Core.Xml
             }
         }
 
-        /// <summary>Makes the object an element stands for: a named reference, or a new object of its type.</summary>
+        /// <summary>Makes the object an element stands for: a named reference (made now if further down the file), or a new object of its type, once.</summary>
         private object _Create(XElement e, Type expected)
         {
             XAttribute nameRef = e.Attribute("nameRef");
@@ -186,9 +188,15 @@ namespace GarageGames.Torque.Core.Xml
                 object named;
                 if (!_named.TryGetValue(nameRef.Value, out named))
                 {
-                    named = TorqueObjectDatabase.Instance.FindObject(nameRef.Value);
+                    XElement target = e.Document.Descendants().FirstOrDefault(d => (string)d.Attribute("name") == nameRef.Value);
+                    named = target != null ? _Create(target, expected) : TorqueObjectDatabase.Instance.FindObject(nameRef.Value);
                 }
                 return named;
+            }
+            object made;
+            if (_made.TryGetValue(e, out made))
+            {
+                return made;
             }
             // Nested types may share a short name (two components' stringList): one that does not
             // fit the expected type gives way to it.
@@ -199,6 +207,7 @@ namespace GarageGames.Torque.Core.Xml
                 throw new InvalidDataException("Unknown type " + e.Name.LocalName);
             }
             object obj = Activator.CreateInstance(type, true);
+            _made[e] = obj;
             _Configure(obj, e);
             XAttribute name = e.Attribute("name");
             string objName = name != null ? name.Value : null;
