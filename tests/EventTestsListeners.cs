@@ -79,10 +79,22 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(1, coins);
         }
 
+        /// <summary>Toggle plays the effect, stops it and plays it again; Stop stops a playing effect, which stays.</summary>
         [Fact]
         public void ParticleEffect()
         {
-            Xunit.Assert.True(Fire("ev_fx", 2, () => Find<T2DParticleEffect>("fx").EffectPlaying));
+            GameHost.LoadLevel("ev_listeners");
+            bool[] playing = new bool[3];
+            for (int i = 0; i < 3; i++)
+            {
+                EventTests.Post("ev_fx");
+                GameHost.Frames(2);
+                playing[i] = GameHost.Run(() => Find<T2DParticleEffect>("fx").EffectPlaying);
+            }
+            bool stopped = GameHost.Run(() => !Find<T2DParticleEffect>("fxStop").EffectPlaying);
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(new[] { true, false, true }, playing);
+            Xunit.Assert.True(stopped);
         }
 
         [Fact]

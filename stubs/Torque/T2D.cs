@@ -782,10 +782,6 @@ namespace GarageGames.Torque.T2D
         public void StopEffect(bool killEffect)
         {
             EffectPlaying = false;
-            if (killEffect)
-            {
-                MarkForDelete = true;
-            }
         }
 
         public override void CopyTo(TorqueObject obj)
