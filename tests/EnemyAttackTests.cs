@@ -47,21 +47,20 @@ namespace PlatformerStarter.Tests
             return count;
         }
 
-        /// <summary>JOBS 25: a walker in shoot range fires a projectile, which hurts the player and is gone.</summary>
+        /// <summary>JOBS 25: a walker in shoot range fires a projectile, which hurts the player once and is gone.</summary>
         [Fact]
         public void ProjectileHitsThePlayerAndIsDeleted()
         {
             GameHost.LoadLevel("en_shoot");
             int inFlight = 0;
-            float health = 100;
-            for (int i = 0; i < 150 && health == 100; i++)
+            int left = 0;
+            for (int i = 0; i < 150 && (inFlight == 0 || left > 0); i++)
             {
                 GameHost.Frames(1);
-                inFlight = Math.Max(inFlight, GameHost.Run(() => _projectiles()));
-                health = GameHost.Run(() => _find("player").Components.FindComponent<ActorComponent>().Health);
+                left = GameHost.Run(() => _projectiles());
+                inFlight = Math.Max(inFlight, left);
             }
-            GameHost.Frames(1);
-            int left = GameHost.Run(() => _projectiles());
+            float health = GameHost.Run(() => _find("player").Components.FindComponent<ActorComponent>().Health);
             GameHost.UnloadAll();
             Xunit.Assert.Equal(1, inFlight);
             Xunit.Assert.Equal(75f, health);

@@ -673,12 +673,13 @@ namespace GarageGames.Torque.PlatformerFramework
             }
         }
 
-        /// <summary>Dies: a life is taken, and the dead state then respawns the actor while it may.</summary>
+        /// <summary>Dies: a life is taken, collisions end, and the dead state then respawns the actor while it may.</summary>
         protected virtual void _die(float damage, T2DSceneObject sourceObject)
         {
             _alive = false;
             _lives--;
             _moveSpeed = Vector2.Zero;
+            _actor.CollisionsEnabled = false;
             _setPhysicsState("dead");
             FSM.Instance.SetState(_animationManager, "die");
         }
@@ -696,6 +697,7 @@ namespace GarageGames.Torque.PlatformerFramework
             _actor.Position = _respawnPosition;
             _actor.Physics.Velocity = Vector2.Zero;
             _actor.Visible = true;
+            _actor.CollisionsEnabled = true;
             _setPhysicsState("inAir");
             if (_controller is ActorController)
             {
