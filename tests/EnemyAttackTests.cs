@@ -47,24 +47,31 @@ namespace PlatformerStarter.Tests
             return count;
         }
 
-        /// <summary>JOBS 25: a walker in shoot range fires a projectile, which hurts the player once and is gone.</summary>
+        /// <summary>
+        /// JOBS 23, 25: a walker in shoot range fires a projectile, which flies at the shot's speed
+        /// (ShootForce 80: at its own MaxMoveSpeed 40 the 17.5 units to the player take 26 frames),
+        /// hurts the player once and is gone.
+        /// </summary>
         [Fact]
         public void ProjectileHitsThePlayerAndIsDeleted()
         {
             GameHost.LoadLevel("en_shoot");
             int inFlight = 0;
             int left = 0;
+            int frames = 0;
             for (int i = 0; i < 150 && (inFlight == 0 || left > 0); i++)
             {
                 GameHost.Frames(1);
                 left = GameHost.Run(() => _projectiles());
                 inFlight = Math.Max(inFlight, left);
+                frames += left;
             }
             float health = GameHost.Run(() => _find("player").Components.FindComponent<ActorComponent>().Health);
             GameHost.UnloadAll();
             Xunit.Assert.Equal(1, inFlight);
             Xunit.Assert.Equal(75f, health);
             Xunit.Assert.Equal(0, left);
+            Xunit.Assert.InRange(frames, 1, 20);
         }
     }
 }

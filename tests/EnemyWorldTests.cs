@@ -44,6 +44,18 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.InRange(y, -30f, -10f);
         }
 
+        /// <summary>JOBS 28: a player standing in a sideways volume is carried along the ground.</summary>
+        [Fact]
+        public void PhysicsVolumeCarriesAStandingPlayer()
+        {
+            GameHost.LoadLevel("en_wind");
+            GameHost.Frames(60);
+            Vector2 at = GameHost.Run(() => _find("player").Position);
+            GameHost.UnloadAll();
+            Xunit.Assert.True(at.X > 10, "x " + at.X);
+            Xunit.Assert.Equal(5f, at.Y, 1);
+        }
+
         /// <summary>
         /// JOBS 29: a player in inertia mode breaks a BreakableComponent2 crate, which plays its
         /// break animation and is deleted, and falls through to the ground.

@@ -81,7 +81,11 @@ namespace GarageGames.Torque.PlatformerFramework
     {
         #region Physics states
 
-        /// <summary>A physics state: UpdatePhysics each tick, then Execute picks the next state.</summary>
+        /// <summary>
+        /// A physics state: UpdatePhysics each tick, then Execute picks the next state. The move speed
+        /// approaches the target speed, and the velocity (keeping what others add) the move speed,
+        /// by the state's acceleration.
+        /// </summary>
         public class ActorPhysicsState : FSMState
         {
             public virtual void UpdatePhysics(ActorComponent actor, float elapsed) { }
@@ -92,7 +96,7 @@ namespace GarageGames.Torque.PlatformerFramework
             public override void UpdatePhysics(ActorComponent actor, float elapsed)
             {
                 actor._moveSpeed.X = _approach(actor._moveSpeed.X, actor._targetSpeedX(), actor._groundAccel * elapsed);
-                actor._actor.Physics.VelocityX = actor._moveSpeed.X + actor._inheritedVelocity.X;
+                actor._actor.Physics.VelocityX = _approach(actor._actor.Physics.VelocityX, actor._moveSpeed.X + actor._inheritedVelocity.X, actor._groundAccel * elapsed);
                 actor._actor.Physics.VelocityY = 0;
             }
 
@@ -114,7 +118,7 @@ namespace GarageGames.Torque.PlatformerFramework
             public override void UpdatePhysics(ActorComponent actor, float elapsed)
             {
                 actor._moveSpeed.X = _approach(actor._moveSpeed.X, actor._targetSpeedX(), actor._airAccel * elapsed);
-                actor._actor.Physics.VelocityX = actor._moveSpeed.X;
+                actor._actor.Physics.VelocityX = _approach(actor._actor.Physics.VelocityX, actor._moveSpeed.X, actor._airAccel * elapsed);
                 actor._actor.Physics.VelocityY = Math.Min(actor._actor.Physics.VelocityY + actor._gravity * elapsed, actor._maxFallSpeed);
             }
 
