@@ -124,6 +124,7 @@ namespace PlatformerStarter
                 TeleportComponent teleporter = _teleportToObject.Components.FindComponent<TeleportComponent>();
                 
                 teleporter._isTriggered = true;
+                teleporter._isColliding = true;
                 teleporter._teleportWait = true;
                 teleporter._teleportLast = true;
 

@@ -16,7 +16,7 @@ namespace PlatformerStarter.Tests
 
         /// <summary>
         /// JOBS 27: a player standing on a teleport pad is sent to the pad it names after the
-        /// delay; the two pads name each other, the second further down the file.
+        /// delay, and stays there; the two pads name each other, the second further down the file.
         /// </summary>
         [Fact]
         public void TeleportPadSendsThePlayerToItsTargetPad()
@@ -28,9 +28,16 @@ namespace PlatformerStarter.Tests
                 GameHost.Frames(1);
                 at = GameHost.Run(() => _find("player").Position);
             }
+            float stay = at.X;
+            for (int i = 0; i < 30; i++)
+            {
+                GameHost.Frames(1);
+                stay = Math.Min(stay, GameHost.Run(() => _find("player").Position.X));
+            }
             GameHost.UnloadAll();
             Xunit.Assert.Equal(50f, at.X, 2);
             Xunit.Assert.Equal(5f, at.Y, 1);
+            Xunit.Assert.Equal(50f, stay, 2);
         }
     
         /// <summary>
