@@ -3,6 +3,7 @@ using GarageGames.Torque.Core;
 using GarageGames.Torque.PlatformerFramework;
 using GarageGames.Torque.T2D;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace PlatformerStarter.Tests
@@ -41,7 +42,7 @@ namespace PlatformerStarter.Tests
         }
     
         /// <summary>
-        /// JOBS 28: a player falling into an updraft volume is held up in the air; a volume
+        /// JOBS 28: a player walking into an updraft volume is lifted off the ground (y 5); a volume
         /// without a collision component logs its error and the level loads.
         /// </summary>
         [Fact]
@@ -49,6 +50,10 @@ namespace PlatformerStarter.Tests
         {
             long log = HudTests.LogLength();
             GameHost.LoadLevel("en_volume");
+            GameHost.Frames(10);
+            GameHost.Press(Keys.Right);
+            GameHost.Frames(25);
+            GameHost.Press();
             GameHost.Frames(90);
             float y = GameHost.Run(() => _find("player").Position.Y);
             GameHost.UnloadAll();

@@ -34,13 +34,17 @@ namespace PlatformerStarter.Tests
             GameHost.Frames(frames);
         }
 
+        /// <summary>A boost adds its BoostForce (75) to the move speed while it lasts (0.25 s), then the move speed (20) is left.</summary>
         [Fact]
         public void BoostPushesThePlayerForward()
         {
-            Play("pl_player", 10, Keys.LeftShift);
-            float x = GameHost.Run(() => Obj("player").Position.X);
+            Play("pl_player", 5, Keys.Right, Keys.LeftShift);
+            float boosting = GameHost.Run(() => Obj("player").Physics.Velocity.X);
+            GameHost.Frames(15);
+            float after = GameHost.Run(() => Obj("player").Physics.Velocity.X);
             GameHost.UnloadAll();
-            Xunit.Assert.True(x > 5, "x " + x);
+            Xunit.Assert.InRange(boosting, 75, 95);
+            Xunit.Assert.Equal(20, after);
         }
 
         [Fact]
@@ -143,7 +147,10 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.True(effect);
         }
 
-        /// <summary>After a respawn the player shows its spawn effect and posts its spawned event (JOBS 21).</summary>
+        /// <summary>
+        /// A player killed on its last life, with respawn allowed and no scene change, comes back
+        /// visible at its respawn point, shows its spawn effect and posts its spawned event (JOBS 21).
+        /// </summary>
         [Fact]
         public void RespawnPlaysTheSpawnEffectAndPostsTheEvent()
         {
@@ -155,10 +162,12 @@ namespace PlatformerStarter.Tests
             var after = GameHost.Run(() => new
             {
                 Player().Alive,
+                Obj("player").Visible,
+                X = Obj("player").Position.X,
                 Effect = TorqueObjectDatabase.Instance.CurrentFolder.OfType<T2DParticleEffect>().Any(e => e.MountedTo == Obj("player"))
             });
             GameHost.UnloadAll();
-            Xunit.Assert.Equal(new { Alive = true, Effect = true }, after);
+            Xunit.Assert.Equal(new { Alive = true, Visible = true, X = 0f, Effect = true }, after);
             Xunit.Assert.Equal(1, heard[0]);
         }
 

@@ -82,9 +82,10 @@ namespace GarageGames.Torque.PlatformerFramework
         #region Physics states
 
         /// <summary>
-        /// A physics state: UpdatePhysics each tick, then Execute picks the next state. The move speed
-        /// approaches the target speed, and the velocity (keeping what others add) the move speed,
-        /// by the state's acceleration.
+        /// A physics state: UpdatePhysics each tick, then Execute picks the next state. The velocity
+        /// (keeping what others add, less what the last tick's state added on top) approaches the
+        /// move speed as the last tick left it, then the move speed the target speed, by the state's
+        /// acceleration.
         /// </summary>
         public class ActorPhysicsState : FSMState
         {
@@ -95,9 +96,11 @@ namespace GarageGames.Torque.PlatformerFramework
         {
             public override void UpdatePhysics(ActorComponent actor, float elapsed)
             {
+                actor._actor.Physics.VelocityX = _approach(actor._velocityLessAdded(), actor._moveSpeed.X + actor._inheritedVelocity.X, actor._groundAccel * elapsed);
                 actor._moveSpeed.X = _approach(actor._moveSpeed.X, actor._targetSpeedX(), actor._groundAccel * elapsed);
-                actor._actor.Physics.VelocityX = _approach(actor._actor.Physics.VelocityX, actor._moveSpeed.X + actor._inheritedVelocity.X, actor._groundAccel * elapsed);
-                actor._actor.Physics.VelocityY = 0;
+                // An upward push is kept: it lifts the actor off the ground.
+                actor._actor.Physics.VelocityY = Math.Min(actor._actor.Physics.VelocityY, 0);
+                actor._stateVelocityX = actor._actor.Physics.VelocityX;
             }
 
             public override string Execute(IFSMObject obj)
@@ -117,8 +120,9 @@ namespace GarageGames.Torque.PlatformerFramework
         {
             public override void UpdatePhysics(ActorComponent actor, float elapsed)
             {
+                actor._actor.Physics.VelocityX = _approach(actor._velocityLessAdded(), actor._moveSpeed.X, actor._airAccel * elapsed);
                 actor._moveSpeed.X = _approach(actor._moveSpeed.X, actor._targetSpeedX(), actor._airAccel * elapsed);
-                actor._actor.Physics.VelocityX = _approach(actor._actor.Physics.VelocityX, actor._moveSpeed.X, actor._airAccel * elapsed);
+                actor._stateVelocityX = actor._actor.Physics.VelocityX;
                 actor._actor.Physics.VelocityY = Math.Min(actor._actor.Physics.VelocityY + actor._gravity * elapsed, actor._maxFallSpeed);
             }
 
@@ -433,6 +437,8 @@ namespace GarageGames.Torque.PlatformerFramework
 
         protected Vector2 _moveSpeed;
         protected Vector2 _inheritedVelocity;
+        private float? _stateVelocityX;
+        private float _addedX;
         protected Vector2 _groundContactPosition;
         protected float _maxMoveSpeed = 20;
         protected float _groundAccel = 100;
@@ -597,6 +603,13 @@ namespace GarageGames.Torque.PlatformerFramework
             return _moveLeft ? -_maxMoveSpeed : (_moveRight ? _maxMoveSpeed : 0);
         }
 
+        /// <summary>The velocity less what the last tick's state added on top of its own step (a boost), as far as it is still there.</summary>
+        private float _velocityLessAdded()
+        {
+            float v = _actor.Physics.VelocityX;
+            return v - (_addedX > 0 ? MathHelper.Clamp(v, 0, _addedX) : MathHelper.Clamp(v, _addedX, 0));
+        }
+
         private static float _approach(float value, float target, float step)
         {
             return value < target ? Math.Min(value + step, target) : Math.Max(value - step, target);
@@ -688,10 +701,10 @@ namespace GarageGames.Torque.PlatformerFramework
             FSM.Instance.SetState(_animationManager, "die");
         }
 
-        /// <summary>Comes back at RespawnPosition with full health, while respawn is allowed and lives remain.</summary>
+        /// <summary>Comes back at RespawnPosition with full health, while respawn is allowed.</summary>
         protected virtual void _respawn()
         {
-            if (!_allowRespawn || _lives <= 0)
+            if (!_allowRespawn)
             {
                 return;
             }
@@ -787,7 +800,9 @@ namespace GarageGames.Torque.PlatformerFramework
             ActorPhysicsState state = _currentState as ActorPhysicsState;
             if (state != null)
             {
+                _stateVelocityX = null;
                 state.UpdatePhysics(this, elapsed);
+                _addedX = _stateVelocityX.HasValue ? _actor.Physics.VelocityX - _stateVelocityX.Value : 0;
             }
             FSM.Instance.Execute(this);
             if (_animationManager != null)
