@@ -139,6 +139,7 @@ namespace PlatformerStarter
             owner.Components.FindComponent<Actor_WorldComponent>().AbilityCrouch = true;
             owner.Components.FindComponent<Actor_WorldComponent>().CrouchAnim = CrouchAnim;
             owner.Components.FindComponent<Actor_WorldComponent>().CrouchWalkAnim = CrouchWalkAnim;
+            owner.Components.FindComponent<Actor_WorldComponent>().MaxCrouchWalkSpeed = MaxCrouchWalkSpeed;
             owner.Components.FindComponent<Actor_WorldComponent>().SetAnimSound(CrouchAnim, _crouchSoundList[0].CrouchSound);
             owner.Components.FindComponent<Actor_WorldComponent>().SetAnimSound(CrouchWalkAnim, _crouchSoundList[0].CrouchWalkSound);
             OnTriggered = MakeActorCrouch;

@@ -48,8 +48,8 @@ namespace PlatformerStarter
         {
             base.OnCollision(ourObject, theirObject, info, ref resolve, ref physicsMaterial);
 
-            // The weapon never damages its owner.
-            if (Owner == theirObject || ourObject == null || theirObject == null)
+            // The weapon never damages the actor it is mounted to.
+            if (ourObject == null || theirObject == null || ourObject.MountedTo == theirObject)
             {
                 return;
             }

@@ -47,7 +47,7 @@ namespace PlatformerStarter
             if (!result)
             {
                DevConsole.Error(arguments[nextIndex] + " failed.");
-               ShowHelp(arguments, startArgument);
+               ShowHelp(arguments, nextIndex);
             }
             return result;
          }
@@ -90,8 +90,8 @@ namespace PlatformerStarter
          }
          else
          {
-            if (arguments[0].Length > startArgument)
-               DevConsole.Log(arguments[startArgument] + ": " + GetDescription() + " USAGE: " + arguments[startArgument] + " " + GetUsage());
+            if (startArgument > 0)
+               DevConsole.Log(arguments[startArgument - 1] + ": " + GetDescription() + " USAGE: " + GetUsage());
          }
       }
 

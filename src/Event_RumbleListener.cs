@@ -406,9 +406,7 @@ namespace PlatformerStarter
             if (pOwner == null)
                 return;
 
-            // The action is read from the first listener of this type on the owner, not
-            // necessarily from the one that fired.
-            _enumFX effectAction = pOwner.Components.FindComponent<Event_ParticleEffectListener>().ParticleEffectModifier;
+            _enumFX effectAction = (self as Event_ParticleEffectListener).ParticleEffectModifier;
 
             GarageGames.Torque.T2D.T2DParticleEffect pFX = pOwner as GarageGames.Torque.T2D.T2DParticleEffect;
             if (pFX != null)

@@ -281,7 +281,7 @@ namespace PlatformerStarter
                                                 found = true;
                                                 switch (_barCellsDirection)
                                                 {
-                                                    case _enumBarCellsDirection.MaxToMin:
+                                                    case _enumBarCellsDirection.MinToMax:
                                                         barObject.SetAnimationFrame(
                                                         Convert.ToUInt32(
                                                         MathHelper.Clamp(
@@ -289,7 +289,7 @@ namespace PlatformerStarter
                                                         0,
                                                         _barImage.AnimationFramesList.Count - 1)));
                                                         break;
-                                                    case _enumBarCellsDirection.MinToMax:
+                                                    case _enumBarCellsDirection.MaxToMin:
                                                         barObject.SetAnimationFrame(
                                                         Convert.ToUInt32(
                                                         MathHelper.Clamp(

@@ -107,21 +107,24 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Contains("Error: Invalid argument 'hdnothing'", logged);
         }
 
-        /// <summary>A failed command logs the failure and the command's usage.</summary>
+        /// <summary>A failed sub-command logs the failure and its own usage, and no word is taken for unrecognized.</summary>
         [Fact]
         public void FailedCommandShowsItsUsage()
         {
+            CommandProcessor cheat = new CommandProcessor("hdcheat");
+            cheat.AddCommandListener("hdzap", new Listener(false));
             CommandProcessor root = new CommandProcessor(null);
-            root.AddCommandListener("hdzap", new Listener(false));
+            root.AddCommandListener("hdcheat", cheat);
             long log = HudTests.LogLength();
-            bool result = GameHost.Run(() => root.OnCommand(new string[] { "hdzap", "x" }));
+            bool result = GameHost.Run(() => root.OnCommand(new string[] { "hdcheat", "hdzap", "x" }));
             string logged = HudTests.LogSince(log);
             Xunit.Assert.False(result);
             Xunit.Assert.Contains("Error: hdzap failed.", logged);
             Xunit.Assert.Contains("hdzap: hd test command USAGE: hdzap [on|off]", logged);
+            Xunit.Assert.DoesNotContain("unrecognized", logged);
         }
 
-        /// <summary>Help walks into nested processors; an unknown word gets a warning.</summary>
+        /// <summary>Help walks into nested processors; a processor named alone shows its usage; an unknown word gets a warning.</summary>
         [Fact]
         public void HelpFindsNestedCommandsAndWarnsOfUnknownOnes()
         {
@@ -134,10 +137,12 @@ namespace PlatformerStarter.Tests
             {
                 root.ShowHelp(new string[] { "hdcheat", "hdgod" });
                 root.ShowHelp(new string[] { "hdwhat" });
+                root.ShowHelp(new string[] { "hdcheat" });
             });
             string logged = HudTests.LogSince(log);
             Xunit.Assert.Contains("hdgod: hd test command USAGE: hdgod [on|off]", logged);
             Xunit.Assert.Contains("Warning: hdwhat: The argument 'hdwhat' is unrecognized.", logged);
+            Xunit.Assert.Contains("hdcheat:  USAGE: hdcheat <[on|off]>", logged);
         }
 
         /// <summary>Usage lists the sub-commands; completion lists the keys that start with the typed word.</summary>

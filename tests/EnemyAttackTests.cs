@@ -15,7 +15,7 @@ namespace PlatformerStarter.Tests
 
         /// <summary>
         /// JOBS 24, 25: an idle walker facing away from a player in melee range turns to face
-        /// them and swings its melee weapon, which hurts the player.
+        /// them and swings its melee weapon, which hurts the player and not the walker it is mounted to.
         /// </summary>
         [Fact]
         public void WalkerFacesThePlayerAndHitsWithItsMeleeWeapon()
@@ -23,6 +23,7 @@ namespace PlatformerStarter.Tests
             GameHost.LoadLevel("en_melee");
             GameHost.Frames(10);
             float health = GameHost.Run(() => _find("player").Components.FindComponent<ActorComponent>().Health);
+            float wielder = GameHost.Run(() => _find("walker").Components.FindComponent<ActorComponent>().Health);
             bool flipped = GameHost.Run(() => _find("walker").FlipX);
             bool swinging = GameHost.Run(() => _find("walker").GetMountedObject(0) != null);
             GameHost.Frames(40);
@@ -30,6 +31,7 @@ namespace PlatformerStarter.Tests
             GameHost.UnloadAll();
             Xunit.Assert.True(flipped);
             Xunit.Assert.Equal(70f, health);
+            Xunit.Assert.Equal(100f, wielder);
             Xunit.Assert.True(swinging);
             Xunit.Assert.True(swung);
         }

@@ -79,7 +79,8 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(1, coins);
         }
 
-        /// <summary>Toggle plays the effect, stops it and plays it again; Stop stops a playing effect, which stays.</summary>
+        /// <summary>Toggle plays the effect, stops it and plays it again; Stop stops a playing effect, which stays;
+        /// of two listeners on one effect, each does its own action (Restart plays, Kill deletes).</summary>
         [Fact]
         public void ParticleEffect()
         {
@@ -92,9 +93,17 @@ namespace PlatformerStarter.Tests
                 playing[i] = GameHost.Run(() => Find<T2DParticleEffect>("fx").EffectPlaying);
             }
             bool stopped = GameHost.Run(() => !Find<T2DParticleEffect>("fxStop").EffectPlaying);
+            EventTests.Post("ev_fxrestart");
+            GameHost.Frames(2);
+            bool restarted = GameHost.Run(() => Find<T2DParticleEffect>("fxPair").EffectPlaying);
+            EventTests.Post("ev_fxkill");
+            GameHost.Frames(2);
+            bool killed = GameHost.Run(() => Find<T2DParticleEffect>("fxPair") == null);
             GameHost.UnloadAll();
             Xunit.Assert.Equal(new[] { true, false, true }, playing);
             Xunit.Assert.True(stopped);
+            Xunit.Assert.True(restarted);
+            Xunit.Assert.True(killed);
         }
 
         [Fact]

@@ -213,6 +213,21 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(3, hurt);
         }
 
+        /// <summary>A Custom MinToMax bar runs as a Health one does: 5 coins over 10 frames, empty at 0 coins, frame 5 at 3.</summary>
+        [Fact]
+        public void HudBarFollowsAnInventoryItem()
+        {
+            T2DAnimatedSprite bar = (T2DAnimatedSprite)LoadHudAndLevel("hd_bar_coins");
+            GameHost.Frames(10);
+            int empty = GameHost.Run(() => bar.CurrentFrame);
+            GameHost.Run(() => TorqueObjectDatabase.Instance.FindObject("player").Components.FindComponent<Inventory_Manager>().Inventory[0].CurrentValue = 3);
+            GameHost.Frames(10);
+            int three = GameHost.Run(() => bar.CurrentFrame);
+            Cleanup();
+            Xunit.Assert.Equal(0, empty);
+            Xunit.Assert.Equal(5, three);
+        }
+
         [Fact]
         public void HudNumbersShowPlayerLives()
         {

@@ -59,7 +59,8 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.True(climbed < y - 2, y + " -> " + climbed);
         }
 
-        /// <summary>Crouching shrinks the collision poly from the top by CollisionModifierPercent; standing up restores it.</summary>
+        /// <summary>Crouching shrinks the collision poly from the top by CollisionModifierPercent; standing up restores it;
+        /// walking crouched goes at the ability's MaxCrouchWalkSpeed.</summary>
         [Fact]
         public void CrouchShrinksTheCollisionAndStandingRestoresIt()
         {
@@ -68,9 +69,13 @@ namespace PlatformerStarter.Tests
             GameHost.Press();
             GameHost.Frames(3);
             float standing = GameHost.Run(() => ((T2DPolyImage)Obj("player").Collision.Images[0]).CollisionPoly.Min(p => p.Y));
+            GameHost.Press(Keys.LeftControl, Keys.Right);
+            GameHost.Frames(30);
+            float speed = GameHost.Run(() => Obj("player").Physics.Velocity.X);
             GameHost.UnloadAll();
             Xunit.Assert.Equal(0, crouched);
             Xunit.Assert.Equal(-3, standing);
+            Xunit.Assert.InRange(speed, 9, 10);
         }
 
         [Fact]
