@@ -78,7 +78,8 @@ namespace PlatformerStarter.Tests
 
         internal static long LogLength()
         {
-            return new FileInfo(Path.Combine(AppContext.BaseDirectory, "inertia.log")).Length;
+            // Read on the game's thread: the game, started first, makes the log file.
+            return GameHost.Run(() => new FileInfo(Path.Combine(AppContext.BaseDirectory, "inertia.log")).Length);
         }
 
         [Fact]
