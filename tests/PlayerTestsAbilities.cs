@@ -34,17 +34,20 @@ namespace PlatformerStarter.Tests
             GameHost.Frames(frames);
         }
 
-        /// <summary>A boost adds its BoostForce (75) to the move speed while it lasts (0.25 s), then the move speed (20) is left.</summary>
+        /// <summary>A boost ability that names no fields takes its schema defaults: BoostForce 75 on top of the move speed
+        /// while it lasts (0.25 s), and a vertical push that air decel (0.5) keeps to a short rise; then the move speed (20).</summary>
         [Fact]
         public void BoostPushesThePlayerForward()
         {
             Play("pl_player", 5, Keys.Right, Keys.LeftShift);
             float boosting = GameHost.Run(() => Obj("player").Physics.Velocity.X);
-            GameHost.Frames(15);
+            GameHost.Frames(30);
             float after = GameHost.Run(() => Obj("player").Physics.Velocity.X);
+            float y = GameHost.Run(() => Obj("player").Position.Y);
             GameHost.UnloadAll();
             Xunit.Assert.InRange(boosting, 75, 95);
             Xunit.Assert.Equal(20, after);
+            Xunit.Assert.InRange(y, -40, 0);
         }
 
         [Fact]

@@ -443,7 +443,7 @@ namespace GarageGames.Torque.PlatformerFramework
         protected float _maxMoveSpeed = 20;
         protected float _groundAccel = 100;
         protected float _airAccel = 50;
-        protected float _airDecel = 0.9f;
+        protected float _airDecel = 0.5f;
         protected float _gravity = 50;
         protected float _maxFallSpeed = 80;
         protected float _jumpForce = 30;

@@ -208,6 +208,7 @@ namespace GarageGames.Torque.Core.Xml
             }
             object obj = Activator.CreateInstance(type, true);
             _made[e] = obj;
+            _Defaults(obj);
             _Configure(obj, e);
             XAttribute name = e.Attribute("name");
             string objName = name != null ? name.Value : null;
@@ -289,6 +290,10 @@ namespace GarageGames.Torque.Core.Xml
                 }
                 return objectType;
             }
+            if (type == typeof(bool) && (e.Value.Trim() == "0" || e.Value.Trim() == "1"))
+            {
+                return e.Value.Trim() == "1";
+            }
             if (type.IsPrimitive || type == typeof(decimal))
             {
                 return Convert.ChangeType(e.Value.Trim(), type, CultureInfo.InvariantCulture);
@@ -316,9 +321,29 @@ namespace GarageGames.Torque.Core.Xml
             {
                 return _Create(only, type);
             }
-            object obj = current ?? Activator.CreateInstance(type, true);
+            object obj = current;
+            if (obj == null)
+            {
+                obj = Activator.CreateInstance(type, true);
+                _Defaults(obj);
+            }
             _Configure(obj, e);
             return obj;
+        }
+
+        /// <summary>Gives each property its schema default, read as the file's own text for it would be.</summary>
+        private void _Defaults(object obj)
+        {
+            foreach (PropertyInfo property in obj.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                foreach (TorqueXmlSchemaTypeAttribute schema in property.GetCustomAttributes(typeof(TorqueXmlSchemaTypeAttribute), true))
+                {
+                    if (!string.IsNullOrEmpty(schema.DefaultValue) && property.CanWrite)
+                    {
+                        property.SetValue(obj, _Value(new XElement(property.Name, schema.DefaultValue), property.PropertyType, null), null);
+                    }
+                }
+            }
         }
 
         private static bool _IsSimple(Type type)
