@@ -62,23 +62,27 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.True(climbed < y - 2, y + " -> " + climbed);
         }
 
-        /// <summary>Crouching shrinks the collision poly from the top by CollisionModifierPercent; standing up restores it;
-        /// walking crouched goes at the ability's MaxCrouchWalkSpeed.</summary>
+        /// <summary>Crouching lowers the collision's top by CollisionModifierPercent: the crouched player walks, at the
+        /// ability's MaxCrouchWalkSpeed, under a roof that stops it standing, and stops there again once it stands up.</summary>
         [Fact]
-        public void CrouchShrinksTheCollisionAndStandingRestoresIt()
+        public void CrouchedPlayerPassesUnderARoofThatStopsItStanding()
         {
-            Play("pl_player", 3, Keys.LeftControl);
-            float crouched = GameHost.Run(() => ((T2DPolyImage)Obj("player").Collision.Images[0]).CollisionPoly.Min(p => p.Y));
-            GameHost.Press();
-            GameHost.Frames(3);
-            float standing = GameHost.Run(() => ((T2DPolyImage)Obj("player").Collision.Images[0]).CollisionPoly.Min(p => p.Y));
-            GameHost.Press(Keys.LeftControl, Keys.Right);
+            Play("pl_player", 60, Keys.Left);
+            float standing = GameHost.Run(() => Obj("player").Position.X);
+            GameHost.Press(Keys.LeftControl, Keys.Left);
             GameHost.Frames(30);
+            float crouched = GameHost.Run(() => Obj("player").Position.X);
             float speed = GameHost.Run(() => Obj("player").Physics.Velocity.X);
+            GameHost.Press(Keys.LeftControl, Keys.Right);
+            GameHost.Frames(60);
+            GameHost.Press(Keys.Left);
+            GameHost.Frames(60);
+            float stoodUp = GameHost.Run(() => Obj("player").Position.X);
             GameHost.UnloadAll();
-            Xunit.Assert.Equal(0, crouched);
-            Xunit.Assert.Equal(-3, standing);
-            Xunit.Assert.InRange(speed, 9, 10);
+            Xunit.Assert.Equal(-8, standing);
+            Xunit.Assert.True(crouched < -11, "crouched x " + crouched);
+            Xunit.Assert.InRange(speed, -10, -9);
+            Xunit.Assert.Equal(-8, stoodUp);
         }
 
         [Fact]

@@ -86,7 +86,20 @@ namespace GarageGames.Torque.T2D
             info = new T2DCollisionInfo();
             return ours.IsRegistered && theirs.IsRegistered && ours.CollisionsEnabled && theirs.CollisionsEnabled
                 && ours.Collision != null && theirs.Collision != null && theirs.TestObjectType(ours.Collision.CollidesWith)
-                && Collision2D.Overlap(ours.Position, ours.Size, theirs.Position, theirs.Size, out info);
+                && _OverlapImages(ours, theirs, out info);
+        }
+
+        /// <summary>
+        /// The box test between two objects, each box the bounds of the object's first collision
+        /// image's poly around its position, so a shape the game changes (a crouch) collides as changed.
+        /// </summary>
+        private static bool _OverlapImages(T2DSceneObject ours, T2DSceneObject theirs, out T2DCollisionInfo info)
+        {
+            Vector2 ourMin, ourMax, theirMin, theirMax;
+            Collision2D._Bounds(((T2DPolyImage)ours.Collision.Images[0]).CollisionPoly, out ourMin, out ourMax);
+            Collision2D._Bounds(((T2DPolyImage)theirs.Collision.Images[0]).CollisionPoly, out theirMin, out theirMax);
+            return Collision2D.Overlap(ours.Position + (ourMin + ourMax) / 2, ourMax - ourMin,
+                theirs.Position + (theirMin + theirMax) / 2, theirMax - theirMin, out info);
         }
 
         private static void _Collide(T2DSceneObject ours, T2DSceneObject theirs, T2DCollisionInfo info)
@@ -109,7 +122,7 @@ namespace GarageGames.Torque.T2D
             // through. The push is by the overlap left now, after the contacts handled before this one.
             bool passThrough = resolve == null && ours.Collision.ResolveCollision != null;
             if (ours.Collision.SolveOverlap && !passThrough && ours.Physics != null && ours.IsRegistered
-                && Collision2D.Overlap(ours.Position, ours.Size, theirs.Position, theirs.Size, out info))
+                && _OverlapImages(ours, theirs, out info))
             {
                 ours.Position += info.Penetration;
             }
@@ -185,7 +198,7 @@ namespace GarageGames.Torque.T2D
             return false;
         }
 
-        private static void _Bounds(Vector2[] poly, out Vector2 min, out Vector2 max)
+        internal static void _Bounds(Vector2[] poly, out Vector2 min, out Vector2 max)
         {
             min = new Vector2(float.MaxValue);
             max = new Vector2(float.MinValue);
