@@ -95,11 +95,10 @@ namespace GarageGames.Torque.T2D
         /// </summary>
         private static bool _OverlapImages(T2DSceneObject ours, T2DSceneObject theirs, out T2DCollisionInfo info)
         {
-            Vector2 ourMin, ourMax, theirMin, theirMax;
-            Collision2D._Bounds(((T2DPolyImage)ours.Collision.Images[0]).CollisionPoly, out ourMin, out ourMax);
-            Collision2D._Bounds(((T2DPolyImage)theirs.Collision.Images[0]).CollisionPoly, out theirMin, out theirMax);
-            return Collision2D.Overlap(ours.Position + (ourMin + ourMax) / 2, ourMax - ourMin,
-                theirs.Position + (theirMin + theirMax) / 2, theirMax - theirMin, out info);
+            Vector2 ourCentre, ourSize, theirCentre, theirSize;
+            Collision2D._Box(((T2DPolyImage)ours.Collision.Images[0]).CollisionPoly, ours.Position, out ourCentre, out ourSize);
+            Collision2D._Box(((T2DPolyImage)theirs.Collision.Images[0]).CollisionPoly, theirs.Position, out theirCentre, out theirSize);
+            return Collision2D.Overlap(ourCentre, ourSize, theirCentre, theirSize, out info);
         }
 
         private static void _Collide(T2DSceneObject ours, T2DSceneObject theirs, T2DCollisionInfo info)
@@ -174,13 +173,9 @@ namespace GarageGames.Torque.T2D
             float rotationA, float rotationB, Vector2 velA, Vector2 velB, ref Vector2 location, ref Vector2 normal,
             ref Vector2 penetrationVector, ref float penetration)
         {
-            Vector2 minA, maxA, minB, maxB;
-            _Bounds(polyA, out minA, out maxA);
-            _Bounds(polyB, out minB, out maxB);
-            Vector2 sizeA = maxA - minA;
-            Vector2 sizeB = maxB - minB;
-            Vector2 centreA = posA + (minA + maxA) / 2;
-            Vector2 centreB = posB + (minB + maxB) / 2;
+            Vector2 centreA, sizeA, centreB, sizeB;
+            _Box(polyA, posA, out centreA, out sizeA);
+            _Box(polyB, posB, out centreB, out sizeB);
             Vector2 move = (velA - velB) * time;
             const int steps = 8;
             for (int i = 0; i <= steps; i++)
@@ -198,15 +193,18 @@ namespace GarageGames.Torque.T2D
             return false;
         }
 
-        internal static void _Bounds(Vector2[] poly, out Vector2 min, out Vector2 max)
+        /// <summary>The box around a poly placed at pos: its centre and size.</summary>
+        internal static void _Box(Vector2[] poly, Vector2 pos, out Vector2 centre, out Vector2 size)
         {
-            min = new Vector2(float.MaxValue);
-            max = new Vector2(float.MinValue);
+            Vector2 min = new Vector2(float.MaxValue);
+            Vector2 max = new Vector2(float.MinValue);
             foreach (Vector2 p in poly)
             {
                 min = Vector2.Min(min, p);
                 max = Vector2.Max(max, p);
             }
+            centre = pos + (min + max) / 2;
+            size = max - min;
         }
     }
 
