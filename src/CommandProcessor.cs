@@ -41,6 +41,13 @@ namespace PlatformerStarter
             nextIndex = 0;
          }
 
+         // A keyword typed alone names no sub-command.
+         if (nextIndex >= arguments.Length)
+         {
+            DevConsole.Error("Missing argument");
+            return false;
+         }
+
          if (_mapListeners.ContainsKey(arguments[nextIndex]))
          {
             bool result = _mapListeners[arguments[nextIndex]].OnCommand(arguments, nextIndex);

@@ -78,8 +78,8 @@ namespace PlatformerStarter.Tests
 
         /// <summary>
         /// A root processor without a keyword routes a command to its listener, and through
-        /// nested processors to the sub-command, which is handed the index of its own word; what
-        /// it says goes to the log file.
+        /// nested processors to the sub-command, which is handed the index of its own word; a
+        /// processor's keyword typed alone fails with an error; what it says goes to the log file.
         /// </summary>
         [Fact]
         public void CommandsAreRoutedAndLogged()
@@ -99,12 +99,14 @@ namespace PlatformerStarter.Tests
                 root.OnCommand(new string[] { "hdzap", "on" }),
                 root.OnCommand(new string[] { "hdset", "hdplayer", "hdhealth", "50" }),
                 root.OnCommand(new string[] { "hdnothing" }),
+                root.OnCommand(new string[] { "hdset" }),
             });
             string logged = HudTests.LogSince(log);
-            Xunit.Assert.Equal(new bool[] { true, true, false }, results);
+            Xunit.Assert.Equal(new bool[] { true, true, false, false }, results);
             Xunit.Assert.Equal(new string[] { "hdzap on@0" }, zap.Calls);
             Xunit.Assert.Equal(new string[] { "hdset hdplayer hdhealth 50@2" }, health.Calls);
             Xunit.Assert.Contains("Error: Invalid argument 'hdnothing'", logged);
+            Xunit.Assert.Contains("Error: Missing argument", logged);
         }
 
         /// <summary>A failed sub-command logs the failure and its own usage, and no word is taken for unrecognized.</summary>
