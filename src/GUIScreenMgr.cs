@@ -199,7 +199,7 @@ namespace PlatformerStarter
                 }
                 catch (Exception ex)
                 {
-                    string s = ex.ToString();
+                    DevConsole.Error(ex.ToString());
                 }
             }
             // This runs once the fade out has reached its end time. Progress is saved and the

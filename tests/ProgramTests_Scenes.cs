@@ -144,6 +144,23 @@ namespace PlatformerStarter.Tests
             }
         }
 
+        /// <summary>A scene change whose next scene was never named logs why the load failed.</summary>
+        [Fact]
+        public void FailedSceneLoadIsLogged()
+        {
+            try
+            {
+                GameHost.LoadLevel("pg_next");
+                long log = HudTests.LogLength();
+                Pg.GoTo(null);
+                Xunit.Assert.Contains("Error: System.NullReferenceException", HudTests.LogSince(log));
+            }
+            finally
+            {
+                Pg.Cleanup();
+            }
+        }
+
         /// <summary>A level loaded through the scene manager gets the HUD mounted to its camera.</summary>
         [Fact]
         public void LoadedLevelGetsTheHudOnItsCamera()
