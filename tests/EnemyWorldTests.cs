@@ -75,15 +75,28 @@ namespace PlatformerStarter.Tests
 
         /// <summary>
         /// JOBS 29: a player in inertia mode breaks a BreakableComponent2 crate, which plays its
-        /// break animation and is deleted, and falls through to the ground.
+        /// break animation and is deleted, and falls through to the ground; a crate cloned from
+        /// the level's one does the same.
         /// </summary>
-        [Fact]
-        public void InertiaPlayerBreaksThroughCrate()
+        [Theory]
+        [InlineData("crate")]
+        [InlineData("crateCopy")]
+        public void InertiaPlayerBreaksThroughCrate(string name)
         {
             GameHost.LoadLevel("en_crate");
+            if (name == "crateCopy")
+            {
+                GameHost.Run(() =>
+                {
+                    T2DSceneObject copy = (T2DSceneObject)_find("crate").Clone();
+                    copy.Name = name;
+                    _find("crate").MarkForDelete = true;
+                    TorqueObjectDatabase.Instance.Register(copy);
+                });
+            }
             GameHost.Frames(90);
             float y = GameHost.Run(() => _find("player").Position.Y);
-            bool crate = GameHost.Run(() => _find("crate") != null);
+            bool crate = GameHost.Run(() => _find(name) != null);
             GameHost.UnloadAll();
             Xunit.Assert.Equal(5f, y, 1);
             Xunit.Assert.False(crate);

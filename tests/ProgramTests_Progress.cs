@@ -176,6 +176,28 @@ namespace PlatformerStarter.Tests
             }
         }
 
+        /// <summary>A SavingComponent cloned from a template records the level its template names and unlocks the next.</summary>
+        [Fact]
+        public void ClonedSavingComponentRecordsItsTemplatesLevel()
+        {
+            try
+            {
+                Pg.KeepLevelData();
+                GameHost.Run(() =>
+                {
+                    T2DSceneObject template = new T2DSceneObject();
+                    template.Components.AddComponent(new InertiaComponents.SavingComponent { Speed = true, LevelIndex = 1 });
+                    TorqueObjectDatabase.Instance.Register(template.Clone());
+                });
+                Xunit.Assert.True(GameHost.Game.speedData[1].Available);
+                Xunit.Assert.True(GameHost.Game.speedData[2].Available);
+            }
+            finally
+            {
+                Pg.Cleanup();
+            }
+        }
+
         /// <summary>
         /// JOBS 7: outside trial a finished level is saved to inertia.sav in the "Inertia" container,
         /// and opening a level menu loads it back.

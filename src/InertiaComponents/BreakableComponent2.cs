@@ -33,6 +33,9 @@ namespace PlatformerStarter.InertiaComponents
         public override void CopyTo(TorqueComponent obj)
         {
             base.CopyTo(obj);
+            BreakableComponent2 c = obj as BreakableComponent2;
+            c.BreakAnimation = BreakAnimation;
+            c.Sound = Sound;
         }
 
         /// <summary>

@@ -57,6 +57,11 @@ namespace PlatformerStarter.InertiaComponents
         public override void CopyTo(TorqueComponent obj)
         {
             base.CopyTo(obj);
+            SavingComponent c = obj as SavingComponent;
+            c.Normal = Normal;
+            c.Speed = Speed;
+            c.Reverse = Reverse;
+            c.LevelIndex = LevelIndex;
         }
 
         protected override bool _OnRegister(TorqueObject owner)
