@@ -146,7 +146,7 @@ namespace PlatformerStarter
 			
 			// With no scene name and ExitGame off, BeginScene still runs, but with zero duration
 			// and no exit, and a warning is logged.
-			if (NextScene[0].NextScene != null || _exitGame)
+			if (!string.IsNullOrEmpty(NextScene[0].NextScene) || _exitGame)
 			{
 				GUIScreenMgr.Instance.BeginScene(NextScene[0].NextScene, _duration, _fadeInDuration, _fadeOutDuration, _exitGame);
 										
