@@ -1207,7 +1207,7 @@ namespace PlatformerStarter
         }
         /// <summary>
         /// Writes all three level lists as UTF-8 XML to "inertia.sav" in the "Inertia" container,
-        /// replacing any existing file. device must be set. Any exception is discarded.
+        /// replacing any existing file. device must be set. An exception is logged and the save is skipped.
         /// </summary>
         public void Save()
         {
@@ -1230,15 +1230,16 @@ namespace PlatformerStarter
                     }
                 }
             }
-            catch
+            catch (Exception e)
             {
+                DevConsole.Error("Saving failed: " + e.Message);
             }
         }
 
         /// <summary>
-        /// Leaves the current lists untouched when the file does not exist. On success it replaces
-        /// all three lists, which must come in normal, speed, reverse order. Any exception is
-        /// discarded.
+        /// Leaves the current lists untouched when the file does not exist or cannot be read. On
+        /// success it replaces all three lists, which must come in normal, speed, reverse order.
+        /// An exception is logged.
         /// </summary>
         public void GetSave()
         {
@@ -1262,17 +1263,21 @@ namespace PlatformerStarter
                                 // With no resolver, external references in the file are not
                                 // fetched while reading.
                                 reader.XmlResolver = null;
-                                allData = serializer.Deserialize(reader) as List<List<LevelData>>;
-                                normalData = allData[0];
-                                speedData = allData[1];
-                                reverseData = allData[2];
+                                // The last list is read first, so a file with fewer lists throws
+                                // before any list is replaced and allData keeps matching them.
+                                List<List<LevelData>> data = serializer.Deserialize(reader) as List<List<LevelData>>;
+                                reverseData = data[2];
+                                speedData = data[1];
+                                normalData = data[0];
+                                allData = data;
                             }
                         }
                     }
                 }
             }
-            catch
+            catch (Exception e)
             {
+                DevConsole.Error("Loading the save failed: " + e.Message);
             }
         }
 
