@@ -129,10 +129,17 @@ using GarageGames.Torque.GUI;
 			_previousAverageFrameRate = 0;
 			_frameCounter = 0;
 
+			// The memory texts get a style of their own, so their colour is kept apart from the FPS colour.
+			_memOutput = new GUITextStyle();
+			_memOutput.FontType = "arial12";
+			_memOutput.TextColor[CustomColor.ColorBase] = Color.White;
+			_memOutput.SizeToText = true;
+			_memOutput.Alignment = TextAlignment.JustifyLeft;
+
 			// Memory Counter
 			_showMemText = new GUIText();
 			_showMemText.Name = "Memory:";
-            _showMemText.Style = fpsTextStyle;
+            _showMemText.Style = _memOutput;
             _showMemText.Position = new Vector2(0, 0);
             _showMemText.Text = "";
             _showMemText.Visible = true;
@@ -141,7 +148,7 @@ using GarageGames.Torque.GUI;
 			// Memory Calculator
 			_showAvgMemText = new GUIText();
 			_showAvgMemText.Name = "Memory:";
-            _showAvgMemText.Style = fpsTextStyle;
+            _showAvgMemText.Style = _memOutput;
             _showAvgMemText.Position = new Vector2(0, 0);
             _showAvgMemText.Text = "";
             _showAvgMemText.Visible = true;
@@ -274,6 +281,8 @@ using GarageGames.Torque.GUI;
         protected override void _OnUnregister()
         {
             base._OnUnregister();
+			// The Framerate component added at construction goes with this component.
+			Game.Instance.Components.Remove(framerate);
 			
 			if (_devWindow.IsRegistered)
             {
