@@ -100,15 +100,16 @@ namespace PlatformerStarter
             // first tick.
             if (_ticker >= _retriggerTime * 100)
             {
-                // Rearming happens only here, when a contact has been recorded by the time the
-                // count reaches the limit.
+                // A contact recorded during the count means the object is still inside: the
+                // count starts over. Rearming happens only once a whole count passes without one.
                 if (_isColliding)
                 {
                     _isColliding = false;
-                    _isTriggered = false;
+                    _ticker = 1;
                     return;
                 }
 
+                _isTriggered = false;
                 _ticker = 0;
             }
         }

@@ -30,17 +30,22 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(2, heard[0]);
         }
 
+        /// <summary>The player staying inside sets the trigger off once; it rearms once the player has been
+        /// out for RetriggerTime (0.1: 10 ticks) and fires again on the next entry.</summary>
         [Fact]
-        public void EventMultipleRepostsWhileInsideAfterRetriggerTime()
+        public void EventMultiplePostsOncePerStayAndAgainAfterLeaving()
         {
             int[] heard = EventTests.Listen("ev_multiple");
-            float start = GameHost.Run(() => Game.Instance.Time);
             GameHost.LoadLevel("ev_triggers");
             GameHost.Frames(40);
-            // Game time runs 16 ms a tick; RetriggerTime 0.1 waits 10 ticks between posts.
-            float ticks = GameHost.Run(() => Game.Instance.Time - start) / 16;
+            int stay = heard[0];
+            MovePlayer(-40);
+            GameHost.Frames(25);
+            MovePlayer(0);
+            GameHost.Frames(3);
             GameHost.UnloadAll();
-            Xunit.Assert.InRange(heard[0], 2, ticks / 8 + 1);
+            Xunit.Assert.Equal(1, stay);
+            Xunit.Assert.Equal(2, heard[0]);
         }
 
         [Fact]
