@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework.Input;
 using GarageGames.Torque.Sim;
 using GarageGames.Torque.Core;
@@ -63,8 +64,8 @@ namespace PlatformerStarter
 
 
             /// <summary>
-            /// Snapshots of the frame list in each direction; CopyTo hands these same list
-            /// instances to the copy.
+            /// Snapshots of the frame list in each direction; forwardFrames starts as the order the
+            /// sprite's frames had at Init. CopyTo hands these same list instances to the copy.
             /// </summary>
             List<RectangleF> reverseFrames = new List<RectangleF>();
             List<RectangleF> forwardFrames = new List<RectangleF>();
@@ -101,6 +102,9 @@ namespace PlatformerStarter
                 ProcessList.Instance.AddTickCallback(owner, (ITickObject)this);
 
                 OnTriggered = ControlAnimationEvent;
+
+                // Forward and Reverse tell the direction the sprite plays in from this order.
+                forwardFrames = new List<RectangleF>(_sprite.AnimationData.AnimationFramesList);
                 
                 // A sprite set to play on load is rewound to frame 0, set not to cycle and paused,
                 // so it waits for an event.
@@ -142,25 +146,25 @@ namespace PlatformerStarter
                     case AnimationControls.Forward:
                         // The sprite's frame list is reversed in place, so mapping the current
                         // frame to FinalFrame - frame keeps the same image showing; with
-                        // FinalFrame 9 and frame 3 playback resumes at 6.
-                        if (_sprite.AnimationData.AnimationFramesList != forwardFrames)
+                        // FinalFrame 9 and frame 3 playback resumes at 6. Only frames that are
+                        // not in forward order are turned back.
+                        if (!_sprite.AnimationData.AnimationFramesList.SequenceEqual(forwardFrames))
                         {
                             forwardFrames.Clear();
                             reverseFrames.Clear();
-                            forwardFrames.AddRange(_sprite.AnimationData.AnimationFramesList);
-                            reverseFrames.AddRange(forwardFrames);
-                            reverseFrames.Reverse();
+                            reverseFrames.AddRange(_sprite.AnimationData.AnimationFramesList);
+                            forwardFrames.AddRange(reverseFrames);
+                            forwardFrames.Reverse();
 
-                            // This reverses the sprite's own list, not forwardFrames, so the
-                            // reference check above compares against a list the sprite never
-                            // holds.
+                            // This reverses the sprite's own list, which then matches forwardFrames.
                             _sprite.AnimationData.AnimationFramesList.Reverse();
                             _sprite.PlayAnimation();
                             _sprite.SetAnimationFrame(System.Convert.ToUInt32(_sprite.FinalFrame) - frame);
                         }
                         break;
                     case AnimationControls.Reverse:
-                        if (_sprite.AnimationData.AnimationFramesList != reverseFrames)
+                        // Only frames in forward order are reversed.
+                        if (_sprite.AnimationData.AnimationFramesList.SequenceEqual(forwardFrames))
                         {
                             forwardFrames.Clear();
                             reverseFrames.Clear();
@@ -190,7 +194,7 @@ namespace PlatformerStarter
         }
 
         /// <summary>
-        /// CopyTo assigns this same list to the copy, so copies share their units.
+        /// CopyTo gives the copy a copy of each unit, so each copy drives its own sprite.
         /// </summary>
         protected List<ControlUnit> _controlUnits = new List<ControlUnit> ();
         public List<ControlUnit> ControlUnits { get { return _controlUnits; } set { _controlUnits = value; } }
@@ -200,7 +204,13 @@ namespace PlatformerStarter
             base.CopyTo(obj);
 
             Event_ControlAnimationListener unit = obj as Event_ControlAnimationListener;
-            unit.ControlUnits = ControlUnits;
+            unit.ControlUnits = new List<ControlUnit>();
+            foreach (ControlUnit controlUnit in ControlUnits)
+            {
+                ControlUnit copy = new ControlUnit();
+                controlUnit.CopyTo(copy);
+                unit.ControlUnits.Add(copy);
+            }
         }
 
         protected override bool _OnRegister(TorqueObject owner)

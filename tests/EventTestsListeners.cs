@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using GarageGames.Torque.Core;
@@ -206,6 +207,41 @@ namespace PlatformerStarter.Tests
             GameHost.UnloadAll();
             Xunit.Assert.False(pausedOnLoad);
             Xunit.Assert.True(playing);
+        }
+
+        /// <summary>A copy of the sprite has units of its own: the original and the copy both play on the event.</summary>
+        [Fact]
+        public void ControlAnimationOfACopy()
+        {
+            GameHost.LoadLevel("ev_listeners");
+            T2DAnimatedSprite copy = GameHost.Run(() =>
+            {
+                T2DAnimatedSprite clone = (T2DAnimatedSprite)Find<T2DAnimatedSprite>("controlAnim").Clone();
+                TorqueObjectDatabase.Instance.Register(clone);
+                return clone;
+            });
+            EventTests.Post("ev_play");
+            GameHost.Frames(3);
+            bool[] playing = GameHost.Run(() => new[] { Find<T2DAnimatedSprite>("controlAnim").IsAnimationPlaying, copy.IsAnimationPlaying });
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(new[] { true, true }, playing);
+        }
+
+        /// <summary>Forward and Reverse each set a direction: raised again, or Forward on frames already
+        /// forward, they leave the frames as they are (the first frame's X tells the order).</summary>
+        [Fact]
+        public void ControlAnimationDirection()
+        {
+            GameHost.LoadLevel("ev_listeners");
+            List<float> first = new List<float>();
+            foreach (string evt in new[] { "ev_forward", "ev_reverse", "ev_reverse", "ev_forward", "ev_forward" })
+            {
+                EventTests.Post(evt);
+                GameHost.Frames(3);
+                first.Add(GameHost.Run(() => Find<T2DAnimatedSprite>("dirAnim").AnimationData.AnimationFramesList[0].X));
+            }
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(new float[] { 0, 2, 2, 0, 0 }, first);
         }
     }
 }
