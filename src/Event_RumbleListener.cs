@@ -142,7 +142,13 @@ namespace PlatformerStarter
         {
             base.CopyTo(obj);
             Event_RumbleListener pERL = obj as Event_RumbleListener;
-            pERL.RumbleUnits = RumbleUnits;
+            pERL.RumbleUnits = new List<RumbleUnit>();
+            foreach (RumbleUnit unit in RumbleUnits)
+            {
+                RumbleUnit copy = new RumbleUnit();
+                unit.CopyTo(copy);
+                pERL.RumbleUnits.Add(copy);
+            }
         }
 
         protected override bool _OnRegister(TorqueObject owner)

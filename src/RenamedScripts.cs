@@ -543,7 +543,13 @@ namespace PlatformerStarter
 			base.CopyTo(obj);
 			Event_SwapMaterialListener c = obj as Event_SwapMaterialListener;
 			c.SwapOnce = this.SwapOnce;
-			c.MaterialUnits = this.MaterialUnits;
+			c.MaterialUnits = new List<MaterialUnit>();
+			foreach (MaterialUnit unit in this.MaterialUnits)
+			{
+				MaterialUnit copy = new MaterialUnit();
+				unit.CopyTo(copy);
+				c.MaterialUnits.Add(copy);
+			}
 		}
 
 		protected override bool _OnRegister(TorqueObject owner)
@@ -581,7 +587,13 @@ namespace PlatformerStarter
 			base.CopyTo(obj);
 			Event_SwapAnimationListener c = obj as Event_SwapAnimationListener;
 			c.SwapOnce = this.SwapOnce;
-			c.AnimationUnits = this.AnimationUnits;
+			c.AnimationUnits = new List<AnimationUnit>();
+			foreach (AnimationUnit unit in this.AnimationUnits)
+			{
+				AnimationUnit copy = new AnimationUnit();
+				unit.CopyTo(copy);
+				c.AnimationUnits.Add(copy);
+			}
 		}
 
 		protected override bool _OnRegister(TorqueObject owner)
