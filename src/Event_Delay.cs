@@ -105,6 +105,17 @@ namespace PlatformerStarter
 	       OnTriggered = BeginSchedule;
 	   }
 	   
+	   public override void CopyTo(TorqueComponent obj)
+	   {
+	       base.CopyTo(obj);
+	       Event_Delay delay = obj as Event_Delay;
+	       // The copy keeps its own BeginSchedule, not the one of this component.
+	       delay.OnTriggered = delay.BeginSchedule;
+	       delay.PostedEvents = PostedEvents;
+	       delay.Loops = Loops;
+	       delay.AllowRestart = AllowRestart;
+	   }
+	   
 	   public virtual void ProcessTick(Move move, float elapsed)
 	    {
 	        if (_startTime < 0) return;

@@ -583,6 +583,7 @@ namespace PlatformerStarter
         public override void CopyTo(TorqueComponent obj)
         {
             base.CopyTo(obj);
+            (obj as Event_SwapPauseScreenListener).PauseScreenMaterial = PauseScreenMaterial;
         }
 
         protected override bool _OnRegister(TorqueObject owner)

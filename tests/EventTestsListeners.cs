@@ -58,6 +58,27 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(1, delayed[0]);
         }
 
+        /// <summary>A copy of the delay runs a schedule of its own: started 10 frames apart, the copy and
+        /// the original each post the delayed event.</summary>
+        [Fact]
+        public void DelayOfACopy()
+        {
+            GameHost.LoadLevel("ev_listeners");
+            int[] delayed = EventTests.Listen("ev_delayed");
+            GameHost.Run(() =>
+            {
+                TorqueObject copy = Find<TorqueObject>("delay").Clone();
+                copy.Components.FindComponent<Event_Delay>().Events = new List<string> { "ev_delaycopy" };
+                TorqueObjectDatabase.Instance.Register(copy);
+            });
+            EventTests.Post("ev_delaycopy");
+            GameHost.Frames(10);
+            EventTests.Post("ev_delay");
+            GameHost.Frames(60);
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(2, delayed[0]);
+        }
+
         [Fact]
         public void Rumble()
         {
@@ -128,6 +149,26 @@ namespace PlatformerStarter.Tests
         {
             string swapped = Fire("ev_pause", 2, () => Game.Instance.PauseScreenMaterial.Name);
             GameHost.Run(() => Game.Instance.PauseScreenMaterial = null);
+            Xunit.Assert.Equal("matPause", swapped);
+        }
+
+        /// <summary>A copy of the listener, left alone in the level, swaps in the same pause screen.</summary>
+        [Fact]
+        public void SwapPauseScreenOfACopy()
+        {
+            GameHost.LoadLevel("ev_listeners");
+            GameHost.Run(() =>
+            {
+                TorqueObject pause = Find<TorqueObject>("pause");
+                TorqueObjectDatabase.Instance.Register(pause.Clone());
+                pause.MarkForDelete = true;
+            });
+            GameHost.Frames(1);
+            EventTests.Post("ev_pause");
+            GameHost.Frames(2);
+            string swapped = GameHost.Run(() => Game.Instance.PauseScreenMaterial == null ? null : Game.Instance.PauseScreenMaterial.Name);
+            GameHost.Run(() => Game.Instance.PauseScreenMaterial = null);
+            GameHost.UnloadAll();
             Xunit.Assert.Equal("matPause", swapped);
         }
 
