@@ -50,15 +50,14 @@ namespace PlatformerStarter
         }
 
         /// <summary>
-        /// Starts the timer on the first Trigger_EventTimer found on the owner, which is not always
-        /// this component when the owner holds more than one.
+        /// Starts the timer of the Trigger_EventTimer that heard the event.
         /// </summary>
         public static void OnTriggerEvent(IEvent_ListenerComponent self)
         {
             // in this event we want to start our timer
             if (((self as Trigger_EventTimer).Owner as T2DSceneObject) != null)
             {
-                ((self as Trigger_EventTimer).Owner as T2DSceneObject).Components.FindComponent<Trigger_EventTimer>().StartTimer();
+                (self as Trigger_EventTimer).StartTimer();
             }
         }
 
@@ -80,7 +79,8 @@ namespace PlatformerStarter
         public void StartTimer()
         {
             // Calling this again while already ticking adds the owner to the process list another
-            // time.
+            // time, so a started timer stops listening for the event that starts it.
+            Game.Instance.EventManager.UnregisterListener(this);
             ProcessList.Instance.AddTickCallback(Owner, this);
         }
 
