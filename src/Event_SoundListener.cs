@@ -41,16 +41,16 @@ namespace PlatformerStarter
         }
 		
 		/// <summary>
-		/// The sound comes from the first Event_SoundListener found on the owner, which is not
-		/// necessarily self when there are several. An empty SoundToPlay list throws on the index.
+		/// The sound comes from the Event_SoundListener that heard the event. An empty SoundToPlay
+		/// list throws on the index.
 		/// </summary>
 		public static void OnPlaySound(IEvent_ListenerComponent self)
         {
-            T2DSceneObject obj = (self as Event_SoundListener).Owner as T2DSceneObject;
-			string sound = obj.Components.FindComponent<Event_SoundListener>()._sound[0];
+            Event_SoundListener listener = self as Event_SoundListener;
+			string sound = listener._sound[0];
             if (sound != "")
 			{
-				obj.Components.FindComponent<Event_SoundListener>()._playSound(sound);
+				listener._playSound(sound);
 			}
 		}
 		

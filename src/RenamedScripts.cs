@@ -49,14 +49,14 @@ namespace PlatformerStarter
 
 		public static void OnLoopSound(IEvent_ListenerComponent self)
 		{
-			T2DSceneObject obj = (self as Event_LoopingSoundListener).Owner as T2DSceneObject;
+			Event_LoopingSoundListener listener = self as Event_LoopingSoundListener;
 			// Only the first entry of SoundToPlay is used. An empty list throws here, and an empty
 			// string means no sound.
-			String unitName = obj.Components.FindComponent<Event_LoopingSoundListener>()._sound[0];
+			String unitName = listener._sound[0];
 			if (unitName != "")
 			{
 
-				obj.Components.FindComponent<Event_LoopingSoundListener>()._playSound(unitName, true);
+				listener._playSound(unitName, true);
 			}
 		}
 
@@ -72,8 +72,10 @@ namespace PlatformerStarter
 				// stops after 75 ticks.
 				if (_currentTime >= LoopTime * 30)
 				{
+					// The stopped cue is released, so there is no distance to update.
 					_stopSound();
 					_currentTime = 0;
+					return;
 				}
 
 				_cueSound.SetVariable("Distance", _getDistanceToPlayer());
@@ -200,7 +202,7 @@ namespace PlatformerStarter
 
 			// Only the first entry of MusicToPlay is used. An empty string leaves the current
 			// music unchanged.
-			String unitName = obj.Components.FindComponent<Event_MusicListener>()._playMusic[0];
+			String unitName = (self as Event_MusicListener)._playMusic[0];
 
 			if (unitName != "")
 			{
@@ -273,8 +275,7 @@ namespace PlatformerStarter
 
 		public static void OnKill(IEvent_ListenerComponent self)
 		{
-			T2DSceneObject obj = (self as Event_KillObjectListener).Owner as T2DSceneObject;
-			T2DSceneObject killObj = obj.Components.FindComponent<Event_KillObjectListener>()._killObject;
+			T2DSceneObject killObj = (self as Event_KillObjectListener)._killObject;
 
 			if (killObj != null)
 			{
@@ -357,7 +358,7 @@ namespace PlatformerStarter
 			if (obj == null)
 				return;
 
-			obj.Components.FindComponent<Event_SpawnObjectListener>().StartSpawnObject();
+			(self as Event_SpawnObjectListener).StartSpawnObject();
 		}
 
 		/// <summary>
