@@ -222,5 +222,15 @@ namespace PlatformerStarter
             }
             return base._OnRegister(owner);
         }
+
+        protected override void _OnUnregister()
+        {
+            // Each unit registered itself in Init, so each one leaves the event manager here.
+            foreach (ControlUnit unit in ControlUnits)
+            {
+                Game.Instance.EventManager.UnregisterListener(unit);
+            }
+            base._OnUnregister();
+        }
     }
 }

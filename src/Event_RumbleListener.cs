@@ -167,8 +167,12 @@ namespace PlatformerStarter
         protected override void _OnUnregister()
         {
             // Stops vibration when the component goes away, since units only stop it from their
-            // tick.
+            // tick. Each unit registered itself in Init, so each one leaves the event manager here.
             GamePad.SetVibration(PlayerIndex.One, 0.0f, 0.0f);
+            foreach (RumbleUnit unit in RumbleUnits)
+            {
+                Game.Instance.EventManager.UnregisterListener(unit);
+            }
             base._OnUnregister();
         }
 
@@ -600,7 +604,7 @@ namespace PlatformerStarter
     [TorqueXmlSchemaField(Name = "ReTriggered", ExportField = false)]
     public class Event_ToggleVisibilityListener : Event_ListenerComponent
     {
-        protected GarageGames.Torque.T2D.T2DStaticSprite _sprite;
+        protected GarageGames.Torque.T2D.T2DSceneObject _sprite;
         public static EventResponseDelegate ToggleVisibility
         {
             get
@@ -623,8 +627,8 @@ namespace PlatformerStarter
 
         protected override bool _OnRegister(TorqueObject owner)
         {
-            // Null when the owner is not a static sprite; triggering then dereferences null.
-            _sprite = owner as GarageGames.Torque.T2D.T2DStaticSprite;
+            // Any scene object can be shown and hidden, animated sprites as well as static ones.
+            _sprite = owner as GarageGames.Torque.T2D.T2DSceneObject;
             OnTriggered = ToggleVisibility;
             return base._OnRegister(owner);
         }

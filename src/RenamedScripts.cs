@@ -477,14 +477,13 @@ namespace PlatformerStarter
 			{
 				MaterialUnit u = self as MaterialUnit;
 				T2DStaticSprite sprite = u._sprite;
-				// sprite is dereferenced here before the null check below, so a non-static-sprite
-				// owner throws at this point.
-				RenderMaterial currMat = sprite.Material;
 				RenderMaterial originalMat = u._materialDefault;
 				RenderMaterial swapMat = u._materialToSwap;
 
 				if (sprite == null || swapMat == null)
 					return;
+
+				RenderMaterial currMat = sprite.Material;
 
 				// In swap-once mode the first unit to fire applies its material and unregisters
 				// every sibling unit, itself included, so no later event swaps again.
@@ -521,7 +520,7 @@ namespace PlatformerStarter
 				_parentMaterialUnits = matunits;
 				// The default material is captured at registration, so later changes made
 				// elsewhere are not restored by a toggle back.
-				_materialDefault = (owner as T2DStaticSprite).Material;
+				_materialDefault = _sprite == null ? null : _sprite.Material;
 			}
 
 			public override void CopyTo(TorqueComponent obj)
@@ -562,6 +561,16 @@ namespace PlatformerStarter
 				MaterialUnits[i].Init(owner, SwapOnce, MaterialUnits);
 			}
 			return base._OnRegister(owner);
+		}
+
+		protected override void _OnUnregister()
+		{
+			// Each unit registered itself in Init, so each one leaves the event manager here.
+			foreach (MaterialUnit unit in MaterialUnits)
+			{
+				Game.Instance.EventManager.UnregisterListener(unit);
+			}
+			base._OnUnregister();
 		}
 	}
 
@@ -604,6 +613,16 @@ namespace PlatformerStarter
 				AnimationUnits[i].Init(owner, _bSwapOnce, AnimationUnits);
 			}
 			return base._OnRegister(owner);
+		}
+
+		protected override void _OnUnregister()
+		{
+			// Each unit registered itself in Init, so each one leaves the event manager here.
+			foreach (AnimationUnit unit in AnimationUnits)
+			{
+				Game.Instance.EventManager.UnregisterListener(unit);
+			}
+			base._OnUnregister();
 		}
 
 		[TorqueXmlSchemaField(Name = "ReTriggered", ExportField = false)]
@@ -658,8 +677,8 @@ namespace PlatformerStarter
 				ProcessList.Instance.AddTickCallback(owner, this);
 				Game.Instance.EventManager.RegisterListener(this);
 				OnTriggered = SwapAnimationEvent;
-				_animationDefault = (owner as T2DAnimatedSprite).AnimationData;
 				_sprite = owner as T2DAnimatedSprite;
+				_animationDefault = _sprite == null ? null : _sprite.AnimationData;
 				_bswaponce = bswaponce;
 				_parentAnimationUnits = animunits;
 			}
