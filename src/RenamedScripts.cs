@@ -49,14 +49,14 @@ namespace PlatformerStarter
 
 		public static void OnLoopSound(IEvent_ListenerComponent self)
 		{
-			T2DSceneObject obj = (self as Event_LoopingSoundListener).Owner as T2DSceneObject;
+			Event_LoopingSoundListener listener = self as Event_LoopingSoundListener;
 			// Only the first entry of SoundToPlay is used. An empty list throws here, and an empty
 			// string means no sound.
-			String unitName = obj.Components.FindComponent<Event_LoopingSoundListener>()._sound[0];
+			String unitName = listener._sound[0];
 			if (unitName != "")
 			{
 
-				obj.Components.FindComponent<Event_LoopingSoundListener>()._playSound(unitName, true);
+				listener._playSound(unitName, true);
 			}
 		}
 
@@ -72,8 +72,10 @@ namespace PlatformerStarter
 				// stops after 75 ticks.
 				if (_currentTime >= LoopTime * 30)
 				{
+					// The stopped cue is released, so there is no distance to update.
 					_stopSound();
 					_currentTime = 0;
+					return;
 				}
 
 				_cueSound.SetVariable("Distance", _getDistanceToPlayer());
@@ -200,7 +202,7 @@ namespace PlatformerStarter
 
 			// Only the first entry of MusicToPlay is used. An empty string leaves the current
 			// music unchanged.
-			String unitName = obj.Components.FindComponent<Event_MusicListener>()._playMusic[0];
+			String unitName = (self as Event_MusicListener)._playMusic[0];
 
 			if (unitName != "")
 			{
@@ -273,8 +275,7 @@ namespace PlatformerStarter
 
 		public static void OnKill(IEvent_ListenerComponent self)
 		{
-			T2DSceneObject obj = (self as Event_KillObjectListener).Owner as T2DSceneObject;
-			T2DSceneObject killObj = obj.Components.FindComponent<Event_KillObjectListener>()._killObject;
+			T2DSceneObject killObj = (self as Event_KillObjectListener)._killObject;
 
 			if (killObj != null)
 			{
@@ -357,7 +358,7 @@ namespace PlatformerStarter
 			if (obj == null)
 				return;
 
-			obj.Components.FindComponent<Event_SpawnObjectListener>().StartSpawnObject();
+			(self as Event_SpawnObjectListener).StartSpawnObject();
 		}
 
 		/// <summary>
@@ -476,14 +477,13 @@ namespace PlatformerStarter
 			{
 				MaterialUnit u = self as MaterialUnit;
 				T2DStaticSprite sprite = u._sprite;
-				// sprite is dereferenced here before the null check below, so a non-static-sprite
-				// owner throws at this point.
-				RenderMaterial currMat = sprite.Material;
 				RenderMaterial originalMat = u._materialDefault;
 				RenderMaterial swapMat = u._materialToSwap;
 
 				if (sprite == null || swapMat == null)
 					return;
+
+				RenderMaterial currMat = sprite.Material;
 
 				// In swap-once mode the first unit to fire applies its material and unregisters
 				// every sibling unit, itself included, so no later event swaps again.
@@ -520,7 +520,7 @@ namespace PlatformerStarter
 				_parentMaterialUnits = matunits;
 				// The default material is captured at registration, so later changes made
 				// elsewhere are not restored by a toggle back.
-				_materialDefault = (owner as T2DStaticSprite).Material;
+				_materialDefault = _sprite == null ? null : _sprite.Material;
 			}
 
 			public override void CopyTo(TorqueComponent obj)
@@ -543,7 +543,13 @@ namespace PlatformerStarter
 			base.CopyTo(obj);
 			Event_SwapMaterialListener c = obj as Event_SwapMaterialListener;
 			c.SwapOnce = this.SwapOnce;
-			c.MaterialUnits = this.MaterialUnits;
+			c.MaterialUnits = new List<MaterialUnit>();
+			foreach (MaterialUnit unit in this.MaterialUnits)
+			{
+				MaterialUnit copy = new MaterialUnit();
+				unit.CopyTo(copy);
+				c.MaterialUnits.Add(copy);
+			}
 		}
 
 		protected override bool _OnRegister(TorqueObject owner)
@@ -555,6 +561,16 @@ namespace PlatformerStarter
 				MaterialUnits[i].Init(owner, SwapOnce, MaterialUnits);
 			}
 			return base._OnRegister(owner);
+		}
+
+		protected override void _OnUnregister()
+		{
+			// Each unit registered itself in Init, so each one leaves the event manager here.
+			foreach (MaterialUnit unit in MaterialUnits)
+			{
+				Game.Instance.EventManager.UnregisterListener(unit);
+			}
+			base._OnUnregister();
 		}
 	}
 
@@ -581,7 +597,13 @@ namespace PlatformerStarter
 			base.CopyTo(obj);
 			Event_SwapAnimationListener c = obj as Event_SwapAnimationListener;
 			c.SwapOnce = this.SwapOnce;
-			c.AnimationUnits = this.AnimationUnits;
+			c.AnimationUnits = new List<AnimationUnit>();
+			foreach (AnimationUnit unit in this.AnimationUnits)
+			{
+				AnimationUnit copy = new AnimationUnit();
+				unit.CopyTo(copy);
+				c.AnimationUnits.Add(copy);
+			}
 		}
 
 		protected override bool _OnRegister(TorqueObject owner)
@@ -591,6 +613,16 @@ namespace PlatformerStarter
 				AnimationUnits[i].Init(owner, _bSwapOnce, AnimationUnits);
 			}
 			return base._OnRegister(owner);
+		}
+
+		protected override void _OnUnregister()
+		{
+			// Each unit registered itself in Init, so each one leaves the event manager here.
+			foreach (AnimationUnit unit in AnimationUnits)
+			{
+				Game.Instance.EventManager.UnregisterListener(unit);
+			}
+			base._OnUnregister();
 		}
 
 		[TorqueXmlSchemaField(Name = "ReTriggered", ExportField = false)]
@@ -645,8 +677,8 @@ namespace PlatformerStarter
 				ProcessList.Instance.AddTickCallback(owner, this);
 				Game.Instance.EventManager.RegisterListener(this);
 				OnTriggered = SwapAnimationEvent;
-				_animationDefault = (owner as T2DAnimatedSprite).AnimationData;
 				_sprite = owner as T2DAnimatedSprite;
+				_animationDefault = _sprite == null ? null : _sprite.AnimationData;
 				_bswaponce = bswaponce;
 				_parentAnimationUnits = animunits;
 			}

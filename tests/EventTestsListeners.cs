@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using GarageGames.Torque.Core;
@@ -55,6 +56,27 @@ namespace PlatformerStarter.Tests
             GameHost.UnloadAll();
             Xunit.Assert.Equal(0, early);
             Xunit.Assert.Equal(1, delayed[0]);
+        }
+
+        /// <summary>A copy of the delay runs a schedule of its own: started 10 frames apart, the copy and
+        /// the original each post the delayed event.</summary>
+        [Fact]
+        public void DelayOfACopy()
+        {
+            GameHost.LoadLevel("ev_listeners");
+            int[] delayed = EventTests.Listen("ev_delayed");
+            GameHost.Run(() =>
+            {
+                TorqueObject copy = Find<TorqueObject>("delay").Clone();
+                copy.Components.FindComponent<Event_Delay>().Events = new List<string> { "ev_delaycopy" };
+                TorqueObjectDatabase.Instance.Register(copy);
+            });
+            EventTests.Post("ev_delaycopy");
+            GameHost.Frames(10);
+            EventTests.Post("ev_delay");
+            GameHost.Frames(60);
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(2, delayed[0]);
         }
 
         [Fact]
@@ -127,6 +149,26 @@ namespace PlatformerStarter.Tests
         {
             string swapped = Fire("ev_pause", 2, () => Game.Instance.PauseScreenMaterial.Name);
             GameHost.Run(() => Game.Instance.PauseScreenMaterial = null);
+            Xunit.Assert.Equal("matPause", swapped);
+        }
+
+        /// <summary>A copy of the listener, left alone in the level, swaps in the same pause screen.</summary>
+        [Fact]
+        public void SwapPauseScreenOfACopy()
+        {
+            GameHost.LoadLevel("ev_listeners");
+            GameHost.Run(() =>
+            {
+                TorqueObject pause = Find<TorqueObject>("pause");
+                TorqueObjectDatabase.Instance.Register(pause.Clone());
+                pause.MarkForDelete = true;
+            });
+            GameHost.Frames(1);
+            EventTests.Post("ev_pause");
+            GameHost.Frames(2);
+            string swapped = GameHost.Run(() => Game.Instance.PauseScreenMaterial == null ? null : Game.Instance.PauseScreenMaterial.Name);
+            GameHost.Run(() => Game.Instance.PauseScreenMaterial = null);
+            GameHost.UnloadAll();
             Xunit.Assert.Equal("matPause", swapped);
         }
 
@@ -206,6 +248,41 @@ namespace PlatformerStarter.Tests
             GameHost.UnloadAll();
             Xunit.Assert.False(pausedOnLoad);
             Xunit.Assert.True(playing);
+        }
+
+        /// <summary>A copy of the sprite has units of its own: the original and the copy both play on the event.</summary>
+        [Fact]
+        public void ControlAnimationOfACopy()
+        {
+            GameHost.LoadLevel("ev_listeners");
+            T2DAnimatedSprite copy = GameHost.Run(() =>
+            {
+                T2DAnimatedSprite clone = (T2DAnimatedSprite)Find<T2DAnimatedSprite>("controlAnim").Clone();
+                TorqueObjectDatabase.Instance.Register(clone);
+                return clone;
+            });
+            EventTests.Post("ev_play");
+            GameHost.Frames(3);
+            bool[] playing = GameHost.Run(() => new[] { Find<T2DAnimatedSprite>("controlAnim").IsAnimationPlaying, copy.IsAnimationPlaying });
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(new[] { true, true }, playing);
+        }
+
+        /// <summary>Forward and Reverse each set a direction: raised again, or Forward on frames already
+        /// forward, they leave the frames as they are (the first frame's X tells the order).</summary>
+        [Fact]
+        public void ControlAnimationDirection()
+        {
+            GameHost.LoadLevel("ev_listeners");
+            List<float> first = new List<float>();
+            foreach (string evt in new[] { "ev_forward", "ev_reverse", "ev_reverse", "ev_forward", "ev_forward" })
+            {
+                EventTests.Post(evt);
+                GameHost.Frames(3);
+                first.Add(GameHost.Run(() => Find<T2DAnimatedSprite>("dirAnim").AnimationData.AnimationFramesList[0].X));
+            }
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(new float[] { 0, 2, 2, 0, 0 }, first);
         }
     }
 }
