@@ -63,9 +63,9 @@ namespace PlatformerStarter
         protected bool _isCreated, _isInited;
         protected float _elapsed;
         /// <summary>
-        /// Value units per animation cell, or cells per unit in the Lives case when frames
-        /// outnumber lives. Set in CreateHUDBarGUI and used as a divisor or multiplier in
-        /// ProcessTick.
+        /// Value units per animation cell, or cells per unit in the Lives and Custom cases when
+        /// frames outnumber the value. Set in CreateHUDBarGUI and used as a divisor or multiplier
+        /// in ProcessTick.
         /// </summary>
         protected int _barCellsDelta;
         /// <summary>
@@ -215,13 +215,16 @@ namespace PlatformerStarter
                                             _barCellsDelta = Convert.ToInt32(Math.Round((float)_barImage.AnimationFramesList.Count / (float)playerInfo.Lives));
                                         _barLastValue = playerInfo.Lives;
                                     }
+                                    // _barLastValue holds the count the delta was taken from:
+                                    // lives per cell divide, cells per life multiply.
+                                    int livesCells = _barLastValue >= _barImage.AnimationFramesList.Count ? playerInfo.Lives / _barCellsDelta : playerInfo.Lives * _barCellsDelta;
                                     switch (_barCellsDirection)
                                     {
                                         case _enumBarCellsDirection.MaxToMin:
                                             barObject.SetAnimationFrame(
                                                 Convert.ToUInt32(
                                                 MathHelper.Clamp(
-                                                _barImage.AnimationFramesList.Count - ((playerInfo.Lives * _barCellsDelta)) - 1,
+                                                _barImage.AnimationFramesList.Count - livesCells - 1,
                                                 0,
                                                 _barImage.AnimationFramesList.Count - 1)));
                                             break;
@@ -229,7 +232,7 @@ namespace PlatformerStarter
                                             barObject.SetAnimationFrame(
                                                 Convert.ToUInt32(
                                                 MathHelper.Clamp(
-                                                (playerInfo.Lives * _barCellsDelta) - 1,
+                                                livesCells - 1,
                                                 0,
                                                 _barImage.AnimationFramesList.Count - 1)));
                                             break;
@@ -279,13 +282,16 @@ namespace PlatformerStarter
                                             if (itemStatus.ItemName == _barPropertyCustom)
                                             {
                                                 found = true;
+                                                // As at creation: units per cell divide, cells
+                                                // per unit multiply.
+                                                float itemCells = itemStatus.MaximumValue >= _barImage.AnimationFramesList.Count ? itemStatus.CurrentValue / _barCellsDelta : itemStatus.CurrentValue * _barCellsDelta;
                                                 switch (_barCellsDirection)
                                                 {
                                                     case _enumBarCellsDirection.MinToMax:
                                                         barObject.SetAnimationFrame(
                                                         Convert.ToUInt32(
                                                         MathHelper.Clamp(
-                                                        (itemStatus.CurrentValue * _barCellsDelta) - 1,
+                                                        itemCells - 1,
                                                         0,
                                                         _barImage.AnimationFramesList.Count - 1)));
                                                         break;
@@ -293,7 +299,7 @@ namespace PlatformerStarter
                                                         barObject.SetAnimationFrame(
                                                         Convert.ToUInt32(
                                                         MathHelper.Clamp(
-                                                        _barImage.AnimationFramesList.Count - ((_barCellsDelta * itemStatus.CurrentValue)) - 1,
+                                                        _barImage.AnimationFramesList.Count - itemCells - 1,
                                                         0,
                                                         _barImage.AnimationFramesList.Count - 1)));
                                                         break;
@@ -336,9 +342,11 @@ namespace PlatformerStarter
                 {
                     case _enumBarTypes.Health:
                         // Health is scaled by its maximum. For example, MaxHealth 100 over 20
-                        // frames gives 5 health per cell.
-                        _barCellsDelta = Convert.ToInt32(Math.Round((float)playerInfo.MaxHealth / _barImage.AnimationFramesList.Count));
-                        _barLastValue = playerInfo.Health;
+                        // frames gives 5 health per cell (at least 1, so it never divides by zero).
+                        _barCellsDelta = Math.Max(1, Convert.ToInt32(Math.Round((float)playerInfo.MaxHealth / _barImage.AnimationFramesList.Count)));
+                        // The first tick shows the full frame, that is MaxHealth, so a lower
+                        // health is drawn on the first refresh.
+                        _barLastValue = playerInfo.MaxHealth;
                         break;
                     case _enumBarTypes.Lives:
                         if (playerInfo.Lives >= _barImage.AnimationFramesList.Count)
@@ -349,8 +357,8 @@ namespace PlatformerStarter
                         break;
                     case _enumBarTypes.Armor:
                         // Armor is scaled by its value at creation time, so that amount maps to
-                        // the full bar.
-                        _barCellsDelta = Convert.ToInt32(Math.Round((float)playerInfo.Armor / _barImage.AnimationFramesList.Count));
+                        // the full bar. At least 1 per cell, so no armor then does not divide by zero.
+                        _barCellsDelta = Math.Max(1, Convert.ToInt32(Math.Round((float)playerInfo.Armor / _barImage.AnimationFramesList.Count)));
                         _barLastValue = playerInfo.Armor;
                         break;
                     case _enumBarTypes.Custom:
@@ -367,7 +375,7 @@ namespace PlatformerStarter
                                     // over 10 frames gives 2 units per cell. 0 to 5 over 10 frames
                                     // gives 2 cells per unit.
                                     if (itemStatus.MaximumValue >= _barImage.AnimationFramesList.Count)
-                                        _barCellsDelta = Convert.ToInt32(Math.Round((float)(itemStatus.MaximumValue - itemStatus.MinimumValue) / _barImage.AnimationFramesList.Count));
+                                        _barCellsDelta = Math.Max(1, Convert.ToInt32(Math.Round((float)(itemStatus.MaximumValue - itemStatus.MinimumValue) / _barImage.AnimationFramesList.Count)));
                                     else
                                         _barCellsDelta = Convert.ToInt32(Math.Round(_barImage.AnimationFramesList.Count / (float)(itemStatus.MaximumValue - itemStatus.MinimumValue)));
                                     _barLastValue = itemStatus.CurrentValue;

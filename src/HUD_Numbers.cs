@@ -220,8 +220,8 @@ namespace PlatformerStarter
                     case _textSize.Arial22: _GUIHUDNumbersTextStyle.FontType = "arial22"; break;
                     case _textSize.Custom: _GUIHUDNumbersTextStyle.FontType = @"inertiaData\fonts\BPNumbers"; break;
                 }
-                // This compares the exact type name. Any subclass of T2DSceneObject takes the
-                // T2DStaticSprite branch.
+                // This compares the exact type name. Any subclass of T2DSceneObject (a static or
+                // animated sprite) takes the second branch, which reads it as a T2DSceneObject.
                 if (this.Owner.GetType().Name == "T2DSceneObject")
                 {
                     _pos = new Vector2((this.Owner as T2DSceneObject).Position.X, (this.Owner as T2DSceneObject).Position.Y);
@@ -229,8 +229,8 @@ namespace PlatformerStarter
                 }
                 else
                 {
-                    T2DStaticSprite stat = new T2DStaticSprite();
-                    stat = this.Owner as T2DStaticSprite;
+                    T2DSceneObject stat = new T2DSceneObject();
+                    stat = this.Owner as T2DSceneObject;
                     _pos = new Vector2(stat.Position.X, stat.Position.Y);
                     _size = new Vector2(stat.Size.X, stat.Size.Y);
                 }
@@ -256,8 +256,6 @@ namespace PlatformerStarter
             rObj.Property = this.Property;
             rObj.CustomProperty = this.CustomProperty;
             rObj.TextSize = this.TextSize;
-            // Unlike the other fields, IsCreated is copied here as well.
-            rObj.IsCreated = this.IsCreated;
         }
 
         protected override bool _OnRegister(TorqueObject owner)

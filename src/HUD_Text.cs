@@ -226,9 +226,9 @@ namespace PlatformerStarter
                         break;
                 }
 
-                T2DStaticSprite tempTSS;
-                // This compares the exact type name, so subclasses of T2DSceneObject take the else
-                // branch and are read as T2DStaticSprite.
+                T2DSceneObject tempTSS;
+                // This compares the exact type name, so subclasses of T2DSceneObject (static or
+                // animated sprites) take the else branch and are read as T2DSceneObject.
                 if (Owner.GetType().Name == "T2DSceneObject")
                 {
                     _pos = new Vector2((Owner as T2DSceneObject).Position.X,(Owner as T2DSceneObject).Position.Y);
@@ -237,8 +237,8 @@ namespace PlatformerStarter
                 }
                 else
                 {
-                    tempTSS = new T2DStaticSprite();
-                    tempTSS = (Owner as T2DStaticSprite);
+                    tempTSS = new T2DSceneObject();
+                    tempTSS = (Owner as T2DSceneObject);
                     _pos = new Vector2(tempTSS.Position.X, tempTSS.Position.Y);
                      _size= new Vector2(tempTSS.Size.X, tempTSS.Size.Y);
                 }
@@ -267,7 +267,6 @@ namespace PlatformerStarter
             HUD_Text c = obj as HUD_Text;
             c.Text = Text;
             c.TextSize = TextSize;
-            c.IsCreated = IsCreated;
         }
 
         protected override bool _OnRegister(TorqueObject owner)

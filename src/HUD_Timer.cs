@@ -465,6 +465,10 @@ namespace PlatformerStarter
         protected GUIBitmapStyle _GUIHUDTimerBitmapStyle = null;
         protected GUITextStyle _GUIHUDTimerTextStyle = null;
         protected GUIText _GUIHUDTimerText = null;
+        /// <summary>
+        /// The start, pause and end listeners _OnRegister made; _OnUnregister unregisters them.
+        /// </summary>
+        protected List<Event_ListenerComponent> _timerListeners = new List<Event_ListenerComponent>();
         #endregion
 
         #region Methods for tick updates
@@ -478,11 +482,12 @@ namespace PlatformerStarter
         }
         public void ProcessTick(Move move, float elapsed)
         {
-            // Nothing happens, not even the end check, while there is no player actor. The first
-            // tick with a player attaches the window to the canvas so it is drawn.
+            // Nothing happens, not even the end check, while there is no player actor, nor when
+            // no GUI was built (no player at registration). The first tick with a player attaches
+            // the window to the canvas so it is drawn.
             T2DSceneObject PlayerActor = Game.Instance.GetPlayerActor(false);
 
-            if (PlayerActor != null)
+            if (PlayerActor != null && GUI != null)
             {
                 if (GUI.Folder == null)
                 {
@@ -564,12 +569,12 @@ namespace PlatformerStarter
             if (TimerState == _enumTimerState.Running && PlayerActor != null)
             {
                     // At most one step per tick. For example, frames of 0.3 s give 0.3, 0.6, 0.9
-                    // and then 1.2; the timer steps once and the extra 0.2 s is lost, so the count
-                    // runs slower than real time. The partial second is kept while paused.
+                    // and then 1.2; the timer steps once and keeps the extra 0.2 s toward the next
+                    // step, so the count keeps real time. The partial second is kept while paused.
                     _elapsed += elapsed;
                     if (_elapsed >= 1.0f) //no faster than 1 second
                     {
-                        _elapsed= 0;
+                        _elapsed -= 1.0f;
                         // update the timer either up or down, depending on our behavior.
                         if (Behavior == _enumCounterDirection.Up)
                         {
@@ -703,8 +708,8 @@ namespace PlatformerStarter
                 }
                 CurrentTime = StartTime;
 
-                // Exact type-name match. Any other owner type, including derived ones, goes
-                // through the sprite branch.
+                // Exact type-name match. Any other owner type, including derived ones such as a
+                // static or animated sprite, goes through the sprite branch.
                 if (Owner.GetType().Name == "T2DSceneObject")
                 {
                     _pos = new Vector2((Owner as T2DSceneObject).Position.X, (Owner as T2DSceneObject).Position.Y);
@@ -712,8 +717,8 @@ namespace PlatformerStarter
                 }
                 else // its a sprite
                 {
-                    T2DStaticSprite StatObject = new T2DStaticSprite();
-                    StatObject = Owner as T2DStaticSprite;
+                    T2DSceneObject StatObject = new T2DSceneObject();
+                    StatObject = Owner as T2DSceneObject;
                     _pos = new Vector2((StatObject).Position.X, (StatObject).Position.Y);
                     _size = new Vector2((StatObject).Size.X, (StatObject).Size.Y);
                 }
@@ -817,7 +822,7 @@ namespace PlatformerStarter
 
             _elapsed = 0.0f;
             // Each listener is a separate object registered with the event manager and is not
-            // attached to the owner. Registering again adds another set.
+            // attached to the owner. _OnUnregister unregisters the set again.
             foreach (HUD_TimerControlEvents Timer in TimerListensFor)
             {
                 switch (Timer.ListenFor)
@@ -826,16 +831,19 @@ namespace PlatformerStarter
                          Event_TimerStartListener pStart = new Event_TimerStartListener();
                          pStart.Events.Add(Timer.EventName);
                          pStart.InitTimerStart(owner);
+                         _timerListeners.Add(pStart);
                         break;
                     case HUD_Timer.HUD_TimerControlEvents._enumTimerEvents.TimerPauseEvent:
                          Event_TimerPauseListener pPause = new Event_TimerPauseListener();
                          pPause.Events.Add(Timer.EventName);
                          pPause.InitTimerPause(owner);
+                         _timerListeners.Add(pPause);
                         break;
                     case HUD_Timer.HUD_TimerControlEvents._enumTimerEvents.TimerEndEvent:
                          Event_TimerStopListener pStop = new Event_TimerStopListener();
                          pStop.Events.Add(Timer.EventName);
                          pStop.InitTimerStop(owner);
+                         _timerListeners.Add(pStop);
                         break;
                 }
             }
@@ -867,6 +875,11 @@ namespace PlatformerStarter
             {
                 _GUIHUDTimerWindow.MarkForDelete = true;
             }
+            foreach (Event_ListenerComponent listener in _timerListeners)
+            {
+                Game.Instance.EventManager.UnregisterListener(listener);
+            }
+            _timerListeners.Clear();
 
             Game.Instance._hudIsAlive = false;
         }

@@ -163,6 +163,23 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(new string[] { "00:30", "" }, shown);
         }
 
+        /// <summary>A copy of a shown time-left counter, registered when no player is left, waits without its GUI.</summary>
+        [Fact]
+        public void CopiedTimeLeftWaitsForAPlayer()
+        {
+            GameHost.LoadLevel("hd_level");
+            GameHost.LoadLevel("hd_clocks");
+            GameHost.Frames(2);
+            T2DSceneObject timeLeft = GameHost.Run(() => TorqueObjectDatabase.Instance.FindObject<T2DSceneObject>("timeLeft"));
+            GameHost.UnloadAll();
+            T2DSceneObject copy = GameHost.Run(() => (T2DSceneObject)timeLeft.Clone());
+            GameHost.Run(() => TorqueObjectDatabase.Instance.Register(copy));
+            GameHost.Frames(2);
+            bool created = GameHost.Run(() => copy.Components.FindComponent<TimeRemainComponent>().IsCreated);
+            ResetTimes();
+            Xunit.Assert.False(created);
+        }
+
         /// <summary>
         /// The HUD is cloned onto a mounter on the camera when a level with a player loads: it
         /// starts hidden and keeps its place in view while the camera follows the falling player.
@@ -229,6 +246,65 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(5, three);
         }
 
+        /// <summary>A bar made when the health carried into the level is 70 of 100 shows 70 from the first refresh.</summary>
+        [Fact]
+        public void HudBarShowsCarriedOverHealth()
+        {
+            GameHost.LoadLevel("hd_level");
+            GameHost.Run(() =>
+            {
+                TorqueObjectDatabase.Instance.FindObject("player").Components.FindComponent<Actor_PlayerComponent>().SetHealth(70);
+                Game.Instance.SaveForLevelTransition();
+            });
+            GameHost.UnloadAll();
+            // UnloadAll marks the carry-over as done; with no player this only asks for it again.
+            GameHost.Run(() => Game.Instance.SaveForLevelTransition());
+            T2DAnimatedSprite bar = (T2DAnimatedSprite)LoadHudAndLevel("hd_bar");
+            GameHost.Frames(10);
+            int hurt = GameHost.Run(() => bar.CurrentFrame);
+            GameHost.Run(() => Game.Instance.PersistenceManager.ClearAllValues());
+            Cleanup();
+            Xunit.Assert.Equal(3, hurt);
+        }
+
+        /// <summary>
+        /// Armor from none at creation (one per cell), then lost again; 20 lives and 20 gems over
+        /// 10 frames (2 per cell), down to 10 each: frame 4.
+        /// </summary>
+        [Fact]
+        public void HudBarsScaleArmorLivesAndItems()
+        {
+            LoadHudAndLevel("hd_bar_stats");
+            Func<HUD_Bar._enumBarTypes, int> frame = property => GameHost.Run(() =>
+            {
+                foreach (TorqueObject obj in TorqueObjectDatabase.Instance.CurrentFolder)
+                {
+                    HUD_Bar bar = obj.Components.FindComponent<HUD_Bar>();
+                    if (obj.Name == "hud" && bar != null && bar.Property == property)
+                    {
+                        return ((T2DAnimatedSprite)obj).CurrentFrame;
+                    }
+                }
+                return -1;
+            });
+            Action<float, int, float> set = (armor, lives, gems) => GameHost.Run(() =>
+            {
+                TorqueObject player = TorqueObjectDatabase.Instance.FindObject("player");
+                player.Components.FindComponent<Actor_PlayerComponent>().Armor = armor;
+                player.Components.FindComponent<Actor_PlayerComponent>().Lives = lives;
+                player.Components.FindComponent<Inventory_Manager>().Inventory[1].CurrentValue = gems;
+            });
+            set(50, 20, 20);
+            GameHost.Frames(10);
+            int[] full = { frame(HUD_Bar._enumBarTypes.Armor), frame(HUD_Bar._enumBarTypes.Lives), frame(HUD_Bar._enumBarTypes.Custom) };
+            set(0, 10, 10);
+            GameHost.Frames(10);
+            int[] less = { frame(HUD_Bar._enumBarTypes.Armor), frame(HUD_Bar._enumBarTypes.Lives), frame(HUD_Bar._enumBarTypes.Custom) };
+            Cleanup();
+            Xunit.Assert.Equal(new int[] { 0, 9, 9 }, full);
+            Xunit.Assert.Equal(new int[] { 9, 4, 4 }, less);
+        }
+
         [Fact]
         public void HudNumbersShowPlayerLives()
         {
@@ -251,6 +327,27 @@ namespace PlatformerStarter.Tests
             Cleanup();
             Xunit.Assert.True(onCanvas);
             Xunit.Assert.Equal("Data Blocks", shown);
+        }
+
+        /// <summary>The HUD texts and clocks take their size from an animated sprite as from any scene object.</summary>
+        [Fact]
+        public void HudTextsSitOnAnAnimatedSprite()
+        {
+            T2DSceneObject hud = LoadHudAndLevel("hd_sprite");
+            GameHost.Frames(10);
+            GUIText[] texts = GameHost.Run(() => new GUIText[]
+            {
+                (GUIText)Field(hud.Components.FindComponent<HUD_Numbers>(), "_GUIHUDNumbersText"),
+                (GUIText)Field(hud.Components.FindComponent<HUD_Text>(), "_GUIHUDTextText"),
+                (GUIText)Field(hud.Components.FindComponent<HUD_Timer>(), "_GUIHUDTimerText"),
+                (GUIText)Field(hud.Components.FindComponent<TimerDisplayComponent>(), "_GUIHUDNumbersText"),
+                (GUIText)Field(hud.Components.FindComponent<TimeRemainComponent>(), "_GUIHUDNumbersText"),
+            });
+            string[] shown = GameHost.Run(() => Array.ConvertAll(texts, t => t.Text));
+            Vector2[] sizes = GameHost.Run(() => Array.ConvertAll(texts, t => t.Size));
+            Cleanup();
+            Xunit.Assert.Equal(new string[] { "3", "Lives", "00:59", "00:00", "" }, shown);
+            Xunit.Assert.All(sizes, size => Xunit.Assert.Equal(new Vector2(16, 4), size));
         }
 
         /// <summary>An event starts the timer: it posts its start event and counts up past a minute.</summary>
@@ -284,6 +381,39 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(HUD_Timer._enumTimerState.Ended, state);
             Xunit.Assert.Equal(end, time);
             Xunit.Assert.Contains("Event 'hd_timeUp ' posted.", LogSince(log));
+        }
+
+        /// <summary>A timer registered before any player builds no GUI, and stays idle once the player comes.</summary>
+        [Fact]
+        public void HudTimerMadeBeforeThePlayerStaysIdle()
+        {
+            GameHost.LoadLevel("hd_timer");
+            GameHost.LoadLevel("hd_level");
+            GameHost.Frames(2);
+            HUD_Timer timer = GameHost.Run(() => TorqueObjectDatabase.Instance.FindObject("clock").Components.FindComponent<HUD_Timer>());
+            bool noGui = GameHost.Run(() => timer.GUI == null);
+            Cleanup();
+            Xunit.Assert.True(noGui);
+        }
+
+        /// <summary>A HUD mounted again after its timer is gone keeps no old listeners: one pause event pauses the new timer.</summary>
+        [Fact]
+        public void HudTimerMountedAgainPausesOnce()
+        {
+            T2DSceneObject hud = LoadHudAndLevel("hd_timer");
+            HUD_Timer timer = GameHost.Run(() =>
+            {
+                TorqueObjectDatabase.Instance.Unregister(hud);
+                Game.Instance._hudLoader.MountHUDToCamera();
+                Game.Instance.EventManager.PostEvent("hd_go");
+                return TorqueObjectDatabase.Instance.FindObject("hud").Components.FindComponent<HUD_Timer>();
+            });
+            GameHost.Frames(2);
+            GameHost.Run(() => Game.Instance.EventManager.PostEvent("hd_pause"));
+            GameHost.Frames(2);
+            HUD_Timer._enumTimerState state = GameHost.Run(() => timer.TimerState);
+            Cleanup();
+            Xunit.Assert.Equal(HUD_Timer._enumTimerState.Paused, state);
         }
     }
 }

@@ -126,9 +126,9 @@ namespace PlatformerStarter.InertiaComponents
                 else if (_elapsed >= 0.1f && !Game.SpeedMode)
                 {
                     _elapsed = 0;
-                    // Only the cached string is cleared here. The on-screen text keeps its last
-                    // value when speed mode turns off.
+                    // Out of speed mode the text is cleared, on screen as well.
                     _text = String.Empty;
+                    _GUIHUDNumbersText.Text = _text;
                 }
             }
         }
@@ -189,8 +189,8 @@ namespace PlatformerStarter.InertiaComponents
                         break;
                 }
 
-                // An exact type-name match is required. Any other owner is treated as a
-                // T2DStaticSprite.
+                // An exact type-name match is required. Any other owner (a static or animated
+                // sprite) is read through the second branch.
                 if (this.Owner.GetType().Name == "T2DSceneObject")
                 {
                     _pos = new Vector2((Owner as T2DSceneObject).Position.X, (Owner as T2DSceneObject).Position.Y);
@@ -199,8 +199,8 @@ namespace PlatformerStarter.InertiaComponents
 
                 else
                 {
-                    T2DStaticSprite thisSprite = new T2DStaticSprite();
-                    thisSprite = Owner as T2DStaticSprite;
+                    T2DSceneObject thisSprite = new T2DSceneObject();
+                    thisSprite = Owner as T2DSceneObject;
                     _pos = new Vector2(thisSprite.Position.X, thisSprite.Position.Y);
                     _size = new Vector2(thisSprite.Size.X, thisSprite.Size.Y);
                 }
@@ -221,8 +221,8 @@ namespace PlatformerStarter.InertiaComponents
 
             TimeRemainComponent timerDisplay = obj as TimeRemainComponent;
             timerDisplay.TextSize= TextSize;
-            // The GUI objects themselves are not copied. Only the flag carries over to the clone.
-            timerDisplay.IsCreated = IsCreated;
+            // The GUI objects and IsCreated are not copied: the clone builds its own GUI when it
+            // registers with a player present.
         }
 
         protected override bool _OnRegister(TorqueObject owner)

@@ -182,8 +182,8 @@ namespace PlatformerStarter.InertiaComponents
                         break;
                 }
 
-                // The check compares the exact type name, so subclasses other than T2DStaticSprite
-                // take the else branch. That branch assumes the owner is a T2DStaticSprite.
+                // The check compares the exact type name, so subclasses such as a static or
+                // animated sprite take the else branch, which reads them as T2DSceneObject.
                 if (this.Owner.GetType().Name == "T2DSceneObject")
                 {
                     _pos = new Vector2((Owner as T2DSceneObject).Position.X, (Owner as T2DSceneObject).Position.Y);
@@ -192,8 +192,8 @@ namespace PlatformerStarter.InertiaComponents
 
                 else
                 {
-                    T2DStaticSprite thisSprite = new T2DStaticSprite();
-                    thisSprite = Owner as T2DStaticSprite;
+                    T2DSceneObject thisSprite = new T2DSceneObject();
+                    thisSprite = Owner as T2DSceneObject;
                     _pos = new Vector2(thisSprite.Position.X, thisSprite.Position.Y);
                     _size = new Vector2(thisSprite.Size.X, thisSprite.Size.Y);
                 }
@@ -215,9 +215,8 @@ namespace PlatformerStarter.InertiaComponents
 
             TimerDisplayComponent timerDisplay = obj as TimerDisplayComponent;
             timerDisplay.TextSize= TextSize;
-            // Copies IsCreated but no GUI references. A clone of a created component would tick
-            // with a null window.
-            timerDisplay.IsCreated = IsCreated;
+            // The GUI objects and IsCreated are not copied: the clone builds its own GUI when it
+            // registers with a player present.
         }
 
         protected override bool _OnRegister(TorqueObject owner)
