@@ -349,10 +349,12 @@ namespace PlatformerStarter
                         _barLastValue = playerInfo.MaxHealth;
                         break;
                     case _enumBarTypes.Lives:
+                        // No lives at creation (e.g. carried over) count as one, so nothing is
+                        // divided by zero.
                         if (playerInfo.Lives >= _barImage.AnimationFramesList.Count)
                             _barCellsDelta = Convert.ToInt32(Math.Round((float)playerInfo.Lives / (float)_barImage.AnimationFramesList.Count));
                         else
-                            _barCellsDelta = Convert.ToInt32(Math.Round((float)_barImage.AnimationFramesList.Count / (float)playerInfo.Lives));
+                            _barCellsDelta = Convert.ToInt32(Math.Round((float)_barImage.AnimationFramesList.Count / (float)Math.Max(1, playerInfo.Lives)));
                         _barLastValue = playerInfo.Lives;
                         break;
                     case _enumBarTypes.Armor:

@@ -246,36 +246,10 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(5, three);
         }
 
-        /// <summary>A bar made when the health carried into the level is 70 of 100 shows 70 from the first refresh.</summary>
-        [Fact]
-        public void HudBarShowsCarriedOverHealth()
+        /// <summary>The frame of the mounted bar of that property (hd_bar_stats).</summary>
+        private static int BarFrame(HUD_Bar._enumBarTypes property)
         {
-            GameHost.LoadLevel("hd_level");
-            GameHost.Run(() =>
-            {
-                TorqueObjectDatabase.Instance.FindObject("player").Components.FindComponent<Actor_PlayerComponent>().SetHealth(70);
-                Game.Instance.SaveForLevelTransition();
-            });
-            GameHost.UnloadAll();
-            // UnloadAll marks the carry-over as done; with no player this only asks for it again.
-            GameHost.Run(() => Game.Instance.SaveForLevelTransition());
-            T2DAnimatedSprite bar = (T2DAnimatedSprite)LoadHudAndLevel("hd_bar");
-            GameHost.Frames(10);
-            int hurt = GameHost.Run(() => bar.CurrentFrame);
-            GameHost.Run(() => Game.Instance.PersistenceManager.ClearAllValues());
-            Cleanup();
-            Xunit.Assert.Equal(3, hurt);
-        }
-
-        /// <summary>
-        /// Armor from none at creation (one per cell), then lost again; 20 lives and 20 gems over
-        /// 10 frames (2 per cell), down to 10 each: frame 4.
-        /// </summary>
-        [Fact]
-        public void HudBarsScaleArmorLivesAndItems()
-        {
-            LoadHudAndLevel("hd_bar_stats");
-            Func<HUD_Bar._enumBarTypes, int> frame = property => GameHost.Run(() =>
+            return GameHost.Run(() =>
             {
                 foreach (TorqueObject obj in TorqueObjectDatabase.Instance.CurrentFolder)
                 {
@@ -287,6 +261,39 @@ namespace PlatformerStarter.Tests
                 }
                 return -1;
             });
+        }
+
+        /// <summary>Bars made when 70 health and no lives are carried into the level show them from the first refresh.</summary>
+        [Fact]
+        public void HudBarsShowCarriedOverStats()
+        {
+            GameHost.LoadLevel("hd_level");
+            GameHost.Run(() =>
+            {
+                Actor_PlayerComponent player = TorqueObjectDatabase.Instance.FindObject("player").Components.FindComponent<Actor_PlayerComponent>();
+                player.SetHealth(70);
+                player.Lives = 0;
+                Game.Instance.SaveForLevelTransition();
+            });
+            GameHost.UnloadAll();
+            // UnloadAll marks the carry-over as done; with no player this only asks for it again.
+            GameHost.Run(() => Game.Instance.SaveForLevelTransition());
+            LoadHudAndLevel("hd_bar_stats");
+            GameHost.Frames(10);
+            int[] shown = { BarFrame(HUD_Bar._enumBarTypes.Health), BarFrame(HUD_Bar._enumBarTypes.Lives) };
+            GameHost.Run(() => Game.Instance.PersistenceManager.ClearAllValues());
+            Cleanup();
+            Xunit.Assert.Equal(new int[] { 3, 0 }, shown);
+        }
+
+        /// <summary>
+        /// Armor from none at creation (one per cell), then lost again; 20 lives and 20 gems over
+        /// 10 frames (2 per cell), down to 10 each: frame 4.
+        /// </summary>
+        [Fact]
+        public void HudBarsScaleArmorLivesAndItems()
+        {
+            LoadHudAndLevel("hd_bar_stats");
             Action<float, int, float> set = (armor, lives, gems) => GameHost.Run(() =>
             {
                 TorqueObject player = TorqueObjectDatabase.Instance.FindObject("player");
@@ -296,10 +303,10 @@ namespace PlatformerStarter.Tests
             });
             set(50, 20, 20);
             GameHost.Frames(10);
-            int[] full = { frame(HUD_Bar._enumBarTypes.Armor), frame(HUD_Bar._enumBarTypes.Lives), frame(HUD_Bar._enumBarTypes.Custom) };
+            int[] full = { BarFrame(HUD_Bar._enumBarTypes.Armor), BarFrame(HUD_Bar._enumBarTypes.Lives), BarFrame(HUD_Bar._enumBarTypes.Custom) };
             set(0, 10, 10);
             GameHost.Frames(10);
-            int[] less = { frame(HUD_Bar._enumBarTypes.Armor), frame(HUD_Bar._enumBarTypes.Lives), frame(HUD_Bar._enumBarTypes.Custom) };
+            int[] less = { BarFrame(HUD_Bar._enumBarTypes.Armor), BarFrame(HUD_Bar._enumBarTypes.Lives), BarFrame(HUD_Bar._enumBarTypes.Custom) };
             Cleanup();
             Xunit.Assert.Equal(new int[] { 0, 9, 9 }, full);
             Xunit.Assert.Equal(new int[] { 9, 4, 4 }, less);
