@@ -72,12 +72,18 @@ namespace PlatformerStarter
         {
             base.CopyTo(obj);
 
-            // The lists are assigned by reference, so the copy shares the same ParticleEffects and
-            // EffectsLinkPoints instances with this component.
+            // The copy gets its own EventParticleEffect entries, since registration mounts each
+            // entry on a scene object of its own. EffectsLinkPoints is shared by reference.
             Ability_ParticleFXComponent abilityParticle = obj as Ability_ParticleFXComponent;
 
             // Copy
-            abilityParticle.ParticleEffects = this.ParticleEffects;
+            abilityParticle.ParticleEffects = new List<EventParticleEffect>();
+            foreach (EventParticleEffect ef in this.ParticleEffects)
+            {
+                EventParticleEffect copy = new EventParticleEffect();
+                ef.CopyTo(copy);
+                abilityParticle.ParticleEffects.Add(copy);
+            }
             abilityParticle.OnDeathEffect = this.OnDeathEffect;
             abilityParticle.OnDamagedEffect = this.OnDamagedEffect;
             abilityParticle.OnSpawnEffect = this.OnSpawnEffect;
@@ -152,6 +158,15 @@ namespace PlatformerStarter
             {
                 get { return _linkPoint; }
                 set { _linkPoint = value; }
+            }
+
+            public override void CopyTo(TorqueComponent obj)
+            {
+                base.CopyTo(obj);
+
+                EventParticleEffect effect = obj as EventParticleEffect;
+                effect.OnEventEffect = this.OnEventEffect;
+                effect.MountEffectToLinkPoint = this.MountEffectToLinkPoint;
             }
 
             // The switch for the event responsibility to do its job

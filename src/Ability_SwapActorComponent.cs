@@ -107,6 +107,16 @@ namespace PlatformerStarter
                 Game.Instance.EventManager.RegisterListener(this);
             }
 
+            public override void CopyTo(TorqueComponent obj)
+            {
+                base.CopyTo(obj);
+
+                SwapTheseActors c = obj as SwapTheseActors;
+                c.SwapActor = SwapActor;
+                c.SwapActorsAnim = SwapActorsAnim;
+                c.SwapActorsSound = SwapActorsSound;
+            }
+
         }
         /// <summary>List of the Swap Actors.  The 1st on will be swapped to by default when the ability starts.  
         /// Includes:
@@ -119,8 +129,8 @@ namespace PlatformerStarter
         /// TriggerWhenALLEventsRaised - False</summary>
         protected List<SwapTheseActors> _swapActors = new List<SwapTheseActors>();
         /// <summary>
-        /// CopyTo shares this list instance rather than cloning it, so copies act on the same
-        /// SwapTheseActors entries.
+        /// CopyTo gives the copy its own SwapTheseActors entries, so each actor's entries swap
+        /// that actor.
         /// </summary>
         public List<SwapTheseActors> SwapActor
         {
@@ -131,7 +141,13 @@ namespace PlatformerStarter
         {
             base.CopyTo(obj);
             Ability_SwapActorComponent c = obj as Ability_SwapActorComponent;
-            c.SwapActor = SwapActor;
+            c.SwapActor = new List<SwapTheseActors>();
+            foreach (SwapTheseActors swapActor in SwapActor)
+            {
+                SwapTheseActors copy = new SwapTheseActors();
+                swapActor.CopyTo(copy);
+                c.SwapActor.Add(copy);
+            }
         }
 
         /// <summary>

@@ -344,9 +344,22 @@ namespace PlatformerStarter
 
             Inventory_Manager invManager = obj as Inventory_Manager;
 
-            // The slot list is assigned by reference, so every copy made from one template shares
-            // the same slots and current values.
-            invManager.Inventory = this.Inventory;
+            // Each slot is copied, so every copy made from one template has slots and current
+            // values of its own.
+            invManager.Inventory = new List<InventorySlot>();
+            foreach (InventorySlot slot in this.Inventory)
+            {
+                InventorySlot copy = new InventorySlot();
+                copy.Object = slot.Object;
+                copy.ItemName = slot.ItemName;
+                copy.InitialValue = slot.InitialValue;
+                copy.MinimumValue = slot.MinimumValue;
+                copy.MaximumValue = slot.MaximumValue;
+                copy.OnMinimumReached = slot.OnMinimumReached;
+                copy.OnMaximumReached = slot.OnMaximumReached;
+                copy.CurrentValue = slot.CurrentValue;
+                invManager.Inventory.Add(copy);
+            }
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GarageGames.Torque.Core;
 using GarageGames.Torque.PlatformerFramework;
 using GarageGames.Torque.T2D;
@@ -71,6 +72,38 @@ namespace PlatformerStarter.Tests
                 (b.Components.FindComponent<Actor_AIFly>().PathNodeObject == node) + " " + Math.Round(maxX[b], 2) + " " + (b.Position.X < 10)));
             GameHost.UnloadAll();
             Xunit.Assert.Equal(new List<string> { "True 14 True", "True 14 True" }, bats);
+        }
+
+        /// <summary>
+        /// JOBS 26: two spawns of one template each keep their own inventory, and each answers
+        /// the template's effect and swap events itself.
+        /// </summary>
+        [Fact]
+        public void SpawnsOfOneTemplateKeepTheirOwnInventoryEffectsAndSwaps()
+        {
+            GameHost.LoadLevel("en_clones");
+            GameHost.Frames(10);
+            List<T2DSceneObject> imps = GameHost.Run(() => _spawned());
+            List<float> gold = GameHost.Run(() =>
+            {
+                Pickup_Inventory.InventoryModifier mod = new Pickup_Inventory.InventoryModifier();
+                mod.Object = imps[0];
+                mod.InventoryItem = "gold";
+                mod.Modifier = 2;
+                Inventory_Manager.Instance.Update_Inventory(new List<Pickup_Inventory.InventoryModifier> { mod });
+                return imps.ConvertAll(i => i.Components.FindComponent<Inventory_Manager>().Inventory[0].CurrentValue);
+            });
+            EventTests.Post("ev_puff");
+            GameHost.Frames(2);
+            List<int> effects = GameHost.Run(() => imps.ConvertAll(i => TorqueObjectDatabase.Instance.CurrentFolder.OfType<T2DParticleEffect>().Count(e => e.MountedTo == i)));
+            EventTests.Post("ev_grow");
+            GameHost.Frames(3);
+            int[] after = GameHost.Run(() => new[] { imps.Count(i => i.IsRegistered),
+                TorqueObjectDatabase.Instance.CurrentFolder.OfType<T2DSceneObject>().Count(o => o.IsRegistered && o.Size == new Vector2(2, 8)) });
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(new List<float> { 2, 0 }, gold);
+            Xunit.Assert.Equal(new List<int> { 1, 1 }, effects);
+            Xunit.Assert.Equal(new[] { 0, 2 }, after);
         }
     
         /// <summary>
