@@ -221,10 +221,11 @@ namespace PlatformerStarter
                 }
 
                 // A modifier aimed at any object with a player component is redirected to the
-                // current player actor.
+                // current player actor; with no player actor registered, nothing changes.
                 if (!foundNothing && actor.Components.FindComponent<Actor_PlayerComponent>() != null)
                 {
                     actor = Game.Instance.GetPlayerActor(false);
+                    foundNothing = actor == null;
                 }
 
                 Inventory_Manager invManager = new Inventory_Manager();

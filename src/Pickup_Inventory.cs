@@ -168,13 +168,19 @@ namespace PlatformerStarter
                 }
             }
 
+            // A platform only stops the fall; it never collects the pickup.
+            if (theirObject.TestObjectType(PlatformerData.PlatformObjectType))
+            {
+                return;
+            }
+
             if (!theirObject.TestObjectType(PlatformerData.PlayerObjectType) && _playerOnly)
             {
                 return;
             }
 
-            // Without SelectedOnly, and with PlayerOnly off, any contact that gets this far, a
-            // platform included, consumes the pickup.
+            // Without SelectedOnly, and with PlayerOnly off, any other contact that gets this far
+            // consumes the pickup.
             if (_triggerType == TriggerType.SelectedOnly)
             {
                 if (!theirObject.TestObjectType(_triggerWith)) return;

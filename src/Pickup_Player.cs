@@ -156,7 +156,13 @@ namespace PlatformerStarter
                 }
             }
 
-            // Unless SelectedOnly is set, any contact, a platform included, consumes the pickup.
+            // A platform only stops the fall; it never collects the pickup.
+            if (theirObject.TestObjectType(PlatformerData.PlatformObjectType))
+            {
+                return;
+            }
+
+            // Unless SelectedOnly is set, any other contact consumes the pickup.
             if (_triggerType == TriggerType.SelectedOnly)
             {
                 if (!theirObject.TestObjectType(_triggerWith)) return;

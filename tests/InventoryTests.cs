@@ -67,6 +67,27 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(1, heard[0]);
         }
 
+        /// <summary>A change aimed at the player while no player actor is registered changes nothing.</summary>
+        [Fact]
+        public void UpdateInventoryWithNoPlayerActorChangesNothing()
+        {
+            GameHost.LoadLevel("ev_inventory");
+            GameHost.Frames(3);
+            float coins = GameHost.Run(() =>
+            {
+                T2DSceneObject player = Player();
+                TorqueObjectDatabase.Instance.Unregister(player);
+                Pickup_Inventory.InventoryModifier mod = new Pickup_Inventory.InventoryModifier();
+                mod.Object = player;
+                mod.InventoryItem = "coins";
+                mod.Modifier = 1;
+                Inventory_Manager.Instance.Update_Inventory(new List<Pickup_Inventory.InventoryModifier> { mod });
+                return player.Components.FindComponent<Inventory_Manager>().Inventory[0].CurrentValue;
+            });
+            GameHost.UnloadAll();
+            Xunit.Assert.Equal(1, coins);
+        }
+
         /// <summary>JOBS 19: the player touching an inventory pickup collects it into its slot.</summary>
         [Fact]
         public void InventoryPickupIsCollected()
@@ -80,14 +101,18 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.True(gone);
         }
 
-        /// <summary>JOBS 19: a pickup with gravity falls onto the ground and rests there, not taken by the ground.</summary>
-        [Fact]
-        public void FallingPickupRestsOnTheGround()
+        /// <summary>JOBS 19, 20: a pickup with gravity falls onto the ground and rests there, not taken by the
+        /// ground, also when it is not for the player only.</summary>
+        [Theory]
+        [InlineData("fallingCoin")]
+        [InlineData("freeCoin")]
+        [InlineData("fallingHeart")]
+        public void FallingPickupRestsOnTheGround(string name)
         {
             GameHost.LoadLevel("ev_inventory");
             GameHost.Frames(60);
-            T2DSceneObject coin = GameHost.Run(() => TorqueObjectDatabase.Instance.FindObject<T2DSceneObject>("fallingCoin"));
-            float y = GameHost.Run(() => coin.Position.Y);
+            T2DSceneObject coin = GameHost.Run(() => TorqueObjectDatabase.Instance.FindObject<T2DSceneObject>(name));
+            float y = GameHost.Run(() => coin == null ? float.NaN : coin.Position.Y);
             GameHost.UnloadAll();
             Xunit.Assert.NotNull(coin);
             Xunit.Assert.InRange(y, 7f, 9f);
