@@ -185,8 +185,9 @@ namespace PlatformerStarter
         #endregion
 
         /// <summary>
-        /// Each update, attacks when the player is in an enabled range. Otherwise it resumes patrol
-        /// or idle.
+        /// Each update, attacks when the player is in an enabled range. Once the player is beyond
+        /// the range of each attack the actor has, it resumes patrol or idle; an attack under way
+        /// is left to finish.
         /// </summary>
         protected override void _preUpdate(float elapsed)
         {
@@ -218,7 +219,7 @@ namespace PlatformerStarter
                 // idle state below.
                 return;
             }
-            else if ((_aiMeleeDistance < DistanceToPlayer) || (_aiShootDistance <DistanceToPlayer))
+            else if ((!_abilityMelee || _aiMeleeDistance < DistanceToPlayer) && (!_abilityShoot || _aiShootDistance <DistanceToPlayer))
             {
 
 

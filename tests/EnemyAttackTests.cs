@@ -35,6 +35,19 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.True(swinging);
             Xunit.Assert.True(swung);
         }
+
+        /// <summary>JOBS 24: a patrolling walker stands still while it swings at a player in melee range.</summary>
+        [Fact]
+        public void PatrollingWalkerStandsStillWhileItSwings()
+        {
+            GameHost.LoadLevel("en_guard");
+            GameHost.Frames(12);
+            float x = GameHost.Run(() => _find("guard").Position.X);
+            bool swinging = GameHost.Run(() => _find("guard").GetMountedObject(0) != null);
+            GameHost.UnloadAll();
+            Xunit.Assert.True(swinging);
+            Xunit.Assert.InRange(x, 7.5f, 8f);
+        }
     
         private static int _projectiles()
         {
