@@ -112,6 +112,7 @@ namespace PlatformerStarter
             Actor_PlayerComponent getBtObj2 = obj as Actor_PlayerComponent;
             getBtObj2.Camera_Location = this.Camera_Location;
             getBtObj2.Camera_Adhesion = this.Camera_Adhesion;
+            getBtObj2.Camera_Rotation = this.Camera_Rotation;
         }
 
         /// check to see if cheats are enabled

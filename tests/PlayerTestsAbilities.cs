@@ -230,6 +230,8 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(1, spawned);
         }
 
+        /// <summary>The swap key replaces the player with a clone of its swap actor, whose camera rotation setting
+        /// the clone keeps: the camera follows its rotation.</summary>
         [Fact]
         public void SwapKeyReplacesThePlayerWithTheSwapActor()
         {
@@ -238,11 +240,15 @@ namespace PlatformerStarter.Tests
             GameHost.Press(Keys.Tab);
             GameHost.Frames(3);
             var after = GameHost.Run(() => new { Player = Game.Instance.GetPlayerActor(), Named = Obj("player"), before.IsRegistered });
+            GameHost.Run(() => after.Player.Rotation = 30);
+            GameHost.Frames(1);
+            float camera = GameHost.Run(() => Obj("Camera").Rotation);
             GameHost.UnloadAll();
             Xunit.Assert.NotSame(before, after.Player);
             Xunit.Assert.Same(after.Named, after.Player);
             Xunit.Assert.Equal(new Microsoft.Xna.Framework.Vector2(2, 4), after.Player.Size);
             Xunit.Assert.False(after.IsRegistered);
+            Xunit.Assert.Equal(30, camera);
         }
     }
 }
