@@ -182,10 +182,10 @@ namespace PlatformerStarter
 			owner.Components.FindComponent<Actor_WorldComponent>().AllowJumpDown = AllowJumpDown;
 			owner.Components.FindComponent<Actor_WorldComponent>().AllowJumpDown = AllowJumpDown;
 			owner.Components.FindComponent<Actor_WorldComponent>().AllowHorizontalMove = AllowHorizontalMove;
-			// All three animations, including the actor's climb jump animation, get JumpSound.
-			// RunJumpSound is never read here.
+			// The run jump animation gets RunJumpSound; the jump and the actor's climb jump
+			// animations get JumpSound.
 			owner.Components.FindComponent<Actor_WorldComponent>().SetAnimSound(JumpAnim,_jumpSoundList[0].JumpSound);
-			owner.Components.FindComponent<Actor_WorldComponent>().SetAnimSound(RunJumpAnim,_jumpSoundList[0].JumpSound);
+			owner.Components.FindComponent<Actor_WorldComponent>().SetAnimSound(RunJumpAnim,_jumpSoundList[0].RunJumpSound);
 			owner.Components.FindComponent<Actor_WorldComponent>().SetAnimSound(
 				owner.Components.FindComponent<Actor_WorldComponent>().ClimbJumpAnim,
 				_jumpSoundList[0].JumpSound);

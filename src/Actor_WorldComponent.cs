@@ -362,12 +362,12 @@ namespace PlatformerStarter
         {
             get
             {
-                return _shootSpawnTimeout;
+                return _shootSpawnTimeout / 1000.0f;
             }
             set
             {
                 // The value is given in seconds and stored in milliseconds, to match TorqueTime.
-                // The getter returns the stored millisecond value, not the seconds that were set.
+                // The getter turns the stored value back into seconds.
                 _shootSpawnTimeout = value * 1000.0f;
             }
         }
@@ -383,12 +383,12 @@ namespace PlatformerStarter
         {
             get
             {
-                return _meleeAttackTimeout;
+                return _meleeAttackTimeout / 1000.0f;
             }
             set
             {
                 // Seconds in, milliseconds stored, as with TimeBetweenShots. The getter returns
-                // milliseconds.
+                // seconds.
                 _meleeAttackTimeout = value * 1000.0f;
             }
         }
@@ -2051,7 +2051,7 @@ namespace PlatformerStarter
             // _maxGroundNormalY is set to -0.707 in _OnRegister, so under normal gravity a surface
             // counts as floor when its normal points up by at least about 45 degrees. With gravity
             // flipped, the test is mirrored so ceilings act as floor.
-            bool floorImpact = _gravityFlipped ? info.Normal.Y >= _maxGroundNormalY : info.Normal.Y <= _maxGroundNormalY;
+            bool floorImpact = _gravityFlipped ? info.Normal.Y >= -_maxGroundNormalY : info.Normal.Y <= _maxGroundNormalY;
 
             Vector2 ourVelocity = _actor.Physics.Velocity - theirVelocity;
 
@@ -2532,13 +2532,12 @@ namespace PlatformerStarter
 
             _soundBank = "General";
 
-            // _actorSounds[0] is guaranteed by _OnRegister. IdleAnim receives both IdleSound and
-            // LandingSound, and the second call sets the sound event on the same animation again.
+            // _actorSounds[0] is guaranteed by _OnRegister.
             SetAnimSound(IdleAnim, _actorSounds[0].IdleSound);
             SetAnimSound(DamageAnim, _actorSounds[0].DamagedSound);
             SetAnimSound(DieAnim, _actorSounds[0].DyingSound);
             SetAnimSound(FallAnim, _actorSounds[0].FallingSound);
-            SetAnimSound(IdleAnim, _actorSounds[0].LandingSound);
+            SetAnimSound(LandingAnim, _actorSounds[0].LandingSound);
 
             SetStepAnimSound(_runStepAnimations);
         }
@@ -3024,12 +3023,15 @@ namespace PlatformerStarter
                         }
                     }
 
-                    // Below this point, only flipped-gravity ground frames run. Normal-gravity
-                    // ground contact clears the sticky-ready flag.
+                    // Below this point, only flipped-gravity ground frames and rotation resets run.
+                    // Normal-gravity ground contact clears the sticky-ready flag.
                     if (a._gravityFlipped == false)
                     {
                         a._gravityStickyReady = false;
-                        return;
+                        if (a._resetOrientation == 0)
+                        {
+                            return;
+                        }
                     }
 
                     // The rotation reset steps by ResetAngularVelocity degrees per frame. With 10,
