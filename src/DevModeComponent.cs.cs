@@ -74,7 +74,7 @@ using GarageGames.Torque.GUI;
 		protected double _lastFrameRate;
 		protected double _averageFrameRate;
 		protected double _previousAverageFrameRate;
-		protected double _sumLastTenFrames;
+		protected double _sumFrameRates;
 		protected int _frameCounter;
 
         // Memory stuff
@@ -181,15 +181,14 @@ using GarageGames.Torque.GUI;
 				if (ShowFPS)
 				{
 					// FPS stuff
-					_sumLastTenFrames += framerate.CurrentFramerate;
-					// Despite the field's name, samples are summed over 60 ticks. For example, 60
-					// ticks at 55 FPS give 3300 / 60 = 55 avg. Partial sums survive toggling
-					// ShowFPS.
+					_sumFrameRates += framerate.CurrentFramerate;
+					// Samples are summed over 60 ticks. For example, 60 ticks at 55 FPS give
+					// 3300 / 60 = 55 avg. Partial sums survive toggling ShowFPS.
 					_frameCounter += 1;
 					if (_frameCounter == 60)
 					{
-						_averageFrameRate = _sumLastTenFrames / 60;
-						_sumLastTenFrames = 0;
+						_averageFrameRate = _sumFrameRates / 60;
+						_sumFrameRates = 0;
 						_frameCounter = 0;
 
 						// Set color based on whether average framerate is better than or worse than before
