@@ -305,18 +305,18 @@ namespace PlatformerStarter
                 T2DStaticSprite tempButton = _buttonList[i]._sceneObject;
                 // The Y of the top edge is weighted by 10000 so rows sort first and X only breaks
                 // ties; a top of 2 with X of 5 gives 20005. X beyond about ±5000 will mix rows.
-                float num = 10000 * (tempButton.Position.Y - tempButton.Size.Y / 2) + tempButton.Position.X;
-                _ascendingList.Add(num);
+                float sortKey = 10000 * (tempButton.Position.Y - tempButton.Size.Y / 2) + tempButton.Position.X;
+                _ascendingList.Add(sortKey);
             }
             _ascendingList.Sort(); // hooray for sorting!
 
             // Determine index on menu ordering
             for (int i = 0; i < _ascendingList.Count; i++)
             {
-                float num = 10000 * (_sceneObject.Position.Y - _sceneObject.Size.Y / 2) + _sceneObject.Position.X;
+                float sortKey = 10000 * (_sceneObject.Position.Y - _sceneObject.Size.Y / 2) + _sceneObject.Position.X;
                 // A match within 0.01 stands in for equality; two buttons at the same place get
                 // the same index.
-                if(num <= (_ascendingList[i] + 0.01f) && num >= (_ascendingList[i] - 0.01f))
+                if(sortKey <= (_ascendingList[i] + 0.01f) && sortKey >= (_ascendingList[i] - 0.01f))
                 {
                     _order = i;
                     return;
