@@ -263,8 +263,7 @@ namespace PlatformerStarter
 
             if (_nextSceneList.Count == 0)
             {
-                stringList nextScene = new stringList();
-                _nextSceneList.Add(nextScene);
+                _nextSceneList.Add(new stringList());
             }
 
             ProcessList.Instance.AddTickCallback(Owner, this);

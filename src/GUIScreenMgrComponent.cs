@@ -140,8 +140,7 @@ namespace PlatformerStarter
 			//if there are no elements, make one
 			if (_nextSceneList.Count == 0)
 			{
-				stringList newList = new stringList();
-				_nextSceneList.Add(newList);
+				_nextSceneList.Add(new stringList());
 			}
 			
 			// With no scene name and ExitGame off, BeginScene still runs, but with zero duration
