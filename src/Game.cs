@@ -808,8 +808,8 @@ namespace PlatformerStarter
             // is up, so a held A does not carry over into the GUI.
             if (DisableMenuInput == true)
             {
-                GamePadState playerOne = GamePad.GetState(GameStarter.CurrentPlayerIndex);
-                if (playerOne.Buttons.A == ButtonState.Released)
+                GamePadState playerPad = GamePad.GetState(GameStarter.CurrentPlayerIndex);
+                if (playerPad.Buttons.A == ButtonState.Released)
                 {
                     DisableMenuInput = false;
                     InputManager.Instance.PushInputMap(GUIScreenMgr.Instance.GuiScreenMgrInputMap);       // make the WASD and Arrow Keys work
