@@ -440,10 +440,10 @@ namespace PlatformerStarter
             DevConsole.Log("Starting BeginLevelEvent");
             foreach (TorqueObject to in TorqueObjectDatabase.Instance.CurrentFolder)
             {
-                TorqueComponent tc = to.Components.FindComponent<HUD_Timer>();
-                if (tc != null && (tc as HUD_Timer).TimerCarriesOver)
+                HUD_Timer timer = to.Components.FindComponent<HUD_Timer>();
+                if (timer != null && timer.TimerCarriesOver)
                 {
-                    PersistenceManager.SetStringValue("leveltime", (tc as HUD_Timer).StartTime.ToString());
+                    PersistenceManager.SetStringValue("leveltime", timer.StartTime.ToString());
                     break;
                 }
             }
@@ -568,10 +568,10 @@ namespace PlatformerStarter
                 PersistenceManager.SetStringValue("player-lives", player_ac.Lives.ToString());
                 foreach (TorqueObject to in TorqueObjectDatabase.Instance.CurrentFolder)
                 {
-                    TorqueComponent tc = to.Components.FindComponent<HUD_Timer>();
-                    if (tc != null && (tc as HUD_Timer).TimerCarriesOver)
+                    HUD_Timer timer = to.Components.FindComponent<HUD_Timer>();
+                    if (timer != null && timer.TimerCarriesOver)
                     {
-                        PersistenceManager.SetStringValue("leveltime", (tc as HUD_Timer).CurrentTime.ToString());
+                        PersistenceManager.SetStringValue("leveltime", timer.CurrentTime.ToString());
                         break;
                     }
                 }
