@@ -46,11 +46,11 @@ namespace PlatformerStarter
         {
             base.CopyTo(obj);
 
-            PhysicsVolume_Component myBoost = obj as PhysicsVolume_Component;
-            myBoost.Type = this.Type;
-            myBoost.TriggerWith = this.TriggerWith;
-            myBoost.ForceIncrement = this.ForceIncrement;
-            myBoost.ForceDirection = this.ForceDirection;
+            PhysicsVolume_Component volume = obj as PhysicsVolume_Component;
+            volume.Type = this.Type;
+            volume.TriggerWith = this.TriggerWith;
+            volume.ForceIncrement = this.ForceIncrement;
+            volume.ForceDirection = this.ForceDirection;
         }
 
         protected override void _onEnter(T2DSceneObject ourObject, T2DSceneObject theirObject, T2DCollisionInfo info)
