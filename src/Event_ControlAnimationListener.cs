@@ -99,7 +99,7 @@ namespace PlatformerStarter
                 // nothing, but the PlayOnLoad check below dereferences it.
                 _sprite = owner as T2DAnimatedSprite;
                 Game.Instance.EventManager.RegisterListener(this);
-                ProcessList.Instance.AddTickCallback(owner, (ITickObject)this);
+                ProcessList.Instance.AddTickCallback(owner, this);
 
                 OnTriggered = ControlAnimationEvent;
 

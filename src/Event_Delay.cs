@@ -120,7 +120,7 @@ namespace PlatformerStarter
 	    {
 	        if (_startTime < 0) return;
 	   
-	        double time = (double)(GetTimeSeconds() - _startTime);
+	        double time = GetTimeSeconds() - _startTime;
 	   
 	        // Only new time is processed. Each event whose delay falls in the range (last
 	        // processed time, now] is posted exactly once per loop.

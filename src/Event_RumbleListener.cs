@@ -64,7 +64,7 @@ namespace PlatformerStarter
             public void Init(TorqueObject Owner, List<RumbleUnit> rumbleunits)
             {
                 Game.Instance.EventManager.RegisterListener(this);
-                ProcessList.Instance.AddTickCallback(Owner, (ITickObject)this);
+                ProcessList.Instance.AddTickCallback(Owner, this);
                 
                 OnTriggered = Rumble;
 
