@@ -154,19 +154,19 @@ namespace PlatformerStarter
         {
             // The pending queue is copied and cleared before dispatch, so events posted by
             // listeners during dispatch wait until the next tick.
-            Queue<string> _tempPendingEvents = new Queue<string>(_pendingEvents);
+            Queue<string> tempPendingEvents = new Queue<string>(_pendingEvents);
             _pendingEvents.Clear();
 
             foreach (string s in _permanentEvents)
             {
-                _tempPendingEvents.Enqueue(s);
+                tempPendingEvents.Enqueue(s);
             }
 
             // All listeners share one queue instance. A listener that dequeues from it changes
             // what later listeners see.
             foreach (IEvent_ListenerComponent element in _listEventListeners)
             {
-                element.RespondToEvents(_tempPendingEvents);
+                element.RespondToEvents(tempPendingEvents);
             }
         }
     }
