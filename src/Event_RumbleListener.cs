@@ -61,10 +61,10 @@ namespace PlatformerStarter
                 pRU._timeToEndRumble = Game.Instance.Time + pRU.Duration * 1000;
             }
 
-            public void Init(TorqueObject Owner, List<RumbleUnit> rumbleunits)
+            public void Init(TorqueObject owner, List<RumbleUnit> rumbleunits)
             {
                 Game.Instance.EventManager.RegisterListener(this);
-                ProcessList.Instance.AddTickCallback(Owner, this);
+                ProcessList.Instance.AddTickCallback(owner, this);
                 
                 OnTriggered = Rumble;
 
@@ -103,17 +103,17 @@ namespace PlatformerStarter
                 {
                     // Motors are stopped only if no sibling unit is still rumbling, so one unit
                     // ending does not cut off another.
-                    bool result = true;
+                    bool noUnitRumbling = true;
                     for (int i = 0; i < _parentRumbleUnits.Count; i++)
                     {
                         if (_parentRumbleUnits[i].IsRumbling())
                         {
-                            result = false;
+                            noUnitRumbling = false;
                             break;
                         }
                     }
 
-                    if (result)
+                    if (noUnitRumbling)
                         GamePad.SetVibration(PlayerIndex.One, 0.0f, 0.0f);
                 }
             }
