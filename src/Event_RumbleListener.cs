@@ -198,7 +198,7 @@ namespace PlatformerStarter
         {
             bool useHUDArray = true;
             GarageGames.Torque.T2D.T2DSceneObject pActor;
-            bool bActorFound;
+            bool bItemFound;
 
             List<EventsInventoryModifier> EIModifiers = (self as Event_InventoryModifierListener).InvModifiers;
             foreach (EventsInventoryModifier pModifier in EIModifiers)
@@ -229,14 +229,14 @@ namespace PlatformerStarter
                         Inventory_Manager pInvMan = pActor.Components.FindComponent<Inventory_Manager>();
                         if (pInvMan != null)
                         {
-                            bActorFound = false;
+                            bItemFound = false;
                             foreach (Inventory_Manager.InventorySlot pSlot in pInvMan.Inventory)
                             {
                                 // Every slot with a matching name is changed, not only the first;
                                 // the name match here is case sensitive.
                                 if (pSlot.ItemName == pModifier.ItemName)
                                 {
-                                    bActorFound = true;
+                                    bItemFound = true;
                                     
                                     switch (pModifier.Modifier)
                                     {
@@ -259,7 +259,7 @@ namespace PlatformerStarter
                                 }
                             }
 
-                            if (!bActorFound)
+                            if (!bItemFound)
                             {
                                 GarageGames.Torque.Core.DevConsole.Error("Event_InventoryModifierListener -> OnInventoryModify: " + pModifier.ItemName + " not found on actor '" + pModifier.Actor.Name + "'");
                             }
@@ -271,11 +271,11 @@ namespace PlatformerStarter
                     }
                     else if(IsHUDArrayVar == useHUDArray){
                             Actor_PlayerComponent pActorPC = pActor.Components.FindComponent<Actor_PlayerComponent>();
-                            bActorFound = false;
+                            bItemFound = false;
                             switch (pModifier.ItemName.ToUpper())
                             {
                                 case "LIVES":
-                                    bActorFound = true;
+                                    bItemFound = true;
                                     // Lives and armour only react to Plus1 and Minus1; the min/max
                                     // options leave them unchanged.
                                     switch (pModifier.Modifier)
@@ -290,7 +290,7 @@ namespace PlatformerStarter
                                     Game.Instance.RecheckInventories = true;
                                     break;
                                 case "ARMOR":
-                                    bActorFound = true;
+                                    bItemFound = true;
                                     switch (pModifier.Modifier)
                                     {
                                         case EventsInventoryModifier._ModifierOptions.Plus1:
@@ -303,7 +303,7 @@ namespace PlatformerStarter
                                     Game.Instance.RecheckInventories = true;
                                     break;
                                 case "HEALTH":
-                                    bActorFound = true;
+                                    bItemFound = true;
                                     switch (pModifier.Modifier)
                                     {
                                         case EventsInventoryModifier._ModifierOptions.Plus1:
@@ -322,7 +322,7 @@ namespace PlatformerStarter
                                     break;
                             }
 
-                            if (!bActorFound)
+                            if (!bItemFound)
                             {
                                 GarageGames.Torque.Core.DevConsole.Error("Event_InventoryModifierListener -> OnInventoryModify: " + pModifier.ItemName + " not found on actor '" + pModifier.Actor.Name + "'");
                             }
