@@ -52,11 +52,11 @@ namespace PlatformerStarter
 			Event_LoopingSoundListener listener = self as Event_LoopingSoundListener;
 			// Only the first entry of SoundToPlay is used. An empty list throws here, and an empty
 			// string means no sound.
-			String unitName = listener._sound[0];
-			if (unitName != "")
+			String soundName = listener._sound[0];
+			if (soundName != "")
 			{
 
-				listener._playSound(unitName, true);
+				listener._playSound(soundName, true);
 			}
 		}
 
@@ -202,11 +202,11 @@ namespace PlatformerStarter
 
 			// Only the first entry of MusicToPlay is used. An empty string leaves the current
 			// music unchanged.
-			String unitName = (self as Event_MusicListener)._playMusic[0];
+			String musicName = (self as Event_MusicListener)._playMusic[0];
 
-			if (unitName != "")
+			if (musicName != "")
 			{
-				Game.Instance.ChangeMusic(unitName);
+				Game.Instance.ChangeMusic(musicName);
 			}
 		}
 
