@@ -203,13 +203,13 @@ namespace PlatformerStarter
         {
             base.CopyTo(obj);
 
-            Event_ControlAnimationListener unit = obj as Event_ControlAnimationListener;
-            unit.ControlUnits = new List<ControlUnit>();
+            Event_ControlAnimationListener listener = obj as Event_ControlAnimationListener;
+            listener.ControlUnits = new List<ControlUnit>();
             foreach (ControlUnit controlUnit in ControlUnits)
             {
                 ControlUnit copy = new ControlUnit();
                 controlUnit.CopyTo(copy);
-                unit.ControlUnits.Add(copy);
+                listener.ControlUnits.Add(copy);
             }
         }
 
