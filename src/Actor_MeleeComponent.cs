@@ -64,7 +64,7 @@ namespace PlatformerStarter
                 {
                     // Damage is applied on every collision reported, and the weapon object is
                     // passed as the source.
-                    theirObject.Components.FindComponent<ActorComponent>().TakeDamage((float)_meleeDamage, ourObject);
+                    theirObject.Components.FindComponent<ActorComponent>().TakeDamage(_meleeDamage, ourObject);
                 }
             }
         }
@@ -75,9 +75,9 @@ namespace PlatformerStarter
         public override void CopyTo(TorqueComponent obj)
         {
             base.CopyTo(obj);
-            Actor_MeleeComponent getBtObj2 = obj as Actor_MeleeComponent;
-            getBtObj2.MeleeDamage = this.MeleeDamage;
-            getBtObj2.AttackAnim = this.AttackAnim;
+            Actor_MeleeComponent meleeComponent = obj as Actor_MeleeComponent;
+            meleeComponent.MeleeDamage = this.MeleeDamage;
+            meleeComponent.AttackAnim = this.AttackAnim;
         }
         #endregion
 

@@ -109,10 +109,10 @@ namespace PlatformerStarter
         public override void CopyTo(TorqueComponent obj)
         {
             base.CopyTo(obj);
-            Actor_PlayerComponent getBtObj2 = obj as Actor_PlayerComponent;
-            getBtObj2.Camera_Location = this.Camera_Location;
-            getBtObj2.Camera_Adhesion = this.Camera_Adhesion;
-            getBtObj2.Camera_Rotation = this.Camera_Rotation;
+            Actor_PlayerComponent playerComponent = obj as Actor_PlayerComponent;
+            playerComponent.Camera_Location = this.Camera_Location;
+            playerComponent.Camera_Adhesion = this.Camera_Adhesion;
+            playerComponent.Camera_Rotation = this.Camera_Rotation;
         }
 
         /// check to see if cheats are enabled
