@@ -70,11 +70,11 @@ namespace PlatformerStarter
         public override void CopyTo(TorqueComponent obj)
         {
             base.CopyTo(obj);
-            Ability_GrabComponent dom = obj as Ability_GrabComponent;
+            Ability_GrabComponent grab = obj as Ability_GrabComponent;
             // The list reference is shared, so the copy and the source edit the same stringList
             // entries.
-            dom.GrabSounds = GrabSounds;
-            dom.GrabObjectTypes = GrabObjectTypes;
+            grab.GrabSounds = GrabSounds;
+            grab.GrabObjectTypes = GrabObjectTypes;
         }
 
         protected override bool _OnRegister(TorqueObject owner)

@@ -21,7 +21,7 @@ namespace PlatformerStarter
 		protected float _jumpForce = 135.0f;
 		protected float _jumpTimeThreshold = 0.1f;
 		protected float _jumpDownTimeout = 0.18f;
-		protected bool _allowJHorizontalMove = true;
+		protected bool _allowHorizontalMove = true;
 		
 		protected bool  _allowJumpDown = false;
 		protected T2DAnimationData _runJumpAnim = null;
@@ -61,8 +61,8 @@ namespace PlatformerStarter
 		[TorqueXmlSchemaType(DefaultValue = "1")]
 		public bool AllowHorizontalMove
 		{
-			get { return _allowJHorizontalMove; }
-			set { _allowJHorizontalMove = value; }
+			get { return _allowHorizontalMove; }
+			set { _allowHorizontalMove = value; }
 		}
 		[TorqueXmlSchemaType(DefaultValue = "135")]
 		public float JumpForce 

@@ -23,16 +23,16 @@ namespace PlatformerStarter
                 // that are not Actor_AIComponent.
                 _hitWall = true;
 
-                Actor_AIComponent goActor = actor as Actor_AIComponent;
-                if (goActor == null)
+                Actor_AIComponent aiActor = actor as Actor_AIComponent;
+                if (aiActor == null)
                     return;
 
                 // Flipping the direction keeps CurrentDirection matched to the patrol state the
                 // flag will select.
-                if (goActor.CurrentDirection == Actor_AIComponent._enumAIDirection.Left)
-                    goActor.CurrentDirection = Actor_AIComponent._enumAIDirection.Right;
+                if (aiActor.CurrentDirection == Actor_AIComponent._enumAIDirection.Left)
+                    aiActor.CurrentDirection = Actor_AIComponent._enumAIDirection.Right;
                 else
-                    goActor.CurrentDirection = Actor_AIComponent._enumAIDirection.Left;
+                    aiActor.CurrentDirection = Actor_AIComponent._enumAIDirection.Left;
             }
         }
 
