@@ -82,12 +82,12 @@ namespace PlatformerStarter
            T2DCollisionInfo info, ref T2DResolveCollisionDelegate resolve, ref T2DCollisionMaterial physicsMaterial)
         {
             base.OnWorldLimit(ourObject,theirObject, info, ref resolve, ref physicsMaterial);
-            // Both distances are measured on X, vy to the right limit. For example, with limits 0
-            // and 100 and X = 95, vx is 95 and vy is 5, so the actor turns left.
-            double vx = Math.Abs(_owner.Position.X - _WorldLimitMinX);
-            double vy = Math.Abs(_owner.Position.X - _WorldLimitMaxX);
+            // Both distances are measured on X. For example, with limits 0 and 100 and X = 95,
+            // distanceToMin is 95 and distanceToMax is 5, so the actor turns left.
+            double distanceToMin = Math.Abs(_owner.Position.X - _WorldLimitMinX);
+            double distanceToMax = Math.Abs(_owner.Position.X - _WorldLimitMaxX);
 
-            if (vy < vx)
+            if (distanceToMax < distanceToMin)
             {
                 _owner.FlipX = true;
                 CurrentDirection = _enumAIDirection.Left;
@@ -111,7 +111,7 @@ namespace PlatformerStarter
                 return;
 
             // Dead actors skip both the player handling and the base collision handling.
-            if (!((Actor_AIComponent)_owner.Components.FindComponent<Actor_AIComponent>()).Alive)
+            if (!_owner.Components.FindComponent<Actor_AIComponent>().Alive)
                 return;
             if (theirObject.TestObjectType(PlatformerData.PlayerObjectType))
             {
@@ -149,7 +149,7 @@ namespace PlatformerStarter
         public override void FinishMeleeAttack()
         {
             base.FinishMeleeAttack();
-            if (!((Actor_AIComponent)_owner.Components.FindComponent<Actor_AIComponent>()).Alive)
+            if (!_owner.Components.FindComponent<Actor_AIComponent>().Alive)
                 return;
 
             // Returns to idle, or to patrol in the direction it currently faces.
@@ -194,7 +194,7 @@ namespace PlatformerStarter
             
             base._preUpdate(elapsed);
 
-            if (!((Actor_AIComponent)_owner.Components.FindComponent<Actor_AIComponent>()).Alive)
+            if (!_owner.Components.FindComponent<Actor_AIComponent>().Alive)
                 return;
 
             float DistanceToPlayer = _getDistanceToPlayer();
