@@ -141,9 +141,7 @@ namespace PlatformerStarter
         /// </summary>
         public override void Shoot()
         {
-            float checkShootSpawnTimeout = TorqueEngineComponent.Instance.TorqueTime;
-
-            if (checkShootSpawnTimeout < _shootSpawnTimeout)
+            if (TorqueEngineComponent.Instance.TorqueTime < _shootSpawnTimeout)
                 return;
 
             base.Shoot();
