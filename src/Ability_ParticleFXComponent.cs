@@ -180,7 +180,7 @@ namespace PlatformerStarter
             public static void OnPlayParticleEffect(IEvent_ListenerComponent self)
             {
                 EventParticleEffect e = self as EventParticleEffect;
-                T2DSceneObject updateObject = ((TorqueObject)e.Owner) as T2DSceneObject;
+                T2DSceneObject updateObject = e.Owner as T2DSceneObject;
 
                 if (updateObject != null)
                 {
