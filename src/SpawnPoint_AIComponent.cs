@@ -79,7 +79,7 @@ namespace PlatformerStarter
                 spawnObject.Position = SceneObject.Position;
 
 
-                SpawnedObjectComponent soc = spawnObject.Components.FindComponent<SpawnedObjectComponent>() as SpawnedObjectComponent;
+                SpawnedObjectComponent soc = spawnObject.Components.FindComponent<SpawnedObjectComponent>();
                 if ((spawnObject.PoolWithComponents) || (soc != null)) // implies object already has script.
                 {
                     Assert.Fatal(soc != null, "When using spawn points to spawn objects with PoolWithComponents turned on, the SpawnedObjectComponent must already be present on the temlate object.");
@@ -92,9 +92,7 @@ namespace PlatformerStarter
                 }
                 else
                 {
-                    SpawnedObjectComponent temp = _getSpawnedComponent();
-
-                    spawnObject.Components.AddComponent(temp);
+                    spawnObject.Components.AddComponent(_getSpawnedComponent());
 
                 }
 

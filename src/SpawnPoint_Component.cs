@@ -88,7 +88,7 @@ namespace PlatformerStarter
                 spawnObject.Position = SceneObject.Position;
 
 
-                SpawnedObjectComponent soc = spawnObject.Components.FindComponent<SpawnedObjectComponent>() as SpawnedObjectComponent;
+                SpawnedObjectComponent soc = spawnObject.Components.FindComponent<SpawnedObjectComponent>();
                 // A pooled template must already carry the SpawnedObjectComponent. Assert.Fatal
                 // stops otherwise, before the component is used.
                 if ((spawnObject.PoolWithComponents) || (soc != null)) // implies object already has script.
@@ -103,9 +103,7 @@ namespace PlatformerStarter
                 }
                 else
                 {
-                    SpawnedObjectComponent temp = _getSpawnedComponent();
-
-                    spawnObject.Components.AddComponent(temp);
+                    spawnObject.Components.AddComponent(_getSpawnedComponent());
 
                 }
 
