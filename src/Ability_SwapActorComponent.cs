@@ -72,7 +72,7 @@ namespace PlatformerStarter
                 T2DSceneObject owner = (self as SwapTheseActors)._owner;
                 if (owner != null)
                 {
-                    ((self as SwapTheseActors)).SwapOwnersActor();
+                    (self as SwapTheseActors).SwapOwnersActor();
                 }
 
             }
@@ -83,15 +83,15 @@ namespace PlatformerStarter
             /// </summary>
             public virtual void SwapOwnersActor()
             {
-                Actor_WorldComponent owner = _owner.Components.FindComponent<Actor_WorldComponent>();
+                Actor_WorldComponent actor = _owner.Components.FindComponent<Actor_WorldComponent>();
 
-                if (owner == null) return;
+                if (actor == null) return;
 
-                owner.SwapActors(_swapActor, _swapActorsAnim, _swapActorsSound);
+                actor.SwapActors(_swapActor, _swapActorsAnim, _swapActorsSound);
 
                 if (_default == true)
                 {
-                    owner.SwapActors(_swapActor, _swapActorsAnim, _swapActorsSound, _default);
+                    actor.SwapActors(_swapActor, _swapActorsAnim, _swapActorsSound, _default);
                 }
             }
 
