@@ -154,10 +154,10 @@ namespace PlatformerStarter
                 // to degrees: velocity (10, 10) gives 45.
                 if (_lastMoveRight == true)
                 {
-                    _actor.Rotation = MathHelper.ToDegrees(((float)Math.Atan2(_actor.Physics.VelocityY, _actor.Physics.VelocityX)));
+                    _actor.Rotation = MathHelper.ToDegrees((float)Math.Atan2(_actor.Physics.VelocityY, _actor.Physics.VelocityX));
                 }
                 else
-                    _actor.Rotation = MathHelper.ToDegrees(((float)Math.Atan2(_actor.Physics.VelocityY, _actor.Physics.VelocityX))) - 180;
+                    _actor.Rotation = MathHelper.ToDegrees((float)Math.Atan2(_actor.Physics.VelocityY, _actor.Physics.VelocityX)) - 180;
             }
         }
 
