@@ -183,7 +183,7 @@ namespace PlatformerStarter
                                                 barObject.SetAnimationFrame(
                                                 Convert.ToUInt32(
                                                     MathHelper.Clamp(
-                                                   _barImage.AnimationFramesList.Count - ((float)playerInfo.Health / _barCellsDelta),
+                                                   _barImage.AnimationFramesList.Count - (playerInfo.Health / _barCellsDelta),
                                                    0,
                                                    _barImage.AnimationFramesList.Count - 1)));
                                                 break;
@@ -251,7 +251,7 @@ namespace PlatformerStarter
                                                 Convert.ToUInt32(
                                                 MathHelper.Clamp(
                                                 (float)Math.Round(
-                                                _barImage.AnimationFramesList.Count - ((float)playerInfo.Armor / _barCellsDelta)),
+                                                _barImage.AnimationFramesList.Count - (playerInfo.Armor / _barCellsDelta)),
                                                 0,
                                                 _barImage.AnimationFramesList.Count - 1)));
                                                 break;
@@ -260,7 +260,7 @@ namespace PlatformerStarter
                                                 Convert.ToUInt32(
                                                 MathHelper.Clamp(
                                                 (float)Math.Round(
-                                                ((float)playerInfo.Armor / _barCellsDelta) - 1),
+                                                (playerInfo.Armor / _barCellsDelta) - 1),
                                                 0,
                                                 _barImage.AnimationFramesList.Count - 1)));
                                                 break;
@@ -343,7 +343,7 @@ namespace PlatformerStarter
                     case _enumBarTypes.Health:
                         // Health is scaled by its maximum. For example, MaxHealth 100 over 20
                         // frames gives 5 health per cell (at least 1, so it never divides by zero).
-                        _barCellsDelta = Math.Max(1, Convert.ToInt32(Math.Round((float)playerInfo.MaxHealth / _barImage.AnimationFramesList.Count)));
+                        _barCellsDelta = Math.Max(1, Convert.ToInt32(Math.Round(playerInfo.MaxHealth / _barImage.AnimationFramesList.Count)));
                         // The first tick shows the full frame, that is MaxHealth, so a lower
                         // health is drawn on the first refresh.
                         _barLastValue = playerInfo.MaxHealth;
@@ -360,7 +360,7 @@ namespace PlatformerStarter
                     case _enumBarTypes.Armor:
                         // Armor is scaled by its value at creation time, so that amount maps to
                         // the full bar. At least 1 per cell, so no armor then does not divide by zero.
-                        _barCellsDelta = Math.Max(1, Convert.ToInt32(Math.Round((float)playerInfo.Armor / _barImage.AnimationFramesList.Count)));
+                        _barCellsDelta = Math.Max(1, Convert.ToInt32(Math.Round(playerInfo.Armor / _barImage.AnimationFramesList.Count)));
                         _barLastValue = playerInfo.Armor;
                         break;
                     case _enumBarTypes.Custom:
@@ -377,9 +377,9 @@ namespace PlatformerStarter
                                     // over 10 frames gives 2 units per cell. 0 to 5 over 10 frames
                                     // gives 2 cells per unit.
                                     if (itemStatus.MaximumValue >= _barImage.AnimationFramesList.Count)
-                                        _barCellsDelta = Math.Max(1, Convert.ToInt32(Math.Round((float)(itemStatus.MaximumValue - itemStatus.MinimumValue) / _barImage.AnimationFramesList.Count)));
+                                        _barCellsDelta = Math.Max(1, Convert.ToInt32(Math.Round((itemStatus.MaximumValue - itemStatus.MinimumValue) / _barImage.AnimationFramesList.Count)));
                                     else
-                                        _barCellsDelta = Convert.ToInt32(Math.Round(_barImage.AnimationFramesList.Count / (float)(itemStatus.MaximumValue - itemStatus.MinimumValue)));
+                                        _barCellsDelta = Convert.ToInt32(Math.Round(_barImage.AnimationFramesList.Count / (itemStatus.MaximumValue - itemStatus.MinimumValue)));
                                     _barLastValue = itemStatus.CurrentValue;
                                 }
                             }
