@@ -202,7 +202,7 @@ namespace PlatformerStarter
                 _GUIHUDNumbersTextStyle = new GUITextStyle();
                 // Default font. The TextSize switch below replaces it.
                 _GUIHUDNumbersTextStyle.FontType = "arial12";
-                _GUIHUDNumbersTextStyle.TextColor[0] = Color.White;
+                _GUIHUDNumbersTextStyle.TextColor[CustomColor.ColorBase] = Color.White;
                 _GUIHUDNumbersTextStyle.SizeToText = true;
 
                 _GUIHUDNumbersText = new GUIText();

@@ -660,7 +660,7 @@ namespace PlatformerStarter
                 _GUIHUDTimerTextStyle = new GUITextStyle();
                 // Placeholder only; the switch below overwrites it from TextSize.
                 _GUIHUDTimerTextStyle.FontType = "arial12";
-                _GUIHUDTimerTextStyle.TextColor[0] = Color.White;
+                _GUIHUDTimerTextStyle.TextColor[CustomColor.ColorBase] = Color.White;
                 _GUIHUDTimerTextStyle.SizeToText = true;
                 _GUIHUDTimerTextStyle.Alignment = TextAlignment.JustifyLeft;
 
