@@ -61,8 +61,8 @@ namespace PlatformerStarter
         {
             if (IsCreated)
             {
-                T2DSceneObject p = Game.Instance.GetPlayerActor(false);
-                if (p != null)
+                T2DSceneObject player = Game.Instance.GetPlayerActor(false);
+                if (player != null)
                 {
                     _elapsed += elapsed;
 

@@ -80,21 +80,21 @@ namespace PlatformerStarter
 
             public static void StartTimer(IEvent_ListenerComponent self)
             {
-                foreach (TorqueObject folder in TorqueObjectDatabase.Instance.CurrentFolder)
+                foreach (TorqueObject hudObject in TorqueObjectDatabase.Instance.CurrentFolder)
                 {
 
                     // The handler ignores self and searches the current folder by name. The timer
                     // must therefore sit on an object named "hud", and every such timer there is
                     // affected. Scene graphs are skipped even if one carries that name.
-                    if (folder.GetType().Name != "T2DSceneGraph" && folder.Name == "hud")
+                    if (hudObject.GetType().Name != "T2DSceneGraph" && hudObject.Name == "hud")
                     {
-                        if (folder.Components.FindComponent<HUD_Timer>() != null)
+                        if (hudObject.Components.FindComponent<HUD_Timer>() != null)
                         {
                             // Ended is final for this handler: a start event never revives a
                             // stopped timer.
-                            if (folder.Components.FindComponent<HUD_Timer>().TimerState != HUD_Timer._enumTimerState.Ended)
+                            if (hudObject.Components.FindComponent<HUD_Timer>().TimerState != HUD_Timer._enumTimerState.Ended)
                             {
-                                folder.Components.FindComponent<HUD_Timer>().TimerState = HUD_Timer._enumTimerState.Running;
+                                hudObject.Components.FindComponent<HUD_Timer>().TimerState = HUD_Timer._enumTimerState.Running;
                             }
                         }
                     }
@@ -145,24 +145,24 @@ namespace PlatformerStarter
 
             public static void PauseTimer(IEvent_ListenerComponent self)
             {
-                foreach (TorqueObject folder in TorqueObjectDatabase.Instance.CurrentFolder)
+                foreach (TorqueObject hudObject in TorqueObjectDatabase.Instance.CurrentFolder)
                 {
 
-                    if (folder.GetType().Name != "T2DSceneGraph" && folder.Name == "hud")
+                    if (hudObject.GetType().Name != "T2DSceneGraph" && hudObject.Name == "hud")
                     {
-                        if (folder.Components.FindComponent<HUD_Timer>() != null)
+                        if (hudObject.Components.FindComponent<HUD_Timer>() != null)
                         {
-                            if (folder.Components.FindComponent<HUD_Timer>().TimerState != HUD_Timer._enumTimerState.Ended)
+                            if (hudObject.Components.FindComponent<HUD_Timer>().TimerState != HUD_Timer._enumTimerState.Ended)
                             {
                                 // This is a toggle, not a plain pause. Paused goes to Running, and
                                 // any other state except Ended goes to Paused, including Created.
-                                if (folder.Components.FindComponent<HUD_Timer>().TimerState == HUD_Timer._enumTimerState.Paused)
+                                if (hudObject.Components.FindComponent<HUD_Timer>().TimerState == HUD_Timer._enumTimerState.Paused)
                                 {
-                                    folder.Components.FindComponent<HUD_Timer>().TimerState = HUD_Timer._enumTimerState.Running;
+                                    hudObject.Components.FindComponent<HUD_Timer>().TimerState = HUD_Timer._enumTimerState.Running;
                                 }
                                 else
                                 {
-                                    folder.Components.FindComponent<HUD_Timer>().TimerState = HUD_Timer._enumTimerState.Paused;
+                                    hudObject.Components.FindComponent<HUD_Timer>().TimerState = HUD_Timer._enumTimerState.Paused;
                                 }
                             }
                         }
@@ -210,15 +210,15 @@ namespace PlatformerStarter
 
             public static void StopTimer(IEvent_ListenerComponent self)
             {
-                foreach (TorqueObject folder in TorqueObjectDatabase.Instance.CurrentFolder)
+                foreach (TorqueObject hudObject in TorqueObjectDatabase.Instance.CurrentFolder)
                 {
-                    if (folder.GetType().Name != "T2DSceneGraph" && folder.Name == "hud")
+                    if (hudObject.GetType().Name != "T2DSceneGraph" && hudObject.Name == "hud")
                     {
-                        if (folder.Components.FindComponent<HUD_Timer>() != null)
+                        if (hudObject.Components.FindComponent<HUD_Timer>() != null)
                         {
                             // Sets Ended unconditionally, even when the timer is already Ended or
                             // was never started.
-                            folder.Components.FindComponent<HUD_Timer>().TimerState = HUD_Timer._enumTimerState.Ended;
+                            hudObject.Components.FindComponent<HUD_Timer>().TimerState = HUD_Timer._enumTimerState.Ended;
                         }
                     }
                 }

@@ -141,13 +141,13 @@ namespace PlatformerStarter.InertiaComponents
                 //Hanldes trigger object pos on safeframe coord system, because trigger objects are not handled by the level editor
                 (Owner as T2DSceneObject).SetPosition(Game.Instance.thisPlatform.ConvertCoordsToSafeFrame((Owner as T2DSceneObject).Position), false);
 
-                GUIStyle HUDBitmapStyle = new GUIStyle();
-                HUDBitmapStyle.IsOpaque = false;
+                GUIStyle windowStyle = new GUIStyle();
+                windowStyle.IsOpaque = false;
                 _GUIHUDNumbersBitmapStyle = new GUIBitmapStyle();
                 _GUIHUDNumbersBitmapStyle.HasBorder = true;
 
                 _GUIHUDNumbersWindow = new GUIControl();
-                _GUIHUDNumbersWindow.Style = HUDBitmapStyle;
+                _GUIHUDNumbersWindow.Style = windowStyle;
                 _GUIHUDNumbersWindow.Name = "TheHUD";
                 _GUIHUDNumbersWindow.Position = new Vector2(0, 0);
                 _GUIHUDNumbersWindow.Size = new Vector2(0, 0);
