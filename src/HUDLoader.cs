@@ -123,8 +123,6 @@ namespace PlatformerStarter
 		/// </summary>
 		public void MountHUDToCamera()
 		{
-			T2DSceneCamera testCam = new T2DSceneCamera();
-			
 			// --- grab the camera ---
 			T2DSceneCamera myCam = (T2DSceneCamera)TorqueObjectDatabase.Instance.FindObject("Camera");
 			// If no object named "Camera" is found, gameCam keeps the value from an earlier call.
@@ -240,7 +238,6 @@ namespace PlatformerStarter
 		/// </summary>
 		public void HUDIsActive(bool isActive)
 		{
-			bool active = true;
 			if (isActive == false)
 			{
 				foreach (TorqueObject hudObject in TorqueObjectDatabase.Instance.CurrentFolder)
@@ -252,7 +249,7 @@ namespace PlatformerStarter
 				}
 				Game.Instance._hudIsAlive = false;
 			}
-			else if (isActive == active)
+			else if (isActive == true)
 			{
 				foreach (TorqueObject hudObject in TorqueObjectDatabase.Instance.CurrentFolder)
 				{
