@@ -320,17 +320,17 @@ namespace PlatformerStarter
 
         protected bool _isJumping = false;
 
-        protected bool _allowJHorizontalMove = true;
+        protected bool _allowHorizontalMove = true;
         [XmlIgnore]
         public bool AllowHorizontalMove
         {
             get
             {
-                return _allowJHorizontalMove;
+                return _allowHorizontalMove;
             }
             set
             {
-                _allowJHorizontalMove = value;
+                _allowHorizontalMove = value;
             }
         }
 
@@ -1127,7 +1127,7 @@ namespace PlatformerStarter
 
         public virtual void CanMove()
         {
-            if (_allowJHorizontalMove == false)
+            if (_allowHorizontalMove == false)
             {
                 // With horizontal movement disallowed, any jump state, current or previous, zeroes
                 // horizontal velocity, including velocity inherited from platforms.
@@ -1222,7 +1222,7 @@ namespace PlatformerStarter
 
             // Disallowed horizontal movement also stops sideways motion when dropping through a
             // platform.
-            if (!_allowJHorizontalMove)
+            if (!_allowHorizontalMove)
             {
                 HorizontalStop();
             }
