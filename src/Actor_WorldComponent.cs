@@ -313,10 +313,10 @@ namespace PlatformerStarter
         }
         protected bool _gravityFlipped = false;
 
-        // Despite the name, true means standing and false means the shrunk crouch collision is
-        // installed. Crouch() flips it exactly once per transition, so repeated calls with the
-        // same value do not shrink the polygon twice.
-        protected bool _isCrouched = true;
+        // True while standing; false while the shrunk crouch collision is installed. Crouch()
+        // flips it exactly once per transition, so repeated calls with the same value do not
+        // shrink the polygon twice.
+        protected bool _isStanding = true;
 
         protected bool _isJumping = false;
 
@@ -1239,10 +1239,10 @@ namespace PlatformerStarter
                 _crouching = value;
 
                 // if our actor is crouched...
-                if (_crouching == false && _isCrouched == false)
+                if (_crouching == false && _isStanding == false)
                 {
                     // ..make it stand up
-                    _isCrouched = true;
+                    _isStanding = true;
 
                     // Standing up restores each vertex Y from _initCrouchY, which _OnRegister
                     // fills only when an Ability_CrouchComponent is present. If the list is empty,
@@ -1261,9 +1261,9 @@ namespace PlatformerStarter
                     _actor.Collision.RemoveImage(_actor.Collision.Images[0]);
                     _actor.Collision.InstallImage(crouchCollision as T2DCollisionImage);
                 }
-                else if (_crouching == true && _isCrouched == true)
+                else if (_crouching == true && _isStanding == true)
                 {
-                    _isCrouched = false;
+                    _isStanding = false;
 
                     // Crouching moves every polygon vertex above the lowest edge (largest local Y)
                     // toward that edge by CrouchCollisionPercent.Y. With vertices at Y -1 and 1
