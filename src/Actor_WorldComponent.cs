@@ -1334,7 +1334,7 @@ namespace PlatformerStarter
         protected void _spawnProjectile()
         {
             // shoot at a point specified by a clone of the shootSpawnObject and the actor's orientation
-            T2DSceneObject i = _shootSpawnObject.Clone() as T2DSceneObject;
+            T2DSceneObject projectile = _shootSpawnObject.Clone() as T2DSceneObject;
 
             // make sure we have a link point to shoot from.
             if (!_actor.LinkPoints.HasLinkPoint(_shootLinkPoint) || _shootLinkPoint == null)
@@ -1354,7 +1354,7 @@ namespace PlatformerStarter
             float linkPointAngle;
             _actor.LinkPoints.GetLinkPoint(_shootLinkPoint, out linkPointPosition, out linkPointAngle);
 
-            i.Position = _actor.GetWorldLinkPosition(linkPointPosition, linkPointAngle, new Vector2(0.0f));
+            projectile.Position = _actor.GetWorldLinkPosition(linkPointPosition, linkPointAngle, new Vector2(0.0f));
 
             Vector2 directionForce = _shootVector;
             Vector2 moveSpeed = _moveSpeed;
@@ -1362,7 +1362,7 @@ namespace PlatformerStarter
             // Set the initial projectile velocity based on player orientation
             if (_lastMoveRight == false)
             {
-                Actor_WorldComponent c = i.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent;
+                Actor_WorldComponent c = projectile.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent;
                 c.MoveLeft();
 
                 // Facing left mirrors the configured direction on X. The inherited move speed is
@@ -1376,7 +1376,7 @@ namespace PlatformerStarter
             }
             else
             {
-                Actor_WorldComponent c = i.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent;
+                Actor_WorldComponent c = projectile.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent;
                 c.MoveRight();
 
                 if (moveSpeed.X < 0.0f)
@@ -1385,19 +1385,19 @@ namespace PlatformerStarter
                 }
             }
 
-            i.Physics.Velocity = directionForce * _shootForce;
+            projectile.Physics.Velocity = directionForce * _shootForce;
 
             if (_shootInheritVelocity == true)
             {
                 // The projectile inherits half the shooter's move speed. With a move speed of
                 // (200, 0), that is (100, 0), added through its inherited velocity rather than its
                 // physics velocity.
-                i.Components.FindComponent<Actor_WorldComponent>()._inheritedVelocity = moveSpeed * .5f;
+                projectile.Components.FindComponent<Actor_WorldComponent>()._inheritedVelocity = moveSpeed * .5f;
             }
 
             // Marked as a spawned object before registration.
-            i.SetObjectType(PlatformerData.SpawnedObjectType, true);
-            TorqueObjectDatabase.Instance.Register(i);
+            projectile.SetObjectType(PlatformerData.SpawnedObjectType, true);
+            TorqueObjectDatabase.Instance.Register(projectile);
         }
 
         public virtual void Shoot()
@@ -1477,7 +1477,7 @@ namespace PlatformerStarter
                 _lastMeleeTime = timeVal;
 
                 // instantiate our attack
-                T2DSceneObject i = _meleeSpawnObject.Clone() as T2DSceneObject;
+                T2DSceneObject meleeObject = _meleeSpawnObject.Clone() as T2DSceneObject;
 
                 // ensure we have a link point to attack from
                 if (!_actor.LinkPoints.HasLinkPoint(_meleeLinkPoint) || _meleeLinkPoint == null)
@@ -1495,15 +1495,15 @@ namespace PlatformerStarter
                 float linkPointAngle;
                 _actor.LinkPoints.GetLinkPoint(_meleeLinkPoint, out linkPointPosition, out linkPointAngle);
 
-                i.Position = _actor.GetWorldLinkPosition(linkPointPosition, linkPointAngle, new Vector2(0.0f));
+                meleeObject.Position = _actor.GetWorldLinkPosition(linkPointPosition, linkPointAngle, new Vector2(0.0f));
 
-                i.SetObjectType(PlatformerData.SpawnedObjectType, true);
+                meleeObject.SetObjectType(PlatformerData.SpawnedObjectType, true);
 
                 if (_meleeVisible == false)
                 {
                     // A hidden melee object still collides and does damage. Only its drawing is
                     // suppressed.
-                    i.VisibilityLevel = 0.0f;
+                    meleeObject.VisibilityLevel = 0.0f;
                 }
 
                 if (!_actor.IsRegistered)
@@ -1512,10 +1512,10 @@ namespace PlatformerStarter
                 }
 
                 // register the attack
-                TorqueObjectDatabase.Instance.Register(i);
+                TorqueObjectDatabase.Instance.Register(meleeObject);
 
                 // play the animation
-                i.Mount(_actor, _meleeLinkPoint, true);
+                meleeObject.Mount(_actor, _meleeLinkPoint, true);
                 FSM.Instance.SetState(_animationManager, "melee");
             }
         }
@@ -1623,14 +1623,14 @@ namespace PlatformerStarter
 
         // Hands input and, if it follows this actor, the camera to another actor, then gives up
         // this actor's possession. The camera is found by the object name "Camera".
-        public virtual void SwapControl(T2DSceneObject _swapControlActor)
+        public virtual void SwapControl(T2DSceneObject swapControlActor)
         {
-            if (_swapControlActor == null || _alive == false || _spawnOnDeathPending == true)
+            if (swapControlActor == null || _alive == false || _spawnOnDeathPending == true)
             {
                 return;
             }
 
-            base.Controller.PossessMover(_swapControlActor);
+            base.Controller.PossessMover(swapControlActor);
 
             // pass control of the camera to the actor we're swapping to.
             T2DSceneCamera camera = TorqueObjectDatabase.Instance.FindObject("Camera") as T2DSceneCamera;
@@ -1643,7 +1643,7 @@ namespace PlatformerStarter
                     c.Dismount();
                     // The camera is offset 1 unit above the new actor and eased toward it with a
                     // mount force of 8. World limits are turned off.
-                    c.Mount(_swapControlActor, string.Empty, new Vector2(0.0f, -1.0f), 0.0f, true);
+                    c.Mount(swapControlActor, string.Empty, new Vector2(0.0f, -1.0f), 0.0f, true);
                     c.UseMountForce = true;
                     c.MountForce = 8.0f;
                     c.UseCameraWorldLimits = false;
@@ -1716,15 +1716,15 @@ namespace PlatformerStarter
         // its last value.
         public virtual void UpdateAmmo(float ammoMod)
         {
-            Inventory_Manager i = _actor.Components.FindComponent<Inventory_Manager>() as Inventory_Manager;
+            Inventory_Manager inventory = _actor.Components.FindComponent<Inventory_Manager>() as Inventory_Manager;
 
-            if (i == null)
+            if (inventory == null)
             {
                 return;
             }
             else
             {
-                foreach (Inventory_Manager.InventorySlot slot in i.Inventory)
+                foreach (Inventory_Manager.InventorySlot slot in inventory.Inventory)
                 {
                     if (slot.ItemName == _ammoInventory)
                     {
@@ -1800,14 +1800,14 @@ namespace PlatformerStarter
             }
             else
             {
-                foreach (stepSound i in list)
+                foreach (stepSound step in list)
                 {
                     // Entries without an animation or sound are skipped. Frames are registered per
                     // animation through the animation manager.
-                    if (i.Animation != null && i.Sound != "" && i.Sound != null)
+                    if (step.Animation != null && step.Sound != "" && step.Sound != null)
                     {
                         _useAnimationStepSoundList = true;
-                        _animationManager.AddStepSoundFrame(i.Animation, i.PlaySoundOnFrame, i.Sound);
+                        _animationManager.AddStepSoundFrame(step.Animation, step.PlaySoundOnFrame, step.Sound);
                     }
                 }
             }
@@ -2030,8 +2030,8 @@ namespace PlatformerStarter
 
             // The component is looked up on ourObject, not theirObject. The guards only require
             // that this object is an actor with an ActorComponent and physics.
-            ActorComponent theirActorComponent = ourObject.Components.FindComponent<ActorComponent>() as ActorComponent;
-            if (theirActorComponent == null)
+            ActorComponent ourActorComponent = ourObject.Components.FindComponent<ActorComponent>() as ActorComponent;
+            if (ourActorComponent == null)
             {
                 return;
             }
@@ -2144,8 +2144,8 @@ namespace PlatformerStarter
             if (_abilityGrab && theirObject.TestObjectType(_grabTypes) && _grabCollide == false)
             {
                 // if our object doesn't have anything in the grab link point, grab whatever we're colliding with.
-                T2DSceneObject closestHook = ourObject.GetMountedObject(_grabLinkPoint);
-                if (closestHook == null)
+                T2DSceneObject mountedObject = ourObject.GetMountedObject(_grabLinkPoint);
+                if (mountedObject == null)
                 {
                     _grabbedObject = theirObject;
                     _grabCollide = true;
@@ -2380,29 +2380,29 @@ namespace PlatformerStarter
         protected virtual void _actorSwapAnimFinished()
         {
             // Spawn the swapActor and position it at our position.
-            T2DSceneObject a = _swapActor.Clone() as T2DSceneObject;
-            a.Name = _actor.Name;
-            a.Rotation = _actor.Rotation;
-            a.FlipX = _actor.FlipX;
-            a.Physics.Velocity = _actor.Physics.Velocity;
+            T2DSceneObject newActor = _swapActor.Clone() as T2DSceneObject;
+            newActor.Name = _actor.Name;
+            newActor.Rotation = _actor.Rotation;
+            newActor.FlipX = _actor.FlipX;
+            newActor.Physics.Velocity = _actor.Physics.Velocity;
 
-            (a.Components.FindComponent<ActorComponent>() as ActorComponent).Lives = Lives;
+            (newActor.Components.FindComponent<ActorComponent>() as ActorComponent).Lives = Lives;
 
-            (a.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent)._lastMoveRight = _lastMoveRight;
-            (a.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent)._shootAmmo = _shootAmmo;
-            (a.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent)._currentSwapActor = _swapActor;
+            (newActor.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent)._lastMoveRight = _lastMoveRight;
+            (newActor.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent)._shootAmmo = _shootAmmo;
+            (newActor.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent)._currentSwapActor = _swapActor;
 
             if (_actor.Components.FindComponent<Inventory_Manager>() != null)
             {
                 // The new Inventory_Manager is immediately replaced by the existing one. When the
                 // new actor has no inventory, that same component instance is attached to it.
-                Inventory_Manager i = new Inventory_Manager();
-                i = _actor.Components.FindComponent<Inventory_Manager>() as Inventory_Manager;
+                Inventory_Manager inventory = new Inventory_Manager();
+                inventory = _actor.Components.FindComponent<Inventory_Manager>() as Inventory_Manager;
 
                 // If the swapActor doesn't have an inventory, assign one.
-                if (a.Components.FindComponent<Inventory_Manager>() == null)
+                if (newActor.Components.FindComponent<Inventory_Manager>() == null)
                 {
-                    a.Components.AddComponent(i as Inventory_Manager);
+                    newActor.Components.AddComponent(inventory as Inventory_Manager);
                 }
                 else
                 {
@@ -2412,11 +2412,11 @@ namespace PlatformerStarter
 
                     // For each slot, an item the new actor already has takes this actor's values.
                     // A missing item is added as the same slot object, so both actors share it.
-                    foreach (Inventory_Manager.InventorySlot slot in i.Inventory)
+                    foreach (Inventory_Manager.InventorySlot slot in inventory.Inventory)
                     {
                         alreadyHas = false;
 
-                        foreach (Inventory_Manager.InventorySlot newSlot in a.Components.FindComponent<Inventory_Manager>().Inventory)
+                        foreach (Inventory_Manager.InventorySlot newSlot in newActor.Components.FindComponent<Inventory_Manager>().Inventory)
                         {
                             if (newSlot.ItemName == slot.ItemName)
                             {
@@ -2435,7 +2435,7 @@ namespace PlatformerStarter
                         // pass that item as well
                         if (!alreadyHas)
                         {
-                            a.Components.FindComponent<Inventory_Manager>().Inventory.Add(slot);
+                            newActor.Components.FindComponent<Inventory_Manager>().Inventory.Add(slot);
                         }
                     }
                 }
@@ -2443,44 +2443,44 @@ namespace PlatformerStarter
 
             // Registered before positioning so its component can report its height through
             // GetActorMaxY.
-            TorqueObjectDatabase.Instance.Register(a);
+            TorqueObjectDatabase.Instance.Register(newActor);
 
             // The height difference keeps feet on the ground. If the old extent is 1 and the new
-            // one 1.5, max is -0.5, so the new actor is placed 0.5 higher so it does not sink into
-            // the floor.
-            float max = _ActorMaxY - a.Components.FindComponent<Actor_WorldComponent>().GetActorMaxY();
+            // one 1.5, heightDifference is -0.5, so the new actor is placed 0.5 higher so it does
+            // not sink into the floor.
+            float heightDifference = _ActorMaxY - newActor.Components.FindComponent<Actor_WorldComponent>().GetActorMaxY();
 
-            if (max < 0)
+            if (heightDifference < 0)
             {
-                a.Position = new Vector2(_actor.Position.X, _actor.Position.Y + max);
+                newActor.Position = new Vector2(_actor.Position.X, _actor.Position.Y + heightDifference);
             }
             else
             {
-                a.Position = _actor.Position;
+                newActor.Position = _actor.Position;
             }
 
-            a.Components.FindComponent<ActorComponent>().RespawnPosition = this.RespawnPosition;
+            newActor.Components.FindComponent<ActorComponent>().RespawnPosition = this.RespawnPosition;
 
-            if (a.Components.FindComponent<Inventory_Manager>() != null)
+            if (newActor.Components.FindComponent<Inventory_Manager>() != null)
             {
                 // Slots point back to their owner, so every slot, including shared ones, is
                 // re-pointed at the new actor.
-                foreach (Inventory_Manager.InventorySlot slot in a.Components.FindComponent<Inventory_Manager>().Inventory)
+                foreach (Inventory_Manager.InventorySlot slot in newActor.Components.FindComponent<Inventory_Manager>().Inventory)
                 {
-                    slot.Object = a;
+                    slot.Object = newActor;
                 }
             }
 
-            (a.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent).SetHealth(Health);
+            (newActor.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent).SetHealth(Health);
 
             // Pass player control to the new actor or swap control control.
             if (_actor.TestObjectType(PlatformerData.PlayerObjectType))
             {
-                a.SetObjectType(PlatformerData.PlayerObjectType, true);
+                newActor.SetObjectType(PlatformerData.PlayerObjectType, true);
             }
             else
             {
-                SwapControl(a);
+                SwapControl(newActor);
             }
 
             // Delete ourselves
@@ -2593,11 +2593,11 @@ namespace PlatformerStarter
             }
 
             // The first step-sound entry that has an animation becomes the run animation.
-            foreach (stepSound i in this.RunStepAnimations)
+            foreach (stepSound step in this.RunStepAnimations)
             {
-                if (i.Animation != null)
+                if (step.Animation != null)
                 {
-                    base.RunAnim = i.Animation;
+                    base.RunAnim = step.Animation;
                     break;
                 }
             }
@@ -2720,16 +2720,16 @@ namespace PlatformerStarter
             Vector2 location = Vector2.Zero;
             Vector2 penetrationVector = Vector2.Zero;
 
-            Vector2 slopeCheckMovement;
+            Vector2 probePosition;
             // With flipped gravity, the probe starts a body height higher and its extra speed
             // points upward, so it sweeps toward the ceiling that now acts as ground.
             if (_gravityFlipped)
             {
-                slopeCheckMovement = new Vector2(base._Actor.Position.X, base._Actor.Position.Y - _actor.Size.Y + _groundCheckYThreshold * 4.0f);
+                probePosition = new Vector2(base._Actor.Position.X, base._Actor.Position.Y - _actor.Size.Y + _groundCheckYThreshold * 4.0f);
             }
             else
             {
-                slopeCheckMovement = new Vector2(base._Actor.Position.X, base._Actor.Position.Y - _groundCheckYThreshold * 4.0f);
+                probePosition = new Vector2(base._Actor.Position.X, base._Actor.Position.Y - _groundCheckYThreshold * 4.0f);
             }
 
             Vector2 velocity;
@@ -2753,7 +2753,7 @@ namespace PlatformerStarter
                                                time,
                                                base._GroundPolyImage.CollisionPoly,
                                                polyImage.CollisionPoly,
-                                               slopeCheckMovement,
+                                               probePosition,
                                                polyImage.SceneObject.Position,
                                                base._GroundPolyImage.SceneObject.Rotation,
                                                polyImage.SceneObject.Rotation,
