@@ -1259,7 +1259,7 @@ namespace PlatformerStarter
                     // clone is installed and the old image removed, so Images[0] stays the active
                     // poly.
                     _actor.Collision.RemoveImage(_actor.Collision.Images[0]);
-                    _actor.Collision.InstallImage(crouchCollision as T2DCollisionImage);
+                    _actor.Collision.InstallImage(crouchCollision);
                 }
                 else if (_crouching == true && _isStanding == true)
                 {
@@ -1291,7 +1291,7 @@ namespace PlatformerStarter
                     }
 
                     _actor.Collision.RemoveImage(_actor.Collision.Images[0]);
-                    _actor.Collision.InstallImage(crouchCollision as T2DCollisionImage);
+                    _actor.Collision.InstallImage(crouchCollision);
                 }
             }
             else
@@ -1362,7 +1362,7 @@ namespace PlatformerStarter
             // Set the initial projectile velocity based on player orientation
             if (_lastMoveRight == false)
             {
-                Actor_WorldComponent c = projectile.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent;
+                Actor_WorldComponent c = projectile.Components.FindComponent<Actor_WorldComponent>();
                 c.MoveLeft();
 
                 // Facing left mirrors the configured direction on X. The inherited move speed is
@@ -1376,7 +1376,7 @@ namespace PlatformerStarter
             }
             else
             {
-                Actor_WorldComponent c = projectile.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent;
+                Actor_WorldComponent c = projectile.Components.FindComponent<Actor_WorldComponent>();
                 c.MoveRight();
 
                 if (moveSpeed.X < 0.0f)
@@ -1536,7 +1536,7 @@ namespace PlatformerStarter
             {
                 child.Dismount();
 
-                Actor_WorldComponent c = child.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent;
+                Actor_WorldComponent c = child.Components.FindComponent<Actor_WorldComponent>();
                 c.Kill(_actor);
             }
 
@@ -1588,7 +1588,7 @@ namespace PlatformerStarter
                 return;
             }
 
-            Actor_WorldComponent actorComponent = swapActor.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent;
+            Actor_WorldComponent actorComponent = swapActor.Components.FindComponent<Actor_WorldComponent>();
 
             if (actorComponent == null)
             {
@@ -1716,7 +1716,7 @@ namespace PlatformerStarter
         // its last value.
         public virtual void UpdateAmmo(float ammoMod)
         {
-            Inventory_Manager inventory = _actor.Components.FindComponent<Inventory_Manager>() as Inventory_Manager;
+            Inventory_Manager inventory = _actor.Components.FindComponent<Inventory_Manager>();
 
             if (inventory == null)
             {
@@ -2030,7 +2030,7 @@ namespace PlatformerStarter
 
             // The component is looked up on ourObject, not theirObject. The guards only require
             // that this object is an actor with an ActorComponent and physics.
-            ActorComponent ourActorComponent = ourObject.Components.FindComponent<ActorComponent>() as ActorComponent;
+            ActorComponent ourActorComponent = ourObject.Components.FindComponent<ActorComponent>();
             if (ourActorComponent == null)
             {
                 return;
@@ -2313,7 +2313,7 @@ namespace PlatformerStarter
             if (_abilityShoot && _ammoInventory != string.Empty)
             {
                 Inventory_Manager invComp =
-                    _actor.Components.FindComponent<Inventory_Manager>() as Inventory_Manager;
+                    _actor.Components.FindComponent<Inventory_Manager>();
 
                 foreach (Inventory_Manager.InventorySlot slot in invComp.Inventory)
                 {
@@ -2386,23 +2386,23 @@ namespace PlatformerStarter
             newActor.FlipX = _actor.FlipX;
             newActor.Physics.Velocity = _actor.Physics.Velocity;
 
-            (newActor.Components.FindComponent<ActorComponent>() as ActorComponent).Lives = Lives;
+            newActor.Components.FindComponent<ActorComponent>().Lives = Lives;
 
-            (newActor.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent)._lastMoveRight = _lastMoveRight;
-            (newActor.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent)._shootAmmo = _shootAmmo;
-            (newActor.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent)._currentSwapActor = _swapActor;
+            newActor.Components.FindComponent<Actor_WorldComponent>()._lastMoveRight = _lastMoveRight;
+            newActor.Components.FindComponent<Actor_WorldComponent>()._shootAmmo = _shootAmmo;
+            newActor.Components.FindComponent<Actor_WorldComponent>()._currentSwapActor = _swapActor;
 
             if (_actor.Components.FindComponent<Inventory_Manager>() != null)
             {
                 // The new Inventory_Manager is immediately replaced by the existing one. When the
                 // new actor has no inventory, that same component instance is attached to it.
                 Inventory_Manager inventory = new Inventory_Manager();
-                inventory = _actor.Components.FindComponent<Inventory_Manager>() as Inventory_Manager;
+                inventory = _actor.Components.FindComponent<Inventory_Manager>();
 
                 // If the swapActor doesn't have an inventory, assign one.
                 if (newActor.Components.FindComponent<Inventory_Manager>() == null)
                 {
-                    newActor.Components.AddComponent(inventory as Inventory_Manager);
+                    newActor.Components.AddComponent(inventory);
                 }
                 else
                 {
@@ -2471,7 +2471,7 @@ namespace PlatformerStarter
                 }
             }
 
-            (newActor.Components.FindComponent<Actor_WorldComponent>() as Actor_WorldComponent).SetHealth(Health);
+            newActor.Components.FindComponent<Actor_WorldComponent>().SetHealth(Health);
 
             // Pass player control to the new actor or swap control control.
             if (_actor.TestObjectType(PlatformerData.PlayerObjectType))
@@ -2610,7 +2610,7 @@ namespace PlatformerStarter
 
             // The original collision Y values are read from a clone, so _initCrouchY records the
             // uncrouched shape. The crouch restore depends on this list.
-            if ((owner.Components.FindComponent<Ability_CrouchComponent>() as Ability_CrouchComponent) != null)
+            if (owner.Components.FindComponent<Ability_CrouchComponent>() != null)
             {
                 T2DSceneObject actor = (owner as T2DSceneObject).Clone() as T2DSceneObject;
 
