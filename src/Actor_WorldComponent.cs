@@ -1637,16 +1637,15 @@ namespace PlatformerStarter
 
             if (camera != null)
             {
-                T2DSceneCamera c = camera;
-                if (c.MountedTo == _actor)
+                if (camera.MountedTo == _actor)
                 {
-                    c.Dismount();
+                    camera.Dismount();
                     // The camera is offset 1 unit above the new actor and eased toward it with a
                     // mount force of 8. World limits are turned off.
-                    c.Mount(swapControlActor, string.Empty, new Vector2(0.0f, -1.0f), 0.0f, true);
-                    c.UseMountForce = true;
-                    c.MountForce = 8.0f;
-                    c.UseCameraWorldLimits = false;
+                    camera.Mount(swapControlActor, string.Empty, new Vector2(0.0f, -1.0f), 0.0f, true);
+                    camera.UseMountForce = true;
+                    camera.MountForce = 8.0f;
+                    camera.UseCameraWorldLimits = false;
                 }
             }
 
@@ -1839,7 +1838,7 @@ namespace PlatformerStarter
                 this.AirDecel = .5f;
                 this.AirAccel = 2.0f;
 
-                ((Actor.Collision.Images[0] as T2DPolyImage).CollisionPolyBasis) = new Vector2[4]
+                (Actor.Collision.Images[0] as T2DPolyImage).CollisionPolyBasis = new Vector2[4]
                 {
                 new Vector2(0.2428601f, -0.842856f), new Vector2(0.2428601f, 1f), new Vector2(-0.4392883f, 1f),new Vector2(-0.4392883f, -0.842856f)
                 };
@@ -1876,7 +1875,7 @@ namespace PlatformerStarter
             // blocked until EngageGravity sets one.
             _resetOrientation = 0;
 
-            ((Actor.Collision.Images[0] as T2DPolyImage).CollisionPolyBasis) = new Vector2[8]
+            (Actor.Collision.Images[0] as T2DPolyImage).CollisionPolyBasis = new Vector2[8]
             {
                 new Vector2(0.0f, -.50f), new Vector2(0.35355f, -0.35355f), new Vector2(0.50f, 0.0f), new Vector2(0.35355f, 0.35355f),
                 new Vector2(0.0f, 0.50f), new Vector2(-.35355f, 0.35355f), new Vector2(-.50f, -0.0f), new Vector2(-.35355f, -.35355f)
@@ -2394,10 +2393,9 @@ namespace PlatformerStarter
 
             if (_actor.Components.FindComponent<Inventory_Manager>() != null)
             {
-                // The new Inventory_Manager is immediately replaced by the existing one. When the
-                // new actor has no inventory, that same component instance is attached to it.
-                Inventory_Manager inventory = new Inventory_Manager();
-                inventory = _actor.Components.FindComponent<Inventory_Manager>();
+                // When the new actor has no inventory, this actor's own Inventory_Manager
+                // instance is attached to it.
+                Inventory_Manager inventory = _actor.Components.FindComponent<Inventory_Manager>();
 
                 // If the swapActor doesn't have an inventory, assign one.
                 if (newActor.Components.FindComponent<Inventory_Manager>() == null)
@@ -2588,8 +2586,7 @@ namespace PlatformerStarter
             if (_actorSounds.Count == 0)
             {
 
-                soundList soundDefs = new soundList();
-                _actorSounds.Add(soundDefs);
+                _actorSounds.Add(new soundList());
             }
 
             // The first step-sound entry that has an animation becomes the run animation.
@@ -2604,8 +2601,7 @@ namespace PlatformerStarter
 
             if (_events.Count < 1)
             {
-                callEvents deathEvents = new callEvents();
-                _events.Add(deathEvents);
+                _events.Add(new callEvents());
             }
 
             // The original collision Y values are read from a clone, so _initCrouchY records the
