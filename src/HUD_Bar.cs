@@ -271,7 +271,7 @@ namespace PlatformerStarter
                                     _barLastValue = playerInfo.Armor;
                                     break;
                                 case _enumBarTypes.Custom:
-                                    Inventory_Manager playerInventory = player.Components.FindComponent<Inventory_Manager>() as Inventory_Manager;
+                                    Inventory_Manager playerInventory = player.Components.FindComponent<Inventory_Manager>();
                                     if (playerInventory != null)
                                     {
                                         bool found = false;
@@ -364,7 +364,7 @@ namespace PlatformerStarter
                         _barLastValue = playerInfo.Armor;
                         break;
                     case _enumBarTypes.Custom:
-                        Inventory_Manager playerInventory = player.Components.FindComponent<Inventory_Manager>() as Inventory_Manager;
+                        Inventory_Manager playerInventory = player.Components.FindComponent<Inventory_Manager>();
                         if (playerInventory != null)
                         {
                             bool found = false;
