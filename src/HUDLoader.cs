@@ -73,37 +73,27 @@ namespace PlatformerStarter
 					string objType = obj.GetType().Name;
 		            switch (objType)
 		            {
-						case "T2DSceneObject": T2DSceneObject myObject = new T2DSceneObject();
-											   myObject = sceneData.Objects[j] as T2DSceneObject;
+						case "T2DSceneObject": T2DSceneObject myObject = sceneData.Objects[j] as T2DSceneObject;
 											   myObject.Name = "hud";
 											   HUDObject.Add(myObject);
 						break;
 						
-						case "T2DAnimatedSprite": T2DAnimatedSprite myAS= new T2DAnimatedSprite();
-											   myAS = sceneData.Objects[j] as T2DAnimatedSprite;
+						case "T2DAnimatedSprite": T2DAnimatedSprite myAS = sceneData.Objects[j] as T2DAnimatedSprite;
 											   myAS.Name = "hud";
 											   HUDObject.Add(myAS);
 						break;
 						
-						// The object created here is replaced by the cast on the next lines. Only
-						// the loaded instance is renamed and stored.
-						case "T2DStaticSprite": T2DSceneObject mySO = new T2DSceneObject();
-											   mySO.CreateWithLinkPoints = true;
-											   mySO = sceneData.Objects[j] as T2DSceneObject;
+						case "T2DStaticSprite": T2DSceneObject mySO = sceneData.Objects[j] as T2DSceneObject;
 											   mySO.Name = "hud";
 											   HUDObject.Add(mySO);
 						break;
 						
-						case "T2DParticleEffect": T2DParticleEffect myPE = new T2DParticleEffect();
-											   myPE.CreateWithLinkPoints = true;
-											   myPE = sceneData.Objects[j] as T2DParticleEffect;
+						case "T2DParticleEffect": T2DParticleEffect myPE = sceneData.Objects[j] as T2DParticleEffect;
 									 		   myPE.Name = "hud";
 											   HUDObject.Add(myPE);
 						break;
 						
-						case "T2DScroller":	   T2DScroller myS = new T2DScroller();
-											   myS.CreateWithLinkPoints = true;
-											   myS = sceneData.Objects[j] as T2DScroller;
+						case "T2DScroller":	   T2DScroller myS = sceneData.Objects[j] as T2DScroller;
 											   myS.Name = "hud";
 											   HUDObject.Add(myS);
 						break;

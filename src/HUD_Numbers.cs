@@ -130,8 +130,7 @@ namespace PlatformerStarter
                     if (_elapsed >= 0.1f)
                     {
                         _elapsed = 0f;
-                        Actor_PlayerComponent playerInfo = new Actor_PlayerComponent();
-                        playerInfo = player.Components.FindComponent<Actor_PlayerComponent>();
+                        Actor_PlayerComponent playerInfo = player.Components.FindComponent<Actor_PlayerComponent>();
                         string displayText = "";
                         switch (_numbersProperty)
                         {
@@ -229,8 +228,7 @@ namespace PlatformerStarter
                 }
                 else
                 {
-                    T2DSceneObject stat = new T2DSceneObject();
-                    stat = this.Owner as T2DSceneObject;
+                    T2DSceneObject stat = this.Owner as T2DSceneObject;
                     _pos = new Vector2(stat.Position.X, stat.Position.Y);
                     _size = new Vector2(stat.Size.X, stat.Size.Y);
                 }

@@ -237,7 +237,6 @@ namespace PlatformerStarter
                 }
                 else
                 {
-                    tempTSS = new T2DSceneObject();
                     tempTSS = (Owner as T2DSceneObject);
                     _pos = new Vector2(tempTSS.Position.X, tempTSS.Position.Y);
                      _size= new Vector2(tempTSS.Size.X, tempTSS.Size.Y);

@@ -717,8 +717,7 @@ namespace PlatformerStarter
                 }
                 else // its a sprite
                 {
-                    T2DSceneObject StatObject = new T2DSceneObject();
-                    StatObject = Owner as T2DSceneObject;
+                    T2DSceneObject StatObject = Owner as T2DSceneObject;
                     _pos = new Vector2((StatObject).Position.X, (StatObject).Position.Y);
                     _size = new Vector2((StatObject).Size.X, (StatObject).Size.Y);
                 }

@@ -192,8 +192,7 @@ namespace PlatformerStarter.InertiaComponents
 
                 else
                 {
-                    T2DSceneObject thisSprite = new T2DSceneObject();
-                    thisSprite = Owner as T2DSceneObject;
+                    T2DSceneObject thisSprite = Owner as T2DSceneObject;
                     _pos = new Vector2(thisSprite.Position.X, thisSprite.Position.Y);
                     _size = new Vector2(thisSprite.Size.X, thisSprite.Size.Y);
                 }
