@@ -112,8 +112,7 @@ namespace PlatformerStarter
             // Ensures there is at least one entry, since index 0 is read below.
             if (_climbSoundList.Count == 0)
             {
-                soundList mySoundList = new soundList();
-                _climbSoundList.Add(mySoundList);
+                _climbSoundList.Add(new soundList());
             }
             #endregion
 

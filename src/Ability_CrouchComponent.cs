@@ -123,8 +123,7 @@ namespace PlatformerStarter
             // sounds default to empty strings.
             if (_crouchSoundList.Count == 0)
             {
-                soundList t = new soundList();
-                _crouchSoundList.Add(t);
+                _crouchSoundList.Add(new soundList());
             }
             // The crouch collision scale is only pushed when a collision component exists.
             // Otherwise the actor keeps whatever value it already had.

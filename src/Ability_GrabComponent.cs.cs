@@ -91,8 +91,7 @@ namespace PlatformerStarter
             // This guarantees an entry at index 0 before Init reads it.
             if (_grabStringList.Count == 0)
             {
-                stringList strings = new stringList();
-                _grabStringList.Add(strings);
+                _grabStringList.Add(new stringList());
             }
 
             _initializedToActor = Init();

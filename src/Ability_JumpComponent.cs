@@ -166,8 +166,7 @@ namespace PlatformerStarter
 			//if there are no elements, make one
 			if (_jumpSoundList.Count == 0)
 			{
-				soundList newList = new soundList();
-				_jumpSoundList.Add(newList);
+				_jumpSoundList.Add(new soundList());
 			}
 
             // Unlike the event response, this assumes the owner has an Actor_WorldComponent.

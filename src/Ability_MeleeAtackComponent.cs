@@ -142,14 +142,12 @@ namespace PlatformerStarter
 				//if there are no elements, make one
 				if (_meleeLinkList.Count == 0)
 				{
-					linkList newList = new linkList();
-					_meleeLinkList.Add(newList);
+					_meleeLinkList.Add(new linkList());
 				}
 			
 				if (_meleeSoundList.Count == 0)
 				{
-					soundList newList = new soundList();
-					_meleeSoundList.Add(newList);
+					_meleeSoundList.Add(new soundList());
 				}
 				
                 // This assumes the owner has an Actor_WorldComponent. Without one, registration

@@ -117,8 +117,7 @@ namespace PlatformerStarter
             {
                 // An empty list gets one FXLinks with its default link points, so that index 0
                 // below always exists.
-                FXLinks set = new FXLinks();
-                _fxLinks.Add(set);
+                _fxLinks.Add(new FXLinks());
             }
 
             // Only the first FXLinks entry is read; any further entries are not used here.

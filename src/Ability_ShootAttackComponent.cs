@@ -186,14 +186,12 @@ namespace PlatformerStarter
 			//if there are no elements, make one
 			if (_shootStringList.Count == 0)
 			{
-				stringList newList = new stringList();
-				_shootStringList.Add(newList);
+				_shootStringList.Add(new stringList());
 			}
 			//if there are no elements, make one
 			if (_shootSoundList.Count == 0)
 			{
-				soundList newList = new soundList();
-				_shootSoundList.Add(newList);
+				_shootSoundList.Add(new soundList());
 			}
 			
 			_initializedToActor = Init();

@@ -110,8 +110,7 @@ namespace PlatformerStarter
             // stands for no sound.
             if (_deathSpawnSoundList.Count == 0)
                 {
-                soundList s = new soundList();
-                _deathSpawnSoundList.Add(s);
+                _deathSpawnSoundList.Add(new soundList());
             }
             // Registration fails when there is no Actor_WorldComponent, rather than throwing as
             // the other abilities do.

@@ -133,8 +133,7 @@ namespace PlatformerStarter
             // here to keep that index valid.
             if (_projectileSounds.Count == 0)
             {
-                psoundList temp = new psoundList();
-                _projectileSounds.Add(temp);
+                _projectileSounds.Add(new psoundList());
             }
 
             return base._OnRegister(owner);
