@@ -138,6 +138,22 @@ namespace PlatformerStarter.Tests
             Xunit.Assert.Equal(new { Inertia = false, Gravity = 1f }, off);
         }
 
+        /// <summary>A weightless player that falls onto the floor bounces back up at the speed it fell.</summary>
+        [Fact]
+        public void WeightlessPlayerBouncesOffTheFloor()
+        {
+            Play("pl_player", 55, Keys.Space);
+            GameHost.Press(Keys.G);
+            GameHost.Frames(2);
+            GameHost.Press();
+            float fall = GameHost.Run(() => Obj("player").Physics.VelocityY);
+            GameHost.Frames(40);
+            float bounce = GameHost.Run(() => Obj("player").Physics.VelocityY);
+            GameHost.UnloadAll();
+            Xunit.Assert.InRange(fall, 10, 20);
+            Xunit.Assert.Equal(-fall, bounce);
+        }
+
         [Fact]
         public void MeleeHurtsTheEnemyInReach()
         {

@@ -839,6 +839,8 @@ namespace GarageGames.Torque.PlatformerFramework
                 }
                 _jumpDown = false;
             }
+            T2DSceneObject ground = null;
+            T2DCollisionInfo landing = new T2DCollisionInfo();
             foreach (T2DSceneObject obj in T2DSceneGraph.Instance._objects.ToArray())
             {
                 if (obj == _actor || !obj.TestObjectType(PlatformerData.PlatformObjectType) || !obj.CollisionsEnabled)
@@ -856,6 +858,8 @@ namespace GarageGames.Torque.PlatformerFramework
                     if (info.Normal.Y <= _maxGroundNormalY)
                     {
                         _onGround = true;
+                        ground = obj;
+                        landing = info;
                         float top = obj.Position.Y - obj.Size.Y / 2;
                         _actor.Position = new Vector2(_actor.Position.X, top - _actor.Size.Y / 2);
                         _groundContactPosition = new Vector2(_actor.Position.X, top);
@@ -869,9 +873,16 @@ namespace GarageGames.Torque.PlatformerFramework
                     break;
                 }
             }
+            // A landing is a contact, resolved by the actor's collision resolution as the scene's
+            // are. A fall it leaves stops; an actor it sends back up (weightless) is not on the ground.
             if (_onGround && !wasOnGround)
             {
-                _actor.Physics.VelocityY = 0;
+                if (_actor.Collision.ResolveCollision != null)
+                {
+                    _actor.Collision.ResolveCollision(_actor, ground, ref landing, _actor.Collision.CollisionMaterial, false);
+                }
+                _onGround = _actor.Physics.VelocityY >= 0;
+                _actor.Physics.VelocityY = Math.Min(_actor.Physics.VelocityY, 0);
             }
         }
 
